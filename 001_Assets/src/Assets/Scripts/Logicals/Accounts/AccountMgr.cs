@@ -1,0 +1,11 @@
+using Cyvezo.Common;
+
+namespace Assets.Scripts.Logicals.Accounts
+{
+    /// <summary>
+    /// 账号管理
+    /// </summary>
+    public class AccountMgr : Singleton<AccountMgr>
+    {
+    }
+}

@@ -1,0 +1,103 @@
+#region
+
+using System;
+using SolroRel.OnlineConfig;
+using Newtonsoft.Json;
+using Cyvezo.Common;
+
+#endregion
+
+namespace Assets.Scripts.Logicals.OnlineConfig
+{
+    /// <summary>
+    /// Remote notice of a newer version, sent as JSON matching Data. Only the Android fields are
+    /// read.
+    /// </summary>
+    public class VersionHint : OnlineConfigAbstract
+    {
+        [Serializable]
+        public class Data
+        {
+            public int build_version_android;
+            public string v_android;
+            public string desc_android;
+
+            public int build_version_ios;
+            public string v_ios;
+            public string desc_ios;
+        }
+
+        private Data m_data;
+
+        public VersionHint(string configKey) : base(configKey)
+        {
+            DefaultValue();
+        }
+
+        protected override void OnDataUpdated(string newData)
+        {
+            string val = string.Empty;
+
+            Logger.PrintDebug("VersionHint.Init():值={0};", val);
+
+            try
+            {
+                // A JSON "null" payload returns null rather than throwing, which leaves m_data
+                // null.
+                m_data = JsonConvert.DeserializeObject<Data>(newData);
+            }
+            catch (Exception ex)
+            {
+                Logger.PrintError("VersionHint.Init() 从json转换错误:ex={0}", ex.ToString());
+                DefaultValue();
+            }
+        }
+
+        /// <summary>
+        /// Compares build numbers: a client at 104 with a server value of 105 sees a new version.
+        /// The default of 0 never reports one.
+        /// </summary>
+        public bool HasNewVersion()
+        {
+            int versionCode = AppContext.ClientVersion;
+            return ServerVersion > versionCode;
+        }
+
+        public string NewVersion
+        {
+            get
+            {
+                return m_data.v_android;
+            }
+        }
+
+        public string Description
+        {
+            get
+            {
+                return m_data.desc_android;
+            }
+        }
+
+        private int ServerVersion
+        {
+            get
+            {
+                return m_data.build_version_android;
+            }
+        }
+
+        /// <summary>
+        /// Keeps any strings already present and resets only the build numbers.
+        /// </summary>
+        private void DefaultValue()
+        {
+            if (m_data == null)
+            {
+                m_data = new Data();
+            }
+            m_data.build_version_android = 0;
+            m_data.build_version_ios = 0;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Assets.Scripts.Miscs
+{
+    /// <summary>
+    /// Empty placeholder class.
+    /// </summary>
+    class MiscsScripts
+    {
+    }
+}

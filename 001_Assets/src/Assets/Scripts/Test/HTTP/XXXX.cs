@@ -1,0 +1,23 @@
+namespace Assets.Scripts.Test.HTTP
+{
+    namespace AuthAPI
+    {
+
+    }
+    namespace HTTP
+    {
+
+    }
+    namespace PayAPI
+    {
+
+    }
+    namespace QueryInfoAPI
+    {
+
+    }
+    namespace UserAPI
+    {
+
+    }
+}

@@ -1,0 +1,9 @@
+namespace Assets.Scripts.Test.WebAPI
+{
+    /// <summary>
+    /// Empty class.
+    /// </summary>
+    class Class1
+    {
+    }
+}

@@ -1,0 +1,4 @@
+namespace Common.DB
+{
+    public delegate void DbfLoadCallback(bool success, string err);
+}

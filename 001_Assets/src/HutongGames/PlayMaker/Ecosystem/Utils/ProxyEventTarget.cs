@@ -1,0 +1,16 @@
+namespace HutongGames.PlayMaker.Ecosystem.Utils
+{
+    public enum OwnerSelectionOptions : int
+    {
+        Owner,
+        SpecifyGameObject,
+    }
+
+    public enum ProxyEventTarget : int
+    {
+        Owner,
+        GameObject,
+        BroadCastAll,
+        FsmComponent,
+    }
+}

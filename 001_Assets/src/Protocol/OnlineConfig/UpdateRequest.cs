@@ -1,0 +1,7 @@
+namespace Protocol.OnlineConfig
+{
+	public sealed class UpdateRequest
+	{
+		public UpdateRequest() { }
+	}
+}

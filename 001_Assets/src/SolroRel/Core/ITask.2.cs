@@ -1,0 +1,7 @@
+namespace SolroRel.Core
+{
+    public interface ITask<T> : ITask
+    {
+        T Result { get; }
+    }
+}

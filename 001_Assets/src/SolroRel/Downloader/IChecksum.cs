@@ -1,0 +1,7 @@
+namespace SolroRel.Downloader
+{
+    public interface IChecksum
+    {
+        string Get(byte[] bytes);
+    }
+}

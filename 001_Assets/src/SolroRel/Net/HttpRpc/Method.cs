@@ -1,0 +1,8 @@
+namespace SolroRel.Net.HttpRpc
+{
+    public enum Method : int
+    {
+        POST,
+        GET
+    }
+}

@@ -1,0 +1,4 @@
+namespace SolroRel.Net.SocketServer
+{
+    public delegate void ResponseCallback(ResponseMessage response);
+}

@@ -1,0 +1,7 @@
+namespace SolroRel.OnlineConfig
+{
+    public enum UpdateResponseError : int
+    {
+        OK = 0
+    }
+}

@@ -1,0 +1,7 @@
+namespace SolroRel.Updater.Checksum
+{
+    public interface IChecksum
+    {
+        string GetValueFromFile(string fileFullName);
+    }
+}

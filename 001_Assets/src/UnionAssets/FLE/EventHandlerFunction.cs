@@ -1,0 +1,4 @@
+namespace UnionAssets.FLE
+{
+    public delegate void EventHandlerFunction();
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace WellFired.Shared
+{
+	public interface IOpen
+	{
+		void OpenFolderToDisplayFile(String filePath);
+	}	
+}
