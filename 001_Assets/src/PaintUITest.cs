@@ -1,29 +1,16 @@
-using Assets.Scripts.Logicals.AR;
 using Assets.Scripts.Logicals.Games.Paint.UI;
-using Assets.Scripts.Logicals.Games.Paint.UI.TellStory;
-using Assets.Scripts.Logicals.Games.StoryTell;
-using Assets.Scripts.Logicals.GlobalUI.Alert;
 
-using Assets.Scripts.Logicals.Media.Video;
 
 using Common;
 using Cyvezo.Common;
-using Common.Files;
-using Common.Platform;
 using Cyvezo.NGUI;
-using Cyvezo.NGUI.Panels.Popups;
 using System.Linq;
 using UnityEngine;
 
-using Common.Logs;
 
 using UnityEngine.UI;
 
-using Assets.Scripts.Sys.StoreUnit;
-using Assets.Scripts.Logicals.StoreUnit.Model;
 using Assets.Scripts.Logicals;
-using Common.Threads;
-using Common.Resource;
 
 
 /// <summary>

@@ -1,13 +1,9 @@
 using Assets.Scripts.Sys;
 using SolroRel.ABSystem;
-using Common.Logical;
 using Cyvezo.Common;
-using Shared.Runtime.RecorderPlayerScript;
 using UnityEngine;
 using UnityEngine.UI;
 using Common.DB;
-using Common.Utils;
-using Foundation;
 
 /// <summary>
 /// One stored recording per trackable: file name plus the sample and channel counts needed to

@@ -9,10 +9,19 @@
 using Cyvezo.Common.Files;
 using UnityEngine;
 
-namespace Cyvezo.Common
+namespace Cyvezo.Common.Utils
 {
     public class FileUtils
     {
+        /// <summary>
+        /// Reads a file or URL through FileReader; the result's bytes stay readable only inside
+        /// the callback.
+        /// </summary>
+        public static void Read(string path, System.Action<FileReadResult> callback, object userData)
+        {
+            FileReader.Read(path, (reader, success, ud) => callback(new FileReadResult(reader, success, ud)), userData);
+        }
+
         /// <summary>
         /// WriteAllBytes creates or overwrites the file but needs the parent folder to exist
         /// already, which CreatePath can build.

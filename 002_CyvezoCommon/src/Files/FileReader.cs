@@ -7,6 +7,7 @@
  * disposed right after it runs, which means Bytes is only usable inside the callback.
  */
 using System.Collections;
+using Cyvezo.Common.Utils;
 using UnityEngine;
 
 namespace Cyvezo.Common.Files

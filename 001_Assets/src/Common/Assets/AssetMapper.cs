@@ -3,7 +3,6 @@ using UnityEngine;
 
 using Common.Assets;
 
-using Cyvezo.AR;
 using System;
 using System.Xml.Serialization;
 using Cyvezo.Common.Utils;

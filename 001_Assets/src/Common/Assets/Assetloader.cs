@@ -1,6 +1,5 @@
 using Cyvezo.Common;
 using UnityEngine;
-using Cyvezo.AR;
 using System;
 using System.IO;
 using System.Collections;

@@ -1,6 +1,5 @@
 using Cyvezo.ARFramework.Model;
 using Cyvezo.Common;
-using Cyvezo.Common.Params;
 using UnityEngine;
 
 namespace Cyvezo.ARFramework

@@ -1,6 +1,4 @@
-using SolroRel.Net.HttpRpc.Serialization;
 using Newtonsoft.Json.Linq;
-using Cyvezo.Common.Constants;
 
 namespace Protocol.OnlineConfig
 {

@@ -239,7 +239,7 @@ namespace SolroRel.ABSystem
             // A loader that has already finished is skipped.
             if (!loader.IsComplete)
             {
-                _requestRemain = Math.Max(_requestRemain--, 0);
+                _requestRemain = Math.Max(_requestRemain - 1, 0);
                 loader.LoadBundle();
             }
         }
@@ -377,7 +377,7 @@ namespace SolroRel.ABSystem
                 IsCurrentLoading = true;
                 // Only loaders not yet Loaded go into the pending set, which also ignores a loader
                 // requested twice.
-                if (loader.State < AssetBundleLoader.LoadState.Loaded)
+                if (loader.State < LoadState.STATE_COMPLETED)
                 {
                     _nonCompleteLoaderSet.Add(loader);
                 }
@@ -395,7 +395,7 @@ namespace SolroRel.ABSystem
             var task = new AsyncTask<Object>();
             Load(path, info=>
             {
-                task.Status = info == null ? TaskStatus.Failed : TaskStatus.Completed;
+                task.Status = info == null ? TaskStatus.TS_FAILED : TaskStatus.TS_FINISHED;
                 task.Result = info;
             });
             return task;
@@ -556,7 +556,7 @@ namespace SolroRel.ABSystem
             return _mono.StartCoroutine(routine);
         }
         
-        internal static Logger Logger
+        internal static Cyvezo.Common.Logger Logger
         {
             get
             {

@@ -35,7 +35,7 @@ namespace SolroRel.ABSystem
         private List<AssetBundleContext> _pendingList = new List<AssetBundleContext>();
         #endregion
 
-        internal Logger Logger
+        internal Cyvezo.Common.Logger Logger
         {
             get
             {
@@ -288,7 +288,7 @@ namespace SolroRel.ABSystem
             var task = new AsyncTask<Object>(path);
             Load(path, asset =>
             {
-                task.Status = asset == null ? TaskStatus.Failed : TaskStatus.Completed;
+                task.Status = asset == null ? TaskStatus.TS_FAILED : TaskStatus.TS_FINISHED;
                 task.Result = asset;
             });
             return task;

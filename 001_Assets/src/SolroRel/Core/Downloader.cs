@@ -89,7 +89,7 @@ namespace SolroRel.Core
 			this.SetMono (this.m_thread);
 		}
 
-		private IChecksum _checksumInterface = null;
+		private IChecksum _checksumInterface = new MD5Checksum ();
 
 		protected override void OnInit (object param)
 		{

@@ -348,7 +348,7 @@ namespace SolroRel.Core {
                 reader.Dispose();
                 // Splitting only on "\r\n" assumes the Windows line ending that
                 // StreamWriter.WriteLine uses there; blank lines are dropped.
-                var operations = content.Split(new string[] {"\r\n"}, StringSplitOptions.RemoveEmptyEntries);
+                var operations = content.Split(new string[] {"\r\n", "\n"}, StringSplitOptions.RemoveEmptyEntries);
                 if (completeIndex == operations.Length) {
                     ret = new OperationResult(OperationState.OS_WARNING, string.Format("tag: {0} no operation to execute", tag));
 
@@ -421,7 +421,7 @@ namespace SolroRel.Core {
 
                 reader = new StreamReader(pendingFile);
                 var content = reader.ReadToEnd();
-                var operations = content.Split(new string[] {"\r\n"}, StringSplitOptions.RemoveEmptyEntries);
+                var operations = content.Split(new string[] {"\r\n", "\n"}, StringSplitOptions.RemoveEmptyEntries);
                 fs = new FileStream(undoFile, FileMode.Open);
                 var bytes = new byte[4];
                 fs.Read(bytes, 0, 4);
@@ -493,7 +493,7 @@ namespace SolroRel.Core {
 
                 reader = new StreamReader(pendingFile);
                 var content = reader.ReadToEnd();
-                var operations = content.Split(new string[] {"\r\n"}, StringSplitOptions.RemoveEmptyEntries);
+                var operations = content.Split(new string[] {"\r\n", "\n"}, StringSplitOptions.RemoveEmptyEntries);
                 fs = new FileStream(cleanedFile, FileMode.Open);
                 var bytes = new byte[4];
                 fs.Read(bytes, 0, 4);
@@ -569,7 +569,7 @@ namespace SolroRel.Core {
                     ret = op.Execute();
                     // String.Join throws on a null array, so operations without arguments must
                     // expose an empty ArgsOfCommand.
-                    Log("执行操作'{0}', args='{1}',msg={2}", op.Command, String.Join(";", op.ArgsOfCommand), ret.Message);
+                    Log("执行操作'{0}', args='{1}',msg={2}", op.Command, String.Join(";", op.ArgsOfCommand ?? new string[0]), ret.Message);
                     if (!ret) {
                         LogError("operation abort: {0}", ret.Message);
 

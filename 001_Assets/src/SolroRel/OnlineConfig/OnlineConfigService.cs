@@ -30,7 +30,7 @@ namespace SolroRel.OnlineConfig
         {
             RpcResultDelegate<Dictionary<string, string>> callback = userData as RpcResultDelegate<Dictionary<string, string>>;
 
-            if (rpcError != RpcError.ErrorCode_Succeed)
+            if (rpcError != RpcError.None)
             {
                 LogError("rpc请求错误:" + rpcError.ToString());
                 callback(false, "请求错误", null);

@@ -76,7 +76,6 @@ namespace SolroRel.Updater
         private IUpdateAnalyzer _analyzer = null;
         private IServerProxy _proxy = null;
         private IDownloader _downloader = null;
-        private IProtocolInterpreter _procInterpreter = null;
         
         private AsyncTask<UpdateResult> _updateTask = null;
         private AsyncTask<UpdateState> _checkUpdateTask = null;
@@ -100,10 +99,10 @@ namespace SolroRel.Updater
         private int _fileDownloadRetryCount = DEFAULT_DOWNLOAD_RETRY_COUNT;
         
         private Progress _updateProgress = null;
-        private Logger _logger = null;
+        private Cyvezo.Common.Logger _logger = null;
         #endregion
 
-        public BTUpdater(string tag, ResInfoFile clientResInfoFile, short rpcMethodId, IUpdateAnalyzer analyzer, IHttpRpc rpcProxy, IDownloader downloader, IUnzipFactory unzipperFactory, Logger logger)
+        public BTUpdater(string tag, ResInfoFile clientResInfoFile, short rpcMethodId, IUpdateAnalyzer analyzer, IHttpRpc rpcProxy, IDownloader downloader, IUnzipFactory unzipperFactory, Cyvezo.Common.Logger logger)
         {
             // Without a tag, the shared root temp folder is used directly, so two updaters without
             // tags share one folder.
@@ -219,6 +218,7 @@ namespace SolroRel.Updater
         {
             if(PathUtils.IsUrl(uri)) return uri;
             uri = _serverResDir + uri;
+            if(PathUtils.IsUrl(uri)) return uri;
             if(string.IsNullOrEmpty(CDN))
             {
                 _logger.PrintError("BTUpdater.GetFullUriForResFile()错误：uri不是一个完整的uri，并且CDN为空，可能无法下载成功");
@@ -274,7 +274,7 @@ namespace SolroRel.Updater
         /// </summary>
         void Success(bool updateFromAppstoreOptional = false)
         {
-            UpdateResult result = (!updateFromAppstoreOptional) ? UpdateResult.UR_OK : UpdateResult.UR_FINISH_OPTIONAL_UPDATE_FROM_STORE;
+            UpdateResult result = (!updateFromAppstoreOptional) ? UpdateResult.UR_OK : UpdateResult.UR_UPDATE_FROM_STORE_OPTIONAL;
             if(_updateTask != null)
             {
                 _updateTask.Success(result);
@@ -565,7 +565,7 @@ namespace SolroRel.Updater
             // task, so the frame keeps running.
             Loom.RunAsync(() => {
                 var operationsResult = OperationMgr.Instance.ExecuteSync(operations, Tag);
-                if(operationsResult.Status != TaskStatus.TS_FINISHED)
+                if(operationsResult.Status == OperationState.OS_ABORT)
                 {
                     operationTask.Fail(-1, operationsResult.Message);
                     return;
@@ -681,7 +681,7 @@ namespace SolroRel.Updater
                 _rpcMethodId,
                 rqst,
                 (RpcError rpcError, ResponseMsg<GetServerVersionResponse> msg, object userData) => {
-                    if(rpcError != RpcError.Ok)
+                    if(rpcError != RpcError.None)
                     {
                         _logger.PrintError("[BTUpdater]：请求'GetServerVersionRequest'错误：" + rpcError.ToString());
                         // _sureToUpdate selects which pair of task and callback receives a

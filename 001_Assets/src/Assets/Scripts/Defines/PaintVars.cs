@@ -1,6 +1,5 @@
 namespace Assets.Scripts.Defines
 {
-    using SolroRel.Common;
     using System.IO;
     using UnityEngine;
 

@@ -1,6 +1,5 @@
 using Common.Assets;
 using Cyvezo.Common;
-using Cyvezo.Common.Assets;
 using System.Collections.Generic;
 using UnityEngine;
 

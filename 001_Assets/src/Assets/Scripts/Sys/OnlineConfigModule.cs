@@ -1,7 +1,6 @@
 using Assets.Scripts.Sys.OnlineConfig;
 using SolroRel.Net;
 using SolroRel.Net.HttpRpc;
-using SolroRel.Support;
 using Protocol.OnlineConfig;
 using Cyvezo.Common;
 using System;

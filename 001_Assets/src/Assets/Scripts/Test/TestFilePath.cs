@@ -6,7 +6,6 @@ using Assets.Scripts.Logicals.ARplay;
 using Assets.Scripts.Debugs;
 using Common.Assets;
 using Assets.Scripts.Sys.Assets;
-using Common.Platform;
 using Assets.Scripts.Defines;
 
 namespace Assets.Scripts.Test

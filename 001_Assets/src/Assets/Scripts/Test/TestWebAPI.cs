@@ -1,16 +1,9 @@
 using Assets.Scripts.Defines;
-using Assets.Scripts.Logicals.StoreUnit.Model;
-using Assets.Scripts.Sys.Ext;
 using Assets.Scripts.Sys.Net;
-using Assets.Scripts.Sys.StoreUnit;
 using SolroRel.Utils;
 using Common;
 using Cyvezo.Common;
-using Common.Files;
-using Common.Platform;
-using Common.Security;
 using DG.Tweening;
-using K3.Utils;
 using System;
 using UnityEngine;
 

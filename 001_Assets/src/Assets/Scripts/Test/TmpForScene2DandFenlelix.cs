@@ -1,6 +1,5 @@
 using Common;
 using Cyvezo.Common;
-using Common.Platform;
 using UnityEngine;
 using Cyvezo.NGUI;
 

@@ -5,9 +5,7 @@ using Common.DB;
 using Newtonsoft.Json;
 using Cyvezo.Common;
 using Cyvezo.Common.Files;
-using Cyvezo.Common.Params;
 using Cyvezo.Common.Utils;
-using Cyvezo.Common.VariantData;
 using UnityEngine;
 
 namespace Cyvezo.ARFramework.Paint

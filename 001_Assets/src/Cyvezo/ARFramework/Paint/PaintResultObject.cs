@@ -1,5 +1,4 @@
 using Cyvezo.Common;
-using Cyvezo.Common.VariantData;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -5,7 +5,6 @@
  */
 using System.Collections.Generic;
 using Cyvezo.Common;
-using SolroRel.Utils.Reflection;
 
 namespace SolroRel.ABSystem.Model
 {

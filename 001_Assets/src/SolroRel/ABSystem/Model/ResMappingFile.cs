@@ -7,7 +7,6 @@
 using System;
 using System.Collections.Generic;
 using SolroRel.Utils;
-using SolroRel.ResourcesManager;
 using Cyvezo.Common;
 using UnityEngine;
 using SolroRel.Files;

@@ -3,7 +3,6 @@
  */
 using System.Collections.Generic;
 using SolroRel.Utils;
-using SolroRel.Utils.Reflection;
 using UnityEngine;
 
 namespace SolroRel.ABSystem.Model

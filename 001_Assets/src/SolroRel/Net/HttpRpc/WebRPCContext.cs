@@ -1,5 +1,4 @@
 using UnityEngine;
-using MiniJSON;
 using Cyvezo.Common;
 
 namespace SolroRel.Net.HttpRpc

@@ -1,16 +1,12 @@
 using SolroRel;
 using SolroRel.Core;
-using SolroRel.DAO.Client;
 using Cyvezo.ARFramework;
 using System;
 using Cyvezo.ARFramework.Model;
-using Cyvezo.Common.HotUpdate;
 using UnityEngine;
-using Cyvezo.TaskPipeline.BaseEx;
 using SolroRel.Files;
 using Assets.Scripts.Logicals.ARplay.Model;
 using Cyvezo.Common;
-using Assets.Scripts.Logicals.LogicPipeline;
 
 namespace Assets.Scripts.Logicals.ARplay
 {

@@ -1,5 +1,4 @@
 using Cyvezo.Common;
-using Assets.Scripts.Db;
 using System.Collections.Generic;
 using UnityEngine;
 using Assets.Scripts.Logicals.ARplay.Datas;

@@ -1,10 +1,8 @@
 using Assets.Scripts.Logicals.ARplay;
-using Assets.Scripts.Sys.Performance;
 using Assets.Scripts.UI;
 using SolroRel.Core;
 using Cyvezo.ARFramework;
 using Cyvezo.Common;
-using Cyvezo.Common.Misc;
 using Cyvezo.Common.Platform;
 using Cyvezo.NGUI;
 using System.Collections.Generic;

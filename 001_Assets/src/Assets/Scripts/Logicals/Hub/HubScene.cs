@@ -8,8 +8,6 @@
  * DestroyUIs removes them all on unload.
  */
 using Common.Assets;
-using Common.Utils;
-using Common.Utils.Log;
 using Cyvezo.Common;
 using Cyvezo.NGUI;
 using System.Collections;

@@ -1,11 +1,10 @@
-using Assets.Scripts.Common.Assets;
+using Common.Assets;
 using Assets.Scripts.Debugs;
 using Assets.Scripts.Defines;
 using Assets.Scripts.Logicals.Products;
 using Assets.Scripts.Sys;
 using SolroRel.Core;
 using SolroRel.Files;
-using SolroRel.Services.GameServers;
 using SolroRel.Updater;
 using SolroRel.Updater.Model;
 using Cyvezo.Common;

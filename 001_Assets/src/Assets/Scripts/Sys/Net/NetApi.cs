@@ -1,6 +1,5 @@
 using SolroRel.Net.HttpRpc;
 using SolroRel.Net.HttpRpc.Model;
-using Common.Net;
 using Protocol;
 using Cyvezo.Common;
 using System;

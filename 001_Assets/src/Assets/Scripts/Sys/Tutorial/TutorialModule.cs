@@ -1,5 +1,4 @@
 using Cyvezo.Common;
-using BTCommon.Entertainment;
 
 namespace Assets.Scripts.Sys.Tutorial
 {

@@ -7,7 +7,6 @@ using System.Diagnostics;
 using System.IO;
 using UnityEngine;
 using SolroRel.Utils;
-using SolroRel.Core.Compress;
 using SolroRel.Security;
 using Cyvezo.Common;
 

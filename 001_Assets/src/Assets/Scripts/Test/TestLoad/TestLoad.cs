@@ -5,11 +5,9 @@ using Common;
 using Cyvezo.Common;
 using Common.Assets;
 using Assets.Scripts.Defines;
-using Common.Platform;
 using System.IO;
 using Assets.Scripts.Sys.Assets;
 using Assets.Scripts.Logicals.ARplay;
-using Common.Files;
 
 
 namespace Assets.Scripts.Test.TestLoad

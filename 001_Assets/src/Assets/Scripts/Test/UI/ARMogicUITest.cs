@@ -1,11 +1,7 @@
-using Assets.Scripts.Logicals.AR;
 using Assets.Scripts.Logicals.Games.Sticker.UI;
 
-using Common.Files;
-using Common.Resource;
 using Cyvezo.Common;
 using Cyvezo.NGUI;
-using Cyvezo.NGUI.Panels.Popups;
 
 
 using UnityEngine;

@@ -4,32 +4,19 @@ using Assets.Scripts.Logicals.ARplay.UI;
 using Assets.Scripts.Logicals.Games;
 using Assets.Scripts.Logicals.Games.Game_Card;
 using Assets.Scripts.Logicals.Games.Game_Card.UI;
-using Assets.Scripts.Logicals.Games.GameUI;
-using Assets.Scripts.Logicals.Games.GameUI.Photo;
-using Assets.Scripts.Logicals.ProductsManager;
-using Assets.Scripts.Logicals.Records;
-using Assets.Scripts.Logicals.Records.Binary;
-using Assets.Scripts.Logicals.Records.PlayRecording;
-using Assets.Scripts.Settings;
 using Assets.Scripts.Sys;
-using Assets.Scripts.Tickets.Model;
 using Assets.Scripts.UI;
 
 using SolroRel.ABSystem;
 using SolroRel.Core;
-using SolroRel.Utility;
 
 using DG.Tweening;
 
-using NGUI.UIButton;
 
 using Cyvezo.ARFramework;
 using Cyvezo.ARFramework.Qualcomm;
 using Cyvezo.Common;
 using Cyvezo.Common.Platform;
-using Cyvezo.Debug;
-using Cyvezo.Debug.UI;
-using Cyvezo.Loading;
 using Cyvezo.NGUI;
 
 using UnityEngine;

@@ -1,7 +1,6 @@
 using Assets.Scripts.Logicals.ARplay;
 using Assets.Scripts.Logicals.Games.CardToPaint.UI;
 using Cyvezo.ARFramework.Paint;
-using Cyvezo.Common.XmlLite;
 using UnityEngine;
 
 namespace Assets.Scripts.Logicals.Games.CardToPaint

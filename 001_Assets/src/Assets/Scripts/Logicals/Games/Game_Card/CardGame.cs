@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using Assets.Scripts.Logicals.ARplay;
 using Assets.Scripts.Logicals.ARplay.UI;
-using Assets.Scripts.Logicals.Games.Common;
 using Assets.Scripts.Logicals.Games.Game_Card.UI;
 using Assets.Scripts.Logicals.Products;
 using Assets.Scripts.Logicals.Products.Model;
@@ -15,7 +14,6 @@ using Common.Assets;
 using Cyvezo.ARFramework;
 using Cyvezo.Common;
 using Cyvezo.NGUI;
-using Cyvezo.NGUI.Controls;
 using Object = UnityEngine.Object;
 
 namespace Assets.Scripts.Logicals.Games.Game_Card

@@ -1,9 +1,7 @@
 using System;
 using Assets.Scripts.Defines;
-using Assets.Scripts.Sys.Logs;
 using Cyvezo.ARFramework;
 using UnityEngine;
-using Assets.Scripts.Logicals.Games.Common;
 
 namespace Assets.Scripts.Logicals.Games.Game_Card
 {

@@ -1,5 +1,4 @@
 using Assets.Scripts.Logicals.Games.Game_Card.UI;
-using Assets.Scripts.Sys.Logs;
 using UnityEngine;
 
 namespace Assets.Scripts.Logicals.Games.Game_Card

@@ -1,5 +1,4 @@
 using Assets.Scripts.Defines;
-using Assets.Scripts.Logicals.Controlers;
 using Cyvezo.Common;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using Assets.Scripts.Sys.Sounds;
 using Assets.Scripts.UI;
-using Common.Utils;
 using Cyvezo.ARFramework;
 using UnityEngine;
 

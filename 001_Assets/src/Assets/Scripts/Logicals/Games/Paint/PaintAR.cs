@@ -2,14 +2,12 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-using Assets.Scripts.Defines.Paint;
 using Assets.Scripts.Logicals.ARplay;
 using Assets.Scripts.UI;
 
 using SolroRel.ABSystem;
 using SolroRel.Core;
 using SolroRel.Security;
-using SolroRel.Utility;
 
 using Cyvezo.ARFramework.Paint;
 using Cyvezo.Common;

@@ -1,14 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using Assets.Scripts.Defines.Paint;
 using Assets.Scripts.Logicals.Games.Paint.UI;
 using Assets.Scripts.Logicals.Products;
 using Assets.Scripts.Logicals.Products.Model;
-using Assets.Scripts.Logicals.Records;
 using Assets.Scripts.Sys;
 using Assets.Scripts.UI;
-using Assets.Scripts.Utilities;
 
 using SolroRel.ABSystem;
 using SolroRel.Core;

@@ -1,6 +1,5 @@
 using System.Collections;
 
-using Assets.Scripts.Defines.Paint;
 using Assets.Scripts.Logicals.ARplay;
 using Assets.Scripts.UI;
 
@@ -11,9 +10,7 @@ using DG.Tweening;
 using Cyvezo.ARFramework;
 using Cyvezo.ARFramework.Paint;
 using Cyvezo.Common;
-using Cyvezo.Module;
 using Cyvezo.NGUI;
-using Cyvezo.ThirdParties.Qualcomm.Vuforia;
 
 using UnityEngine;
 

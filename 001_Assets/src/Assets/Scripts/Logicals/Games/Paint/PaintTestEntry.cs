@@ -4,7 +4,6 @@ using Cyvezo.ARFramework.Paint;
 using Cyvezo.ARFramework.Qualcomm;
 using UnityEngine;
 using Assets.Scripts.Logicals.ARplay;
-using Common.Resources;
 using Assets.Scripts.Debugs;
 using Assets.Scripts.Sys.Assets;
 using Assets.Scripts.UI;

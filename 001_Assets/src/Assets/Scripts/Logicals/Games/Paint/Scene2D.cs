@@ -7,11 +7,9 @@ using Cyvezo.Common.Platform;
 
 using UnityEngine;
 
-using Cyvezo.ThirdParties.Qualcomm.Vuforia;
 
 using SolroRel.ABSystem;
 using SolroRel.Core;
-using SolroRel.Module;
 
 using Cyvezo.ARFramework.Paint;
 namespace Assets.Scripts.Logicals.Games.Paint

@@ -1,8 +1,6 @@
-using SolroRel.Utility;
 
 using Cyvezo.Common;
 using Cyvezo.Common.Platform;
-using Cyvezo.Debug;
 
 using UnityEngine;
 namespace Assets.Scripts.Logicals.Games.Paint

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Assets.Scripts.Logicals.ARplay;
 using Assets.Scripts.UI;
 using SolroRel.ABSystem;
-using SolroRel.Common;
 using SolroRel.Core;
 using Cyvezo.ARFramework.Qualcomm;
 using Cyvezo.Common;

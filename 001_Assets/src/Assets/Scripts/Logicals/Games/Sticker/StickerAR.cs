@@ -1,4 +1,3 @@
-using SolroRel.Common;
 using SolroRel.Core;
 using Cyvezo.ARFramework.Qualcomm;
 

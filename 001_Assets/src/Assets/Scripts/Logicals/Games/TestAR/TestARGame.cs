@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using Cyvezo.Common;
-using Cyvezo.Common.Assets;
+using Common.Assets;
 using Cyvezo.Common.Utilities;
 using Cyvezo.NGUI;
 using Cyvezo.ARFramework;

@@ -13,7 +13,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using Assets.Scripts.Defines;
-using Assets.Scripts.Library;
 
 namespace Assets.Scripts.Logicals.Games.UI
 {

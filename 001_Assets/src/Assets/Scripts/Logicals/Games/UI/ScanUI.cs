@@ -1,6 +1,4 @@
 using System;
-using Assets.Scripts.Game;
-using Assets.Scripts.Library;
 using Cyvezo.ARFramework;
 using Cyvezo.Common;
 using Cyvezo.NGUI;

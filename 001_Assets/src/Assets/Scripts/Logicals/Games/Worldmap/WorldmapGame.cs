@@ -1,5 +1,5 @@
 using Cyvezo.Common;
-using Cyvezo.Common.Assets;
+using Common.Assets;
 using Cyvezo.NGUI;
 
 using Assets.Scripts.Sys;

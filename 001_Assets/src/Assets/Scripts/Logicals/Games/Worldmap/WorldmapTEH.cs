@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-using Cyvezo.Common.Assets;
+using Common.Assets;
 using Cyvezo.Common;
 using Cyvezo.NGUI;
 

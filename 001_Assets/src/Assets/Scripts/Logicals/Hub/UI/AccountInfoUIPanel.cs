@@ -1,6 +1,5 @@
 using Assets.Scripts.Sys.Net;
 using Cyvezo.NGUI;
-using Cyvezo.NGUI.Layout;
 using System;
 using UnityEngine;
 

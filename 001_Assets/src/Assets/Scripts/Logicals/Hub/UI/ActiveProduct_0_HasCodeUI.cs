@@ -7,7 +7,6 @@
  */
 using Assets.Scripts.Sys.Net;
 using SolroRel.Net.HttpRpc;
-using Common.Utils.Log;
 using Cyvezo.Common;
 using Cyvezo.NGUI;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using Cyvezo.Common;
 using Cyvezo.NGUI;
-using Cyvezo.NGUI.Layout;
 using System;
 using UnityEngine;
 

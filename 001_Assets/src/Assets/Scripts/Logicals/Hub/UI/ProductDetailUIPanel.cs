@@ -1,9 +1,7 @@
-using Assets.Scripts.Defines.control;
 using Assets.Scripts.Logicals.Products;
 using Assets.Scripts.Logicals.Products.Model;
 using Cyvezo.Common;
 using Cyvezo.NGUI;
-using Cyvezo.NGUI.Layout;
 using System;
 using UnityEngine;
 

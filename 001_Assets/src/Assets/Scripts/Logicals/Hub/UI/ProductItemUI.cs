@@ -7,7 +7,6 @@ using SolroRel.Updater;
 using DG.Tweening;
 using Newtonsoft.Json;
 using Cyvezo.Common;
-using Cyvezo.NGUI.Layout;
 using System;
 using System.Collections;
 using System.Collections.Generic;

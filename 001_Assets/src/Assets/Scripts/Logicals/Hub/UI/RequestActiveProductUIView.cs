@@ -1,9 +1,7 @@
 using Cyvezo.Common;
 using Cyvezo.NGUI;
-using Cyvezo.Core.Unity;
 using UnityEngine;
 using Assets.Scripts.Sys;
-using Assets.Scripts.Logicals.PRIBEREXHome;
 using Assets.Scripts.Sys.Net;
 
 namespace Assets.Scripts.Logicals.Hub.UI

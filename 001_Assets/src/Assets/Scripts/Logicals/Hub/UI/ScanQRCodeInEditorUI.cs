@@ -1,6 +1,5 @@
 using Cyvezo.Common;
 using Cyvezo.NGUI;
-using Cyvezo.Core.Unity;
 using UnityEngine;
 
 namespace Assets.Scripts.Logicals.Hub.UI

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Cyvezo.Common;
 using Cyvezo.NGUI;
-using Cyvezo.Core.Unity;
 using UnityEngine;
 using Assets.Scripts.Sys.Net;
 

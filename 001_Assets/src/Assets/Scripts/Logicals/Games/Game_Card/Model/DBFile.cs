@@ -1,6 +1,5 @@
 namespace Assets.Scripts.Logicals.Games.Game_Card.Model
 {
-    using Assets.Scripts.Logicals.AR;
     using Assets.Scripts.Logicals.ARplay;
     using SolroRel.Core;
     using SolroRel.Files;

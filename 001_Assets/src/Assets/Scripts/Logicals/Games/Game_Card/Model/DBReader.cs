@@ -1,6 +1,5 @@
 namespace Assets.Scripts.Logicals.Games.Game_Card.Model
 {
-    using Assets.Scripts.Logicals.AR;
     using SolroRel.Core;
     using SolroRel.Files;
     using Cyvezo.ARFramework.Model;

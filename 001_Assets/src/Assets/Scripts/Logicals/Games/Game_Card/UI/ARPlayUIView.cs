@@ -1,14 +1,12 @@
 using Assets.Scripts.Defines;
 using Assets.Scripts.Logicals.ARplay.UI;
 using Assets.Scripts.Sys;
-using Assets.Scripts.Sys.GlobalSettings;
 using Assets.Scripts.Sys.Sns;
 using Assets.Scripts.Sys.Tutorial;
-using Assets.Scripts.Sys.Utility;
 using Assets.Scripts.UI;
 using Cyvezo.ARFramework;
 using Cyvezo.Common;
-using Cyvezo.Common.Assets;
+using Common.Assets;
 using Cyvezo.Common.Utilities;
 using Cyvezo.Mobile;
 using Cyvezo.NGUI;

@@ -1,6 +1,5 @@
 using System;
 
-using NGUI.UIButton;
 
 using Cyvezo.NGUI;
 

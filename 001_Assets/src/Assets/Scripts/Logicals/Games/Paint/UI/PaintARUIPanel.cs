@@ -1,7 +1,6 @@
 using System.Collections;
 using Assets.Scripts.Defines;
 using Assets.Scripts.UI;
-using Common.Resources;
 using Cyvezo.ARFramework;
 using Cyvezo.ARFramework.Paint;
 using Cyvezo.Common;

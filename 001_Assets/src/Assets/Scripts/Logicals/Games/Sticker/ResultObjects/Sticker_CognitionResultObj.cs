@@ -10,10 +10,7 @@ using Assets.Scripts.Sys.Sounds;
 using Cyvezo.NGUI;
 using UnityEngine;
 using SolroRel.Core;
-using Assets.Scripts.UI.Widgets;
 using Common.DB;
-using Common.Utils;
-using Foundation;
 
 namespace Assets.Scripts.Logicals.Games.Sticker.ResultObjects
 {

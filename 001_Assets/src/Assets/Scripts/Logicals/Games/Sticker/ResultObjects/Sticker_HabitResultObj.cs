@@ -1,9 +1,7 @@
 using Assets.Scripts.Logicals.ARplay;
-using Assets.Scripts.Logicals.Games.Game_Unverifiable;
 using Assets.Scripts.Sys;
 using Assets.Scripts.UI;
 using SolroRel.ABSystem;
-using Common.Functional;
 using Cyvezo.ARFramework;
 using Cyvezo.Common;
 using Cyvezo.NGUI;

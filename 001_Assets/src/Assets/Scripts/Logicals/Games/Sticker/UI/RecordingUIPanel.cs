@@ -1,9 +1,6 @@
 using Assets.Scripts.Logicals.ARplay;
-using Assets.Scripts.Logicals.Games.ClassicCartoon.UI;
-using MagicARBook.FrameSequenceAnimation;
 using Cyvezo.ARFramework;
 using Cyvezo.Common;
-using Cyvezo.FSM;
 using Cyvezo.NGUI;
 using System;
 using System.Collections;

@@ -1,16 +1,12 @@
 using System;
 using System.Collections.Generic;
 using Assets.Scripts.Logicals.ARplay;
-using Assets.Scripts.Logicals.Games.ARInteract;
-using Assets.Scripts.Logicals.Games.ClassicCartoon.UI;
 using Assets.Scripts.Logicals.Games.Paint.UI;
 using Assets.Scripts.Logicals.Games.Sticker.ResultObjects;
-using MagicARBook.FrameSequenceAnimation;
 using Cyvezo;
 using Cyvezo.ARFramework;
 using Cyvezo.Common;
 using Cyvezo.Common.Utilities;
-using Cyvezo.FSM;
 using Cyvezo.NGUI;
 using UnityEngine;
 

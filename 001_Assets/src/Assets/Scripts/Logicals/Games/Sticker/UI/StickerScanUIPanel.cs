@@ -2,7 +2,7 @@ using UnityEngine;
 using DG.Tweening;
 
 using Cyvezo.Common;
-using Cyvezo.Common.Assets;
+using Common.Assets;
 using Cyvezo.NGUI;
 
 using Cyvezo.ARFramework;

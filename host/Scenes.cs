@@ -1,0 +1,36 @@
+// The scene table: what the Unity scenes of the app held, as root components created in order.
+// A scene is loaded by the engine stand-in through EngineHost.SceneLoader.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Host
+{
+    public static class Scenes
+    {
+        /// <summary>Scene name -> root objects, each one component type (full name), created in order.</summary>
+        public static readonly Dictionary<string, string[]> Table = new Dictionary<string, string[]>
+        {
+            { "Startup", new[] { "Assets.Scripts.AppEntry", "Assets.Scripts.Logicals.StartupScene.StartupScene" } },
+            { "Hub", new[] { "Assets.Scripts.Logicals.Hub.HubScene" } },
+            { "Game", new[] { "Assets.Scripts.Logicals.Games.GameScene" } },
+            // Debug entries of the first commit, each its own scene.
+            { "TestWebAPI", new[] { "Assets.Scripts.Test.TestWebAPI" } },
+            { "ScanTest", new[] { "Assets.Scripts.Test.Scan.ScanTestEntry" } },
+            { "TimeRestrictionTest", new[] { "Assets.Scripts.Test.TimeRestrictionTest.TimeRestrictionTestEntry" } },
+            { "TestAlert", new[] { "Assets.Scripts.Test.UI.TestAlert" } },
+        };
+
+        public static bool Load(string name)
+        {
+            string[] roots;
+            if (!Table.TryGetValue(name, out roots)) return false;
+            foreach (var typeName in roots)
+            {
+                var type = Type.GetType(typeName + ", Game", true);
+                new GameObject(type.Name).AddComponent(type);
+            }
+            return true;
+        }
+    }
+}
