@@ -43,18 +43,32 @@ namespace GameServer
                 return 2;
             }
 
+            Start(port, data, smsInterval);
+            Console.WriteLine($"GameServer stand-in listening on http://127.0.0.1:{port}/ (CDN /cdn/), data {data}");
+            System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
+            return 0;
+        }
+
+        /// <summary>Serves the data folder on the port until the returned listener is stopped.</summary>
+        public static HttpListener Start(int port, string data, int smsInterval)
+        {
             var packages = new Packages(data);
             var rpcs = new Rpcs(data, packages, smsInterval);
             var listener = new HttpListener();
             listener.Prefixes.Add($"http://127.0.0.1:{port}/");
             listener.Start();
-            Console.WriteLine($"GameServer stand-in listening on http://127.0.0.1:{port}/ (CDN /cdn/), data {data}");
-            while (listener.IsListening)
+            Task.Run(() =>
             {
-                HttpListenerContext ctx = listener.GetContext();
-                Task.Run(() => Handle(ctx, rpcs, packages));
-            }
-            return 0;
+                while (listener.IsListening)
+                {
+                    HttpListenerContext ctx;
+                    try { ctx = listener.GetContext(); }
+                    catch (HttpListenerException) { break; }
+                    catch (ObjectDisposedException) { break; }
+                    Task.Run(() => Handle(ctx, rpcs, packages));
+                }
+            });
+            return listener;
         }
 
         /// <summary>The folder holding GameServer.csproj, found upwards from the program's folder.</summary>

@@ -17,10 +17,28 @@ namespace UnityEngine
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
         public static event LogCallback logMessageReceived;
         public static event LogCallback logMessageReceivedThreaded;
+        [ThreadStatic] static bool s_inLog;
+        internal static int s_mainThread;
+        static readonly System.Collections.Concurrent.ConcurrentQueue<(string, string, LogType)> s_offThread = new System.Collections.Concurrent.ConcurrentQueue<(string, string, LogType)>();
+        /// <summary>Like Unity: logMessageReceived runs on the main thread (messages from other threads wait for the next
+        /// frame), a handler's own logging is not fed back to it.</summary>
         internal static void RaiseLog(string msg, string stack, LogType type)
         {
-            logMessageReceivedThreaded?.Invoke(msg, stack, type);
-            logMessageReceived?.Invoke(msg, stack, type);
+            if (s_inLog) return;
+            s_inLog = true;
+            try
+            {
+                logMessageReceivedThreaded?.Invoke(msg, stack, type);
+                if (s_mainThread != 0 && Environment.CurrentManagedThreadId != s_mainThread) s_offThread.Enqueue((msg, stack, type));
+                else logMessageReceived?.Invoke(msg, stack, type);
+            }
+            catch (Exception e) { Console.Out.WriteLine("[Exception] in a log handler: " + e.Message); }
+            finally { s_inLog = false; }
+        }
+        internal static void DeliverOffThreadLogs()
+        {
+            s_mainThread = Environment.CurrentManagedThreadId;
+            while (s_offThread.TryDequeue(out var m)) { s_inLog = true; try { logMessageReceived?.Invoke(m.Item1, m.Item2, m.Item3); } finally { s_inLog = false; } }
         }
         internal static string s_loadedLevelName = "";
 

@@ -512,6 +512,7 @@ namespace UnityEngine
             try
             {
                 Time.Advance(EngineHost.FrameTime);
+                Application.DeliverOffThreadLogs();
                 Input.BeginFrame();
                 RunStarts();
                 s_phase = 1;

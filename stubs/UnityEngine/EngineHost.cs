@@ -3,8 +3,8 @@
 //
 // Frames:  FrameTime (game seconds a frame, default 1/30), Step() = one frame, Run(n) = n frames, Reset() = destroy
 //          everything, clear engine statics, time back to 0 (raises OnReset so other stand-ins clear theirs).
-// Scenes:  SceneLoader(name) creates a scene's root objects (Application.LoadLevel / SceneManager.LoadScene call it
-//          after destroying the old scene's non-DontDestroyOnLoad roots); SceneNames maps build indices to names.
+// Scenes:  SceneLoader(name) creates a scene's root objects (Application.LoadLevel/LoadLevelAsync call it, at the end of
+//          the frame when called inside one, after destroying the old non-DontDestroyOnLoad roots); SceneNames: index -> name.
 // Input (each call queues what the NEXT Step() sees):
 //   PressKey(KeyCode k)                      GetKeyDown/GetKey true in the next frame, GetKeyUp in the frame after.
 //   SetTouches(params Touch[] touches)       one frame of raw touches (call again to queue further frames; each Touch
@@ -19,7 +19,9 @@
 //   GuiCaptions / GuiTexts                   tappable captions / other texts drawn in the last OnGUI pass.
 //   CameraImagePath, MicrophoneWavPath       image the camera sees (null = blank), WAV the microphone records (null = silence).
 // App:     QuitRequested (set by Application.Quit), Quit()/Pause(bool)/Focus(bool) deliver OnApplicationQuit/Pause/Focus.
-// Layers:  LayerNames[32] (built-ins preset) answer LayerMask.NameToLayer/LayerToName/GetMask.
+// Misc:    EchoLog (Debug.Log* to stdout, default true), ThrowOnException (rethrow game exceptions from the life cycle and
+//          coroutines instead of only logging them), AppVersion (Application.version), ProjectRoot and folder paths.
+// Layers:  LayerNames[32] (built-ins preset) answer LayerMask.NameToLayer/GetMask.
 // Scene:   FindByPath("Root/Child/Leaf") finds an active object; PathOf(go); GetRootObjects().
 using System;
 using System.Collections.Generic;

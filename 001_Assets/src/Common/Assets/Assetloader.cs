@@ -271,7 +271,7 @@ namespace Common.Assets
             return LoadGameObjectImmediately(asset, usePrefabPos);
         }
         // NOTE: Only works for assets in "Resources_Go" family (prefabs)
-        public T LoadResourceGo<T>(string name, bool usePrefabPos, bool persistent = false) where T : Component
+        public T LoadResourceGo<T>(string name, bool usePrefabPos = true, bool persistent = false) where T : Component
         {
             Asset asset = new Asset(name, AssetFamily.Resources_Go, persistent);
             return LoadComponentImmediately<T>(asset, usePrefabPos);

@@ -22,9 +22,9 @@ namespace Common.Assets {
         /// Shared by every Asset; while it is null, or lacks the requested family, the constructor
         /// throws when it indexes it.
         /// </summary>
-        private static Dictionary<Common.AssetFamily, AssetFamilyPathInfo> s_map;
+        private static Dictionary<Common.Assets.AssetFamily, AssetFamilyPathInfo> s_map;
 
-        private Common.AssetFamily m_family;
+        private Common.Assets.AssetFamily m_family;
         /// <summary>
         /// The constructor never sets this, so it holds the default Locale value until SetLocale is
         /// called.
@@ -37,7 +37,7 @@ namespace Common.Assets {
         private AssetFamilyPathInfo m_familyPathInfo;
         private string m_fileName;
 
-        public Asset(string name, Common.AssetFamily family, bool persistent = false) {
+        public Asset(string name, Common.Assets.AssetFamily family, bool persistent = false) {
             m_name = name;
             // Keeps only the last path segment, so a name "ui/button" gives FileName "button"
             // while Name stays "ui/button".
@@ -50,7 +50,7 @@ namespace Common.Assets {
             m_path = string.Format(m_familyPathInfo.format, name);
         }
 
-        public static Dictionary<Common.AssetFamily, AssetFamilyPathInfo> Map {
+        public static Dictionary<Common.Assets.AssetFamily, AssetFamilyPathInfo> Map {
             get { return s_map; }
             set { s_map = value; }
         }
@@ -63,7 +63,7 @@ namespace Common.Assets {
             return m_familyPathInfo.exts;
         }
 
-        public Common.AssetFamily Family {
+        public Common.Assets.AssetFamily Family {
             get {
                 return m_family;
             }
@@ -253,7 +253,7 @@ namespace Common.Assets {
         private string m_manifestFileName;
         private AssetBundleManifest m_manifest;
 
-        private Dictionary<string, Common.AssetMapper> m_assetToBundleMap;
+        private Dictionary<string, Common.Assets.AssetMapper> m_assetToBundleMap;
 
 
         public AssetBundleRoot(string path, string manifestFileName) {

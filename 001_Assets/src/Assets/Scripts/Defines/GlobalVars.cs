@@ -43,8 +43,8 @@ namespace Assets.Scripts.Defines
 
         public string GetAssetPath(Cyvezo.Common.Locale locale, int category)
         {
-            // Produces "Strings/<locale>/<table name>.txt", so category SC_COMMON ends in
-            // "SC_COMMON.txt", combined under the streaming-assets path.
+            // Produces "Strings/<locale>/<table name>.txt", so category GLOBAL ends in
+            // "GLOBAL.txt", combined under the streaming-assets path.
             string assetName = string.Format("Strings/{0}/{1}{2}", locale, GetTableName(category), FILE_EXTENSION);
 
             return System.IO.Path.Combine(FileVars.StreamingAssetsPath, assetName);
@@ -68,7 +68,7 @@ namespace Assets.Scripts.Defines
                 Cyvezo.Common.Singleton<Cyvezo.Common.Strings>.Instance.UnloadCategory((int)stringCategory);
             }
 
-            Cyvezo.Common.Singleton<Cyvezo.Common.Strings>.Instance.LoadCategory((int)StringCategory.SC_COMMON);
+            Cyvezo.Common.Singleton<Cyvezo.Common.Strings>.Instance.LoadCategory((int)StringCategory.GLOBAL);
         }
     }
 

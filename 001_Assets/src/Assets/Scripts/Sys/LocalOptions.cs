@@ -5,6 +5,7 @@ using UnityEngine;
 
 using Cyvezo.Common;
 using Cyvezo.Common.Utils;
+using AppContext = Cyvezo.Common.AppContext;
 
 namespace Assets.Scripts.Sys
 {

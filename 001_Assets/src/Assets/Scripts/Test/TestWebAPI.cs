@@ -86,7 +86,7 @@ namespace Assets.Scripts.Test
             {
                 if (GUILayout.Button("第一步：打开登录窗"))
                 {
-                    Singleton<NetManager>.Instance.AuthApi.ShowLoginCanvas();
+                    Singleton<NetManager>.Instance.AuthApi.ShowLoginCanvas(null);
                 }
             }
         }
@@ -114,7 +114,7 @@ namespace Assets.Scripts.Test
                 Singleton<NetManager>.Instance.AuthApi.OnLogon += m_authAPI_OnLogon;
 
                 // 不是登录的状态，默认显示
-                Singleton<NetManager>.Instance.AuthApi.ShowLoginCanvas();
+                Singleton<NetManager>.Instance.AuthApi.ShowLoginCanvas(null);
             }
         }
 

@@ -63,6 +63,10 @@ namespace Cyvezo.ARFramework.Model
         /// 剩余组数。组都加载完时会==0
         /// </summary>
         private int _groupCountLeft;
+        /// <summary>
+        /// 有组加载失败（识别go任务整体失败或数据库加载失败）
+        /// </summary>
+        private bool _failed;
 
         /// <summary>
         /// 储存对要加载目标的ARRes包的引用(其实是ARGroup)。
@@ -125,6 +129,7 @@ namespace Cyvezo.ARFramework.Model
             // Kept so CheckIsFinished can log the package name at the end.
             _resToLoad = resToLoad; // store
             _progress = 0f;
+            _failed = false;
 
             // Each failed precondition calls back synchronously with success false and a null
             // list.
@@ -205,18 +210,20 @@ namespace Cyvezo.ARFramework.Model
                 yield return 1;
             }
 
-            // If the waiter fails as a whole, this coroutine stops without decrementing
-            // _groupCountLeft, so the completion callback never fires.
-            if (st != TaskStatus.TS_SUCCESS)
+            // If the waiter fails as a whole, the group counts as finished but failed, so the
+            // completion callback reports failure once the last group is done.
+            if (st != TaskStatus.TS_FINISHED)
             {
                 _logger.PrintError("ARLoader.Load() - 组'{0}'进行加载识别go的任务失败", group.Name);
+                _failed = true;
+                CheckIsFinished();
                 yield break;
             }
 
             foreach (ITask<GameObject> task in wt.Tasks)
             {
                 // A single bad prefab is skipped and the rest of the group still loads.
-                if (task.Status != TaskStatus.TS_SUCCESS)
+                if (task.Status != TaskStatus.TS_FINISHED)
                 {
                     _logger.PrintError("ARLoader.Load() - 组'{0}':加载go失败,go path={1},error={2}",group.Name, task.Name, task.Message); 
                     continue;
@@ -259,10 +266,12 @@ namespace Cyvezo.ARFramework.Model
                 yield return 1;
             }
 
-            // A dataset failure also skips CheckIsFinished, which leaves the whole load pending.
-            if (datasetTask.Status != TaskStatus.TS_SUCCESS)
+            // A dataset failure also counts the group down, and the whole load then reports failure.
+            if (datasetTask.Status != TaskStatus.TS_FINISHED)
             {
                 _logger.PrintError("ARLoader.Load() - 组{0}:加载数据库失败,path = {1} ", group.Name, group.DataSet);
+                _failed = true;
+                CheckIsFinished();
             }
             else
             {
@@ -297,7 +306,7 @@ namespace Cyvezo.ARFramework.Model
 
                 _logger.PrintInfo("ARLoader.Load() - 资源包{0}:加载完毕,总耗时:{1}秒", _resToLoad.Name, _watch.Elapsed.TotalSeconds);
 
-                _callback(_loadedList, true, null);
+                _callback(_loadedList, !_failed, _failed ? "有组加载失败" : null);
             }
         }
 

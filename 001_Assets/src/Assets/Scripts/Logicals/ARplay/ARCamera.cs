@@ -110,7 +110,7 @@ namespace Assets.Scripts.Logicals.ARplay
         {
             if (m_go == null)
             {
-                m_go = Assets.Scripts.Common.Assets.AssetLoader.Instance.LoadResourceGo("AR/Camera", true, false);
+                m_go = global::Common.Assets.AssetLoader.Instance.LoadResourceGo("AR/Camera", true, false);
                 if (m_go == null)
                 {
                     LogError("ARCamera:加载内建的AR摄像机go失败，返回null");

@@ -218,7 +218,7 @@ namespace Assets.Scripts.Logicals.ARplay
             }
 
             // 10% marks Vuforia as ready; the database load then fills the bar up to 90%.
-            Singleton<UI.LoadingScreenModule>.Instance.SetProgress(0.1f);
+            Singleton<Assets.Scripts.UI.LoadingScreenModule>.Instance.SetProgress(0.1f);
 
             LoadARDB();
         }
@@ -270,7 +270,7 @@ namespace Assets.Scripts.Logicals.ARplay
             // Polls once per frame, because yielding a plain value waits a single frame.
             while (task.Status == TaskStatus.TS_PENDING)
             {
-                Singleton<UI.LoadingScreenModule>.Instance.SetProgress(0.1f + (ARDB_LOAD_TOTALPROGRESS * task.Progress));
+                Singleton<Assets.Scripts.UI.LoadingScreenModule>.Instance.SetProgress(0.1f + (ARDB_LOAD_TOTALPROGRESS * task.Progress));
 
                 yield return 1;
             }
@@ -290,11 +290,11 @@ namespace Assets.Scripts.Logicals.ARplay
 
             // SetProgress returns how many seconds the bar needs to reach the value, and the
             // coroutine waits that long before going on to 100%.
-            float time = Singleton<UI.LoadingScreenModule>.Instance.SetProgress(0.9f);
+            float time = Singleton<Assets.Scripts.UI.LoadingScreenModule>.Instance.SetProgress(0.9f);
             _logger.PrintInfo("ARComponent:需要等待{0}秒进入90%", time);
             yield return new UnityEngine.WaitForSeconds(time);
 
-            time = Singleton<UI.LoadingScreenModule>.Instance.SetProgress(1f);
+            time = Singleton<Assets.Scripts.UI.LoadingScreenModule>.Instance.SetProgress(1f);
             _logger.PrintInfo("ARComponent:需要等待{0}秒进入100%", time);
             // After the 100% step the coroutine waits a fixed 0.3 s and does not use the time
             // returned by SetProgress.

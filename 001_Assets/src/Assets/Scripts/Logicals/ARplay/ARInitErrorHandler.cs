@@ -74,6 +74,8 @@ namespace Assets.Scripts.Logicals.ARplay
             }
 
             m_ui.SetContent(errorCode);
+            // A UIView starts hidden, so the screen is shown explicitly.
+            m_ui.Show(true);
 
         }
 

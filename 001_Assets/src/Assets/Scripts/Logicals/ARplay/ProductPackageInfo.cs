@@ -1,4 +1,4 @@
-using Assets.Scripts.Logicals.Games.Game_Card.CardGame;
+using static Assets.Scripts.Logicals.Games.Game_Card.CardGame;
 using System.Collections.Generic;
 using UnityEngine;
 

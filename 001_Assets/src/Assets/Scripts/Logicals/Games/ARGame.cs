@@ -155,7 +155,7 @@ namespace Assets.Scripts.Logicals.Games
                 Log("移除 {0} 的已加载的资源，节省内存", teh.name);
                 // After the resources are released, unused cached assets are dropped to reclaim
                 // memory.
-                Common.Assets.AssetCache.ClearUnusedCaches();
+                global::Common.Assets.AssetCache.ClearUnusedCaches();
             }
         }
     }

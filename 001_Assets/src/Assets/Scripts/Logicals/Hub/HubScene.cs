@@ -207,7 +207,7 @@ namespace Assets.Scripts.Logicals.Hub
             // Login is skipped while ReviewLock reports review. Otherwise productCode rides along
             // as listener user data so the logon handler can retry; the callback given to
             // ShowLoginCanvas removes that listener, so a later logon does not start this game.
-            if(!m_authAPI.HasLogon && !OnlineConfigs.ReviewLock.InReview())
+            if(!m_authAPI.HasLogon && !Logicals.OnlineConfig.OnlineConfigs.ReviewLock.InReview())
             {
                 m_authAPI.AddLogonListener(m_authAPI_OnLogon_ThenEnterGame, productCode);
                 m_authAPI.ShowLoginCanvas(() =>

@@ -1,7 +1,7 @@
 #region
 
 using SolroRel.Net.HttpRpc;
-using SolroRel.OnlineConfig;
+using Assets.Scripts.Sys;
 using Newtonsoft.Json;
 using Cyvezo.Common;
 using Singleton = Cyvezo.Common.Singleton<Assets.Scripts.Logicals.OnlineConfig.OnlineConfigs>;

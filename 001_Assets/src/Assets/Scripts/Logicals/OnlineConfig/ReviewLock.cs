@@ -2,7 +2,7 @@
 
 using System;
 using Assets.Scripts.Defines;
-using SolroRel.OnlineConfig;
+using Assets.Scripts.Sys.OnlineConfig;
 using Cyvezo.Common;
 
 #endregion

@@ -1,7 +1,7 @@
 #region
 
 using System;
-using SolroRel.OnlineConfig;
+using Assets.Scripts.Sys.OnlineConfig;
 using Newtonsoft.Json;
 using Cyvezo.Common;
 
@@ -59,7 +59,7 @@ namespace Assets.Scripts.Logicals.OnlineConfig
         /// </summary>
         public bool HasNewVersion()
         {
-            int versionCode = AppContext.ClientVersion;
+            int versionCode = Cyvezo.Common.AppContext.ClientVersion;
             return ServerVersion > versionCode;
         }
 

@@ -35,7 +35,7 @@ namespace Assets.Scripts.Logicals.Products
         {
             base.OnInit();
 
-            SetLogger(Log.Product);
+            SetLogger(Debugs.Log.Product);
         }
 
         protected override void OnInit(object param)

@@ -244,10 +244,10 @@ namespace Assets.Scripts.Logicals.StartupScene
             Debugs.Log.Application.PrintInfo("启动的任务开始：有{0}个任务", m_taskCount);
 
             // 获得服务器信息
-            Singleton<SolroRel.OnlineConfig.OnlineConfigModule>.Instance.OnUpdateSuccess += OnlineConfigUpdateSuccess;
-            Singleton<SolroRel.OnlineConfig.OnlineConfigModule>.Instance.OnUpdateFail += OnlineConfigUpdateFail;
+            Singleton<OnlineConfigModule>.Instance.OnUpdateSuccess += OnlineConfigUpdateSuccess;
+            Singleton<OnlineConfigModule>.Instance.OnUpdateFail += OnlineConfigUpdateFail;
             Debugs.Log.Application.PrintInfo("在线参数：发出请求.");
-            Singleton<SolroRel.OnlineConfig.OnlineConfigModule>.Instance.Update();
+            Singleton<OnlineConfigModule>.Instance.Update();
 
             // 拷贝资源
             CopyResFromStreamingAssetToPersistent();
@@ -275,8 +275,8 @@ namespace Assets.Scripts.Logicals.StartupScene
         {
             // Detach both handlers so a later Update of the shared module does not call back into
             // this scene.
-            Singleton<SolroRel.OnlineConfig.OnlineConfigModule>.Instance.OnUpdateSuccess -= OnlineConfigUpdateSuccess;
-            Singleton<SolroRel.OnlineConfig.OnlineConfigModule>.Instance.OnUpdateFail -= OnlineConfigUpdateFail;
+            Singleton<OnlineConfigModule>.Instance.OnUpdateSuccess -= OnlineConfigUpdateSuccess;
+            Singleton<OnlineConfigModule>.Instance.OnUpdateFail -= OnlineConfigUpdateFail;
 
             // Only after a successful fetch are the app-level online configs refreshed from the
             // module.

@@ -31,6 +31,12 @@ namespace Assets.Scripts.Sys.Net
 
         private LoginUIView m_view;
 
+        /// <summary>
+        /// The login popup that set itself to get the SMS and login results (RegisterUIPanel while
+        /// it is open); when none, the results go to m_view.
+        /// </summary>
+        private ILoginResultView m_resultView;
+
         private User m_user;
         private bool m_logon;
 
@@ -226,8 +232,7 @@ namespace Assets.Scripts.Sys.Net
                 } 
                 else
                 {
-                    // Assumes the login view is already loaded, which ShowLoginCanvas does.
-                    m_view.OnLoginFail("短信验证码错误");
+                    ReportLoginFail("短信验证码错误");
                 }
             }
             else
@@ -251,6 +256,10 @@ namespace Assets.Scripts.Sys.Net
             {
                 m_loginCancelCallback();
             }
+            if (OnLoginCanceled != null)
+            {
+                OnLoginCanceled();
+            }
         }
 
         public void ShowLoginCanvas(Action onCancelCallback)
@@ -260,8 +269,28 @@ namespace Assets.Scripts.Sys.Net
 
             //显示登录注册界面
             LoginUIView view = GetView();
-            view.Show(true);
+            if (view != null)
+            {
+                view.Show(true);
+            }
 
+        }
+
+        /// <summary>
+        /// A login popup opened through NGUIManager sets itself here to get the SMS and login
+        /// results while it is open.
+        /// </summary>
+        public void SetResultView(ILoginResultView view)
+        {
+            m_resultView = view;
+        }
+
+        public void ClearResultView(ILoginResultView view)
+        {
+            if (m_resultView == view)
+            {
+                m_resultView = null;
+            }
         }
 
         #endregion Public functions
@@ -395,6 +424,10 @@ namespace Assets.Scripts.Sys.Net
                 OnLogon();
             }
             m_ignoreUserApiEvent_UserDataRefreshed = false;
+
+            // The listeners of AddLogonListener (e.g. the hub's "enter the game after login") run
+            // after OnLogon, when UserApi already holds the new user.
+            FireLogonEvent();
         }
 
         // 登录回调
@@ -407,27 +440,65 @@ namespace Assets.Scripts.Sys.Net
 
                 SavePrefs();
 
-                m_view.OnLoggedIn();
+                ILoginResultView view = GetResultView();
+                if (view != null)
+                {
+                    view.OnLoggedIn();
+                }
                 TriggerOnLogon();
             }
             else
             {
                 // error can be null for server codes that have no message.
-                m_view.OnLoginFail(error);
+                ReportLoginFail(error);
+            }
+        }
+
+        private void ReportLoginFail(string error)
+        {
+            ILoginResultView view = GetResultView();
+            if (view != null)
+            {
+                view.OnLoginFail(error);
+            }
+            else
+            {
+                LogWarning("登录失败，但没有登录界面显示结果:{0}", error);
             }
         }
 
         //发送短信访问回调
         private void _OnSmsCallback(bool success, string error)
         {
-            if (success)
+            ILoginResultView view = GetResultView();
+            if (view == null)
             {
-                m_view.OnSmsSendSuccess();
+                LogWarning("短信发送结果没有登录界面显示:success={0},error={1}", success, error);
+            }
+            else if (success)
+            {
+                view.OnSmsSendSuccess();
             }
             else
             {
-                m_view.OnSmsSendError(error);
+                view.OnSmsSendError(error);
             }
+        }
+
+        /// <summary>
+        /// The popup that set itself, else the login view (null when neither exists).
+        /// </summary>
+        private ILoginResultView GetResultView()
+        {
+            if (m_resultView != null)
+            {
+                return m_resultView;
+            }
+            if (m_view != null)
+            {
+                return m_view;
+            }
+            return null;
         }
 
         #endregion Private functions

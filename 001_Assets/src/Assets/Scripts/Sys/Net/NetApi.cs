@@ -9,7 +9,7 @@ namespace Assets.Scripts.Sys.Net
     /// <summary>
     /// Base for the app's API classes. It adds automatic token filling for TokenRequest parameters.
     /// </summary>
-    public abstract class NetApi : Common.Net.NetAPI
+    public abstract class NetApi : global::Common.Net.NetAPI
     {
         public NetApi(string name, Logger logger)
             : base(name, logger)

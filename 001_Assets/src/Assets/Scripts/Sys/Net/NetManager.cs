@@ -26,7 +26,7 @@ namespace Assets.Scripts.Sys.Net
 
             //设置log的输出
 
-            Cyvezo.Common.Logger logger = Assets.Scripts.Debugs.Log.Net;
+            Cyvezo.Common.Logger logger = global::Assets.Scripts.Debugs.Log.Net;
             SetLogger(logger);
 
             m_authApi = new AuthenticationAPI();

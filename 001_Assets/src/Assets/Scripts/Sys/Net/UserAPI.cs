@@ -39,7 +39,7 @@ namespace Assets.Scripts.Sys.Net
             base.UnInit();
         }
 
-        public Assets.Scripts.Sys.Net.Model.User User
+        public global::Assets.Scripts.Sys.Net.Model.User User
         {
             get
             {
@@ -65,7 +65,7 @@ namespace Assets.Scripts.Sys.Net
         /// Replaces the held user and notifies listeners at once, so the UI can redraw the new
         /// profile.
         /// </summary>
-        internal void OnLogon(Assets.Scripts.Sys.Net.Model.User user)
+        internal void OnLogon(global::Assets.Scripts.Sys.Net.Model.User user)
         {
             m_user = user;
 
@@ -175,7 +175,7 @@ namespace Assets.Scripts.Sys.Net
         #endregion
 
         #region Web Service 请求
-        private Assets.Scripts.Sys.Net.Model.User m_user = null;
+        private global::Assets.Scripts.Sys.Net.Model.User m_user = null;
 
         #region 激活产品
         /// <summary>
@@ -217,7 +217,7 @@ namespace Assets.Scripts.Sys.Net
             RpcResultDelegate callback = userData as RpcResultDelegate;
 
             string error = null;
-            if (requestError != RpcError.Success)
+            if (requestError != RpcError.None)
             {
                 callback(false, "请求失败:" + requestError.ToString());
                 return;
@@ -279,7 +279,7 @@ namespace Assets.Scripts.Sys.Net
         {
             RpcResultDelegate<UserTotal> callback = userData as RpcResultDelegate<UserTotal>;
 
-            if (rpcError != RpcError.Success)
+            if (rpcError != RpcError.None)
             {
                 LogError("刷新用户数据请求失败:" + rpcError.ToString());
                 callback(false, RpcErrorStringTable.GetRpcError(rpcError), null);
@@ -321,7 +321,7 @@ namespace Assets.Scripts.Sys.Net
         {
             RpcResultDelegate<string> callback = userData as RpcResultDelegate<string>;
 
-            if (rpcError != RpcError.Success)
+            if (rpcError != RpcError.None)
             {
                 LogError("更新用户昵称请求失败:" + rpcError.ToString());
                 callback(false, RpcErrorStringTable.GetRpcError(rpcError), null);

@@ -24,7 +24,7 @@ namespace Assets.Scripts.Sys.OnlineConfig
         private void OnUpdateCallback(RpcError rpcError, ResponseMsg msg, object userData)
         {
             var callback = userData as RpcResultDelegate<Dictionary<string, string>>;
-            if (rpcError != RpcError.Success)
+            if (rpcError != RpcError.None)
             {
                 LogError("rpc请求错误:" + rpcError.ToString());
                 callback(false, "请求错误", null);

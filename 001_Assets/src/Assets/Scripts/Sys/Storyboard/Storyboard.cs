@@ -131,7 +131,7 @@ namespace Assets.Scripts.Sys.Storyboard
                 }
 
                 yield return null;
-            } while (Status == ActionStatus.AS_RUNNING);
+            } while (Playing && Status == ActionStatus.AS_RUNNING);
 
             Playing = false;
         }
@@ -328,11 +328,14 @@ namespace Assets.Scripts.Sys.Storyboard
             {
                 string[] vls = value.Trim(' ', '{', '}').Split(',');
                 object[] tmp = null;
-                // Only string arrays get storage here; for other element types the array stays
-                // null.
+                // String arrays are string[]; other element types are kept in an object[].
                 if (type == "string")
                 {
                     tmp = new string[vls.Length];
+                }
+                else
+                {
+                    tmp = new object[vls.Length];
                 }
 
                 for (int i = 0; i < vls.Length; i++)
@@ -367,13 +370,13 @@ namespace Assets.Scripts.Sys.Storyboard
                 // Activator needs a public parameterless constructor on every registered action
                 // type.
                 Action action = Activator.CreateInstance(_actionTypes[root.Name]) as Action;
-                InitAction(action, root, storyboard);
 
                 if (action is null)
                 {
                     CyvezoDebug.LogError(string.Format("Story {0} can't create action named: {1}", storyboard.nID, root.Name));
                     return null;
                 }
+                InitAction(action, root, storyboard);
 
                 if (root.ChildNodes.Count > 0)
                 {
@@ -456,6 +459,7 @@ namespace Assets.Scripts.Sys.Storyboard
             try
             {
                 board = new Storyboard(nID);
+                board.InitContext(null);
 
                 string path = string.Format("Stories/Story[@id='{0}']/Action", nID);
                 XmlNode root = _xmlDoc.SelectSingleNode(path);
@@ -561,8 +565,7 @@ namespace Assets.Scripts.Sys.Storyboard
         }
 
         /// <summary>
-        /// The running coroutine sees AS_END only if its next tick does not overwrite Status before
-        /// the loop check.
+        /// The running coroutine ends at its next loop check.
         /// </summary>
         public void Stop()
         {

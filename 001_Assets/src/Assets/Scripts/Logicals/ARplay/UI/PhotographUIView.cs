@@ -8,6 +8,7 @@ using Cyvezo.ARFramework;
 using Assets.Scripts.Logicals.Games.Game_Card;
 using Assets.Scripts.Logicals.Games;
 using Assets.Scripts.Sys.Tutorial;
+using Cyvezo.NGUI;
 
 namespace Assets.Scripts.Logicals.ARplay.UI
 {

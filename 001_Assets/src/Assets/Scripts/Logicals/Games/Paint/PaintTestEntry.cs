@@ -68,7 +68,7 @@ namespace Assets.Scripts.Logicals.Games.Paint
             Assets.Scripts.Debugs.Log.Init();
 
             {//初始化资源查询系统
-                AssetLoader loader = Singleton<Common.Assets.AssetLoader>.Instance;
+                AssetLoader loader = Singleton<global::Common.Assets.AssetLoader>.Instance;
                 // Without this the lower layer has nowhere to write its log output.
                 loader.SetLogger(Assets.Scripts.Debugs.Log.Assets);   //这一步非常有必要，否则底层无法输出任何log
                 loader.Init(null);
@@ -172,7 +172,7 @@ namespace Assets.Scripts.Logicals.Games.Paint
             }
 
             Singleton<ARCamera>.DestroyInstance();
-            Singleton<Common.Assets.AssetLoader>.DestroyInstance();
+            Singleton<global::Common.Assets.AssetLoader>.DestroyInstance();
             Singleton<LoadingPicModule>.DestroyInstance();
             Singleton<Cyvezo.Common.Platform.PlatformSettings>.DestroyInstance();
 

@@ -49,7 +49,7 @@ namespace Assets.Scripts.Logicals.Hub.UI
         {
             // The order matters: the views load first, the current state is applied, and then the
             // refresh event is subscribed.
-            SetLogger(Log.MainUIModule);
+            SetLogger(Debugs.Log.MainUIModule);
 
             //创建主界面
             m_view = AssetLoader.Instance.LoadResourceGo<MainUIView>(PREFAB_PATH);

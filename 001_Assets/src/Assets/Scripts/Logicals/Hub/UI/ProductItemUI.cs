@@ -7,6 +7,7 @@ using SolroRel.Updater;
 using DG.Tweening;
 using Newtonsoft.Json;
 using Cyvezo.Common;
+using Cyvezo.NGUI;
 using System;
 using System.Collections;
 using System.Collections.Generic;

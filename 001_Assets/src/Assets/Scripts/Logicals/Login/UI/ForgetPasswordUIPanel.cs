@@ -211,7 +211,7 @@ namespace Assets.Scripts.Logicals.Login.UI
             ShowAlert("登录请求中...", 99f);
 
             // Opens the register panel and does not send any request from here.
-            Singleton<NGUIManager>.Instance.Push<RegisterUIPanel>("Prefabs/UI/RegisterUI");
+            Singleton<NGUIManager>.Instance.Push<RegisterUIPanel>("Prefabs/UI/RegisterUIPanel");
         }
 
         /// <summary>

@@ -274,7 +274,7 @@ namespace Assets.Scripts.Logicals.Login.UI
             ShowAlert("登录请求中...", 99f);
 
             // After validation this opens the register panel and sends no login request.
-            Singleton<NGUIManager>.Instance.Push<RegisterUIPanel>("Prefabs/UI/RegisterUI");
+            Singleton<NGUIManager>.Instance.Push<RegisterUIPanel>("Prefabs/UI/RegisterUIPanel");
         }
 
         /// <summary>
@@ -312,7 +312,7 @@ namespace Assets.Scripts.Logicals.Login.UI
         /// </summary>
         private void OnClickRegister(GameObject go)
         {
-            Singleton<NGUIManager>.Instance.Push<RegisterUIPanel>("Prefabs/UI/RegisterUI");
+            Singleton<NGUIManager>.Instance.Push<RegisterUIPanel>("Prefabs/UI/RegisterUIPanel");
         }
 
         public void ShowAlert(string content, float holdDuration)

@@ -11,7 +11,7 @@ namespace Assets.Scripts.Logicals.Login.UI
     /// Main phone and SMS login view. It sends the SMS request and the login request, and shows the
     /// send cooldown countdown.
     /// </summary>
-    public class LoginUIView : UIPanelMonoAbstract
+    public class LoginUIView : UIPanelMonoAbstract, ILoginResultView
     {
         /// <summary>
         /// 手机号输入组件

@@ -17,7 +17,7 @@ namespace Assets.Scripts.Logicals.Login.UI
     /// Popup panel for signing in with a mobile number and an SMS code. Request state and the
     /// resend cooldown live in the authentication API, and this panel only mirrors them.
     /// </summary>
-    class RegisterUIPanel : UIPanelMonoAbstract
+    class RegisterUIPanel : UIPanelMonoAbstract, ILoginResultView
     {
         public UIInput m_mobileInput;
         public GameObject m_sendSmsBtnGo;
@@ -101,6 +101,18 @@ namespace Assets.Scripts.Logicals.Login.UI
 
             // Puts keyboard focus on the number field as soon as the panel opens.
             UICamera.selectedObject = m_mobileInput.gameObject;
+
+            // While open, this panel gets the SMS and login results of AuthenticationAPI.
+            m_authAPI.SetResultView(this);
+        }
+
+        protected override void onDisable()
+        {
+            if (m_authAPI != null)
+            {
+                m_authAPI.ClearResultView(this);
+            }
+            base.onDisable();
         }
 
         protected override void onDestroy()

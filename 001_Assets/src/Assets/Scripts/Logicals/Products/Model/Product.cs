@@ -8,6 +8,7 @@ using Assets.Scripts.Sys.Net;
 using SolroRel.Core;
 using SolroRel.Updater;
 using SolroRel.Updater.Model;
+using SolroRel.Net.HttpRpc;
 using Cyvezo;
 using Cyvezo.Common;
 using Logger = Cyvezo.Common.Logger;
@@ -375,7 +376,7 @@ namespace Assets.Scripts.Logicals.Products.Model
                 yield return 1;
             }
 
-            if (_downloadTask.Status != TaskStatus.TS_DONE)
+            if (_downloadTask.Status != TaskStatus.TS_FINISHED)
             {
                 UpdateError updateError = (UpdateError)(_downloadTask.ErrorCode);
                 _logger.PrintError("产品'{0}'下载失败,error={1}", Name, updateError);

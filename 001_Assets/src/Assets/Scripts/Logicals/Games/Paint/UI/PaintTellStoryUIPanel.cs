@@ -312,7 +312,7 @@ namespace Assets.Scripts.Logicals.Games.Paint.UI
                 yield return 1;
             }
 
-            if( loadingTask.Status != SolroRel.Core.TaskStatus.TS_SUCCESSED )
+            if( loadingTask.Status != SolroRel.Core.TaskStatus.TS_FINISHED )
             {
                 LogError("加载故事资源失败:path={0},error={1}", resPath, loadingTask.Message);
                 // On a failed load the fade panel stays active and opaque, and the old scene is

@@ -1,0 +1,65 @@
+/*
+ * The app's entry: the MainThread of the startup scene (kept across scenes). In Awake, before the
+ * StartupScene wakes, it sets up logging, the asset loader and its path map, reads the client config
+ * (server address and CDN of the game server) and creates and initialises the ApplicationMgr (public
+ * mode, normal build). Quitting or destroying it tears the app down again.
+ */
+using Assets.Scripts.Defines;
+using Assets.Scripts.Sys;
+using Assets.Scripts.Sys.Assets;
+using Common.Assets;
+using Cyvezo.Common;
+
+namespace Assets.Scripts
+{
+    public class AppEntry : MainThread
+    {
+        // 客户端配置文件中没有服务器地址时使用
+        private const string DEFAULT_SERVER = "http://127.0.0.1:8642/";
+
+        protected override void onAwake()
+        {
+            base.onAwake();
+
+            Debugs.Log.Init();
+            if (MonoSingleton<ScreenDebugger>.HasInstance)
+                Debugs.Log.SetScreenDebugger(MonoSingleton<ScreenDebugger>.Instance);
+
+            //资源加载器初始化
+            var loader = AssetLoader.Instance;
+            loader.SetLogger(Debugs.Log.Assets);
+            loader.Init(null);
+            Asset.Map = AssetPathInfo.FamilyInfo;
+
+            // 服务器地址须在首次RPC之前设置(协议的URL由它生成)
+            Singleton<ClientConfigs>.Instance.Init();
+            SystemVars.HttpRpcDomain = ClientConfigs.Get("Server.HttpRpcDomain", DEFAULT_SERVER);
+            SystemVars.CDN = ClientConfigs.Get("Server.CDN", SystemVars.HttpRpcDomain + "cdn/");
+            Debugs.Log.Application.PrintInfo("服务器={0}, CDN={1}", SystemVars.HttpRpcDomain, SystemVars.CDN);
+
+            new ApplicationMgr(ApplicationMode.PUBLIC, SystemVars.PUBLISH_CLIENT_VERSION, ApplicationMgr.Version.Normal).Init(null);
+        }
+
+        protected override void onApplicationQuit()
+        {
+            // 先拆除(单例的退出处理需要MainThread)，再通知退出
+            TearDown();
+            base.onApplicationQuit();
+        }
+
+        protected override void onDestroy()
+        {
+            TearDown();
+            base.onDestroy();
+        }
+
+        private void TearDown()
+        {
+            if (!Singleton<ApplicationBase>.HasInstance)
+                return;
+            Singleton<ApplicationBase>.DestroyInstance();
+            Singleton<ClientConfigs>.DestroyInstance();
+            Singleton<AssetLoader>.DestroyInstance();
+        }
+    }
+}
