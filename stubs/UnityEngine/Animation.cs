@@ -113,12 +113,16 @@ namespace UnityEngine
         [NonSerialized] readonly Dictionary<int, object> m_params = new Dictionary<int, object>();
         [NonSerialized] string m_state = "", m_next; [NonSerialized] double m_stateStart, m_fadeEnd;
 
+        static readonly Dictionary<int, string> s_names = new Dictionary<int, string>();
+        /// <summary>CRC32 of the name; the names hashed are remembered so a state played by hash keeps its name.</summary>
         public static int StringToHash(string name)
         {
             uint crc = 0xFFFFFFFF;
             foreach (var b in System.Text.Encoding.UTF8.GetBytes(name ?? "")) { crc ^= b; for (int k = 0; k < 8; k++) crc = (crc >> 1) ^ (0xEDB88320 & (uint)-(int)(crc & 1)); }
-            return (int)~crc;
+            int h = (int)~crc; lock (s_names) s_names[h] = name ?? "";
+            return h;
         }
+        static string NameOf(int hash) { string n; lock (s_names) if (!s_names.TryGetValue(hash, out n)) n = "#" + hash; return n.StartsWith("Base Layer.") ? n.Substring(11) : n; }
         float LengthOf(string state)
         {
             if (runtimeAnimatorController != null) foreach (var c in runtimeAnimatorController.m_clips) if (c != null && c.name == state) return c.length;
@@ -137,6 +141,7 @@ namespace UnityEngine
             m_stateStart = Time.s_time - (float.IsInfinity(normalizedTime) ? 0f : normalizedTime) * LengthOf(stateName) / Math.Max(0.0001f, speed);
         }
         public void CrossFade(string stateName, float transitionDuration) => CrossFade(stateName, transitionDuration, -1, 0f);
+        public void CrossFade(int stateNameHash, float transitionDuration) => CrossFade(NameOf(stateNameHash), transitionDuration, -1, 0f);
         public void CrossFade(string stateName, float transitionDuration, int layer) => CrossFade(stateName, transitionDuration, layer, 0f);
         public void CrossFade(string stateName, float transitionDuration, int layer, float normalizedTime)
         {

@@ -75,11 +75,17 @@ namespace Assets.Scripts
             Log("ApplicationMgr 初始化完成: mode={0}, clientVersion={1}, version={2}", AppContext.Mode, ClientVersion, m_version);
         }
 
+        private static bool s_gamesRegistered;
+
         /// <summary>
-        /// 注册游戏(GameScene.RegGame)，每个游戏一行
+        /// 注册游戏(GameScene.RegGame)，每个游戏一行；注册表是静态的，一个进程只注册一次
         /// </summary>
         private void RegisterGames()
         {
+            if (s_gamesRegistered)
+                return;
+            s_gamesRegistered = true;
+            Logicals.Games.GameScene.RegGame<Logicals.Games.TestAR.TestARGame>("testAR", null);
         }
 
         protected override void OnUnInit()

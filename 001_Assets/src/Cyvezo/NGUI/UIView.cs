@@ -70,6 +70,11 @@ namespace Cyvezo.NGUI
             listener.onClick -= handler;
         }
 
+        public void Show()
+        {
+            Show(true);
+        }
+
         public void Show(bool show)
         {
             if (m_show != show)

@@ -31,6 +31,8 @@ namespace Assets.Scripts.UI
                 Debug.LogError("LoadingPicModuel:加载UI资源失败");
                 return;
             }
+            // The module outlives the scene that first uses it, so its view must too.
+            Cyvezo.NGUI.NGUIManager.KeepAcrossScenes(m_view.gameObject);
         }
 
         protected override void OnDestroyInstance()

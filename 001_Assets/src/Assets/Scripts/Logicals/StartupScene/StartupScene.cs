@@ -263,7 +263,9 @@ namespace Assets.Scripts.Logicals.StartupScene
         {
             Debugs.Log.Application.PrintError("OnlineConfig更新发生错误：" + err);
             // Failure still finishes the block and the task, so startup goes on without online
-            // config. The handlers stay subscribed here, unlike on success.
+            // config. The handlers are detached here too, as on success.
+            Singleton<OnlineConfigModule>.Instance.OnUpdateSuccess -= OnlineConfigUpdateSuccess;
+            Singleton<OnlineConfigModule>.Instance.OnUpdateFail -= OnlineConfigUpdateFail;
             _progress.FinishBlock((int)ProgressBlock.OnlineConfigGet);
             UpdateProgress();
 

@@ -83,6 +83,10 @@ namespace Assets.Scripts.Logicals.Games.TestAR
             ARUtils.EnableTapToFocus = false;
             if (m_arCam != null)
             {
+                // The AR camera outlives the game, so its callbacks are handed back here.
+                m_arCam.UnregisterInitializedCallback(VuforiaInitedCallback);
+                m_arCam.UnregisterInitErrorCallback(VuforiaInitErrorCallback);
+                m_arCam.UnRegisterStartedCallback(VuforiaStartedCallback);
                 m_arCam.UnInit();
                 m_arCam = null;
             }

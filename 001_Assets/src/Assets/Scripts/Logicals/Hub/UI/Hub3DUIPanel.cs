@@ -125,6 +125,12 @@ namespace Assets.Scripts.Logicals.Hub.UI
 
         protected override void onDestroy()
         {
+            // 详情面板不在本面板之下，随之销毁
+            if (_detailPanel != null)
+            {
+                Destroy(_detailPanel.gameObject);
+                _detailPanel = null;
+            }
             base.onDestroy();
         }
 
@@ -177,6 +183,8 @@ namespace Assets.Scripts.Logicals.Hub.UI
             // matches the position in ProductManager.Instance.Products.
             if (productItem != null)
             {
+                // 以产品编号命名，使各产品项的节点路径不同
+                productItem.name = "ProductItem_" + product.Code;
                 productUI = productItem.AddComponent<ProductItemUI>();
                 productUI.debug = debug;
 
@@ -210,8 +218,7 @@ namespace Assets.Scripts.Logicals.Hub.UI
 
         /// <summary>
         /// With fewer than UI_COUNT products the middle one is selected: 4 products give
-        /// FloorToInt(3 / 2f) = 1. With 0 products targetIndex stays 0 and SetIndex indexes an
-        /// empty list.
+        /// FloorToInt(3 / 2f) = 1. With 0 products SetIndex has nothing to place.
         /// </summary>
         private void ResetUI()
         {
@@ -232,6 +239,12 @@ namespace Assets.Scripts.Logicals.Hub.UI
         /// </summary>
         private void SetIndex(int targetIndex)
         {
+            // 没有产品时无可布局
+            if (targetIndex < 0 || targetIndex >= m_productUIList.Count)
+            {
+                return;
+            }
+
             this.m_currentIndex = targetIndex;
 
 
@@ -248,10 +261,9 @@ namespace Assets.Scripts.Logicals.Hub.UI
 
             //设置选中项左边的
             int leftItemArrayIndex = m_currentIndex - 1;
-            // The left loop has no slot bound; with more than four items to the left,
-            // percentageArrayIndex goes below 0.
+            // Like the right loop, the left loop places at most four items (slots 4 to 1).
             int percentageArrayIndex = 4;
-            while (leftItemArrayIndex >= 0)
+            while (leftItemArrayIndex >= 0 && percentageArrayIndex > 0)
             {
                 float percentage = PERCENTAGE_ARRAY[percentageArrayIndex];
 
@@ -378,11 +390,7 @@ namespace Assets.Scripts.Logicals.Hub.UI
                 int currentIndex = i - m_currentIndex;
 
                 //先得到每项当前所在曲线depth
-                fromPosIndex = currentIndex;
-                if (fromPosIndex < 0)
-                {
-                    fromPosIndex += UI_COUNT;
-                }
+                fromPosIndex = ((currentIndex % UI_COUNT) + UI_COUNT) % UI_COUNT;
 
                 toPosIndex = fromPosIndex + indexChangedDelta;
                 if (toPosIndex < 0)
@@ -531,10 +539,10 @@ namespace Assets.Scripts.Logicals.Hub.UI
         /// </summary>
         public ProductItemUI Current
         {
-            // Throws if the product list is empty.
+            // Null if the product list is empty.
             get
             {
-                return m_productUIList[m_currentIndex];
+                return m_productUIList.Count > 0 ? m_productUIList[m_currentIndex] : null;
             }
         }
 

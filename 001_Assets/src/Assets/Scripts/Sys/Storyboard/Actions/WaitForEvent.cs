@@ -1,8 +1,7 @@
 /*
- * Storyboard step that stays running until the named event fires. It subscribes in OnBegin, so a
- * step replayed after a goto listens again, and OnEvent acts only while the status is running, so
- * events that fire before the step begins are ignored. The event sets Status to end, Behaviour
- * returns that value, and OEnd unsubscribes.
+ * Storyboard step that stays running until the named event fires. It subscribes in OnInit, but
+ * OnEvent acts only while the status is running, so events that fire before the step begins are
+ * ignored. The event sets Status to end, Behaviour returns that value, and OEnd unsubscribes.
  */
 using System;
 using Cyvezo.Common;
@@ -20,12 +19,12 @@ namespace Assets.Scripts.Sys.Storyboard.Actions
         public override void OnInit()
         {
             base.OnInit();
+            EventDispatcher.AddEventListener(Event, OnEvent);
         }
 
         protected override void OnBegin()
         {
             base.OnBegin();
-            EventDispatcher.AddEventListener(Event, OnEvent);
             Status = ActionStatus.AS_RUNNING;
         }
 
