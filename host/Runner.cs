@@ -54,9 +54,7 @@ namespace Host
                 case "mic": EngineHost.MicrophoneWavPath = FileArg(arg); break;
                 case "touch": EngineHost.Tap(Point(arg, 0)); break;
                 case "doubletap": EngineHost.DoubleTap(Point(arg, 0)); break;
-                case "drag":
-                    EngineHost.Drag(Point(arg, 0), Point(arg, 2), Nums(arg).Length > 4 ? (int)Nums(arg)[4] : 10);
-                    break;
+                case "drag": Drag(arg); break;
                 case "pinch":
                 {
                     var n = Nums(arg);
@@ -116,6 +114,22 @@ namespace Host
             if (go != null) UICamera.HostTap(go);
             else if (EngineHost.GuiCaptions.Contains(path)) EngineHost.TapGuiCaption(path);
             else Out.WriteLine("? no active node or button: " + path);
+        }
+
+        /// <summary>"drag x1 y1 x2 y2 [frames]" moves raw touches; "drag <node path> dx dy" drags a UI node or collider.</summary>
+        void Drag(string arg)
+        {
+            float x;
+            if (float.TryParse(arg.Split(' ')[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x))
+            {
+                var n = Nums(arg);
+                EngineHost.Drag(Point(arg, 0), Point(arg, 2), n.Length > 4 ? (int)n[4] : 10);
+                return;
+            }
+            var parts = arg.Split(' ');
+            var go = Find(parts[0]);
+            if (go == null) Out.WriteLine("? no active node: " + parts[0]);
+            else UICamera.HostDrag(go, Point(string.Join(" ", parts, 1, parts.Length - 1), 0));
         }
 
         void TypeText(string arg)

@@ -21,8 +21,12 @@ namespace Host
             { "TestAlert", new[] { "Assets.Scripts.Test.UI.TestAlert" } },
         };
 
+        /// <summary>The project's layers (Unity's user layers start at 8).</summary>
+        static readonly string[] Layers = { "UI_2D", "UI_3D", "Avatar", "Object" };
+
         public static bool Load(string name)
         {
+            Array.Copy(Layers, 0, EngineHost.LayerNames, 8, Layers.Length);
             string[] roots;
             if (!Table.TryGetValue(name, out roots)) return false;
             foreach (var typeName in roots)

@@ -14,9 +14,6 @@ namespace Assets.Scripts
 {
     public class AppEntry : MainThread
     {
-        // 客户端配置文件中没有服务器地址时使用
-        private const string DEFAULT_SERVER = "http://127.0.0.1:8642/";
-
         protected override void onAwake()
         {
             base.onAwake();
@@ -33,7 +30,10 @@ namespace Assets.Scripts
 
             // 服务器地址须在首次RPC之前设置(协议的URL由它生成)
             Singleton<ClientConfigs>.Instance.Init();
-            SystemVars.HttpRpcDomain = ClientConfigs.Get("Server.HttpRpcDomain", DEFAULT_SERVER);
+            string domain = ClientConfigs.Get("Server.HttpRpcDomain", string.Empty);
+            if (string.IsNullOrEmpty(domain))
+                Debugs.Log.Application.PrintError("客户端配置文件中缺少服务器地址 Server.HttpRpcDomain");
+            SystemVars.HttpRpcDomain = domain;
             SystemVars.CDN = ClientConfigs.Get("Server.CDN", SystemVars.HttpRpcDomain + "cdn/");
             Debugs.Log.Application.PrintInfo("服务器={0}, CDN={1}", SystemVars.HttpRpcDomain, SystemVars.CDN);
 

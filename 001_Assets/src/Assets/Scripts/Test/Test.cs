@@ -7,7 +7,7 @@ namespace Assets.Scripts.Test
     /// <summary>
     /// Scene for checking that PlatformSettings can be destroyed while the app runs.
     /// </summary>
-    class Test : Assets.Scripts.Test.Framework.AppEntryForTest
+    class Test : Assets.Scripts.Test.AppEntryForTest
     {
 
         protected override void onStart()

@@ -207,7 +207,7 @@ namespace Assets.Scripts.Test.Framework
             Log("taskList: done");
 
             // Any end state other than TS_COMPLETE is logged with the task message.
-            if (task.Status != TaskStatus.TS_COMPLETE)
+            if (task.Status != TaskStatus.TS_FINISHED)
             {
                 Log("taskList错误:{0}", task.Message);
             }

@@ -100,7 +100,7 @@ namespace Assets.Scripts.Logicals.Games.Paint
                     delayedLoadingObjectDatasets = false,
                     maxTrackedImages = 1,
                     maxTrackedObjects = 1,
-                    mirrorVideoBackground = Vuforia.VuforiaRenderer.VideoBackgroundReflection.REFLECTION_DEFAULT,
+                    mirrorVideoBackground = Vuforia.VuforiaRenderer.VideoBackgroundReflection.DEFAULT,
                     worldCenter = null,
                     worldCenterMode = Vuforia.VuforiaAbstractBehaviour.WorldCenterMode.FIRST_TARGET,
                 };
