@@ -8,10 +8,13 @@ namespace Host
 {
     public static class Scenes
     {
-        /// <summary>Scene name -> root objects, each one component type (full name), created in order.</summary>
+        /// <summary>
+        /// Scene name -> root objects created in order: a component type (full name) on a new object,
+        /// or "prefab:" and a Resources path for an instance of that prefab.
+        /// </summary>
         public static readonly Dictionary<string, string[]> Table = new Dictionary<string, string[]>
         {
-            { "Startup", new[] { "Assets.Scripts.AppEntry", "Assets.Scripts.Logicals.StartupScene.StartupScene" } },
+            { "Startup", new[] { "Assets.Scripts.AppEntry", "Assets.Scripts.Logicals.StartupScene.StartupScene", "prefab:Prefabs/UI/SplashScreen" } },
             { "Hub", new[] { "Assets.Scripts.Logicals.Hub.HubScene" } },
             { "Game", new[] { "Assets.Scripts.Logicals.Games.GameScene" } },
             // Debug entries of the first commit, each its own scene.
@@ -29,9 +32,14 @@ namespace Host
             Array.Copy(Layers, 0, EngineHost.LayerNames, 8, Layers.Length);
             string[] roots;
             if (!Table.TryGetValue(name, out roots)) return false;
-            foreach (var typeName in roots)
+            foreach (var root in roots)
             {
-                var type = Type.GetType(typeName + ", Game", true);
+                if (root.StartsWith("prefab:"))
+                {
+                    UnityEngine.Object.Instantiate(Resources.Load<GameObject>(root.Substring(7)));
+                    continue;
+                }
+                var type = Type.GetType(root + ", Game", true);
                 new GameObject(type.Name).AddComponent(type);
             }
             return true;

@@ -86,6 +86,7 @@ namespace Assets.Scripts
                 return;
             s_gamesRegistered = true;
             Logicals.Games.GameScene.RegGame<Logicals.Games.TestAR.TestARGame>("testAR", null);
+            Logicals.Games.GameScene.RegGame<Logicals.Games.Paint.PaintGame>("paint", typeof(string), true);
         }
 
         protected override void OnUnInit()

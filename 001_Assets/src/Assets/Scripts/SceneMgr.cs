@@ -1,6 +1,6 @@
 /*
- * Switches the app's scenes: Startup (the first scene), Hub and Game, loaded by name ("Startup",
- * "Hub", "Game") through Application.LoadLevel. SetNextMode starts a switch; Init, called when the
+ * Switches the app's scenes: Startup (the first scene), Hub and Game, each a scene of that name
+ * loaded through Application.LoadLevel. SetNextMode starts a switch; Init, called when the
  * start-up is done, goes to the Hub. A switch waits until the current scene has reported loaded,
  * lets it unload (PreUnload, then its Unload task), loads the next scene and waits for its Scene to
  * wake (OnSceneAwake). The new scene reports loaded through SceneLoaded. A switch to or from a game
@@ -22,9 +22,6 @@ namespace Assets.Scripts
             Hub,
             Game,
         }
-
-        // 场景名，按Mode排列
-        private static readonly string[] s_sceneNames = { "Startup", "Hub", "Game" };
 
         private Mode m_mode = Mode.Startup;
         private Mode m_prevMode = Mode.Startup;
@@ -128,7 +125,7 @@ namespace Assets.Scripts
 
                 int awakes = m_awakeCount;
                 m_loaded = false;
-                Application.LoadLevel(s_sceneNames[(int)target]);
+                Application.LoadLevel(target.ToString());
                 // 等待新场景的Scene启动
                 while (m_awakeCount == awakes)
                     yield return null;

@@ -47,7 +47,12 @@ namespace Assets.Scripts.Sys
         {
             if (m_enable)
             {
-                MainThread.Instance.OnDoApplicationQuit -= OnDoApplicationQuit;
+                // MainThread may already be gone when the app is torn down.
+                if (MainThread.Instance != null)
+                {
+                    MainThread.Instance.OnDoApplicationQuit -= OnDoApplicationQuit;
+                    MainThread.Instance.OnDoUpdate -= OnDoUpdate;
+                }
                 Options.Instance.UnregisterChangedListener(Option.EYE_REST_INTERVAL, OptionChangedHandler);
 
                 Save();

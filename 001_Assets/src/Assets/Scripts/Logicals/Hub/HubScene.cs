@@ -239,7 +239,7 @@ namespace Assets.Scripts.Logicals.Hub
                     }
                     else
                     {
-                        Log("进入游戏：激活码还有{0}次可用，显示有剩余次数的激活面板");
+                        Log("进入游戏：激活码还有{0}次可用，显示有剩余次数的激活面板", data.LeftActiveCount);
                         ActiveProduct_0_HasCodeUI ui = GetActiveProduct_0_HasCodeUI();
                         ui.Init(productCode, data.LeftActiveCount, data.value);
                         ui.Show(true);

@@ -26,9 +26,9 @@ namespace Assets.Scripts.Logicals.Games.CardToPaint
         {
             // The tip box is created and published to PaintUtils before the config loads, so it
             // exists even when the config load fails.
-            _tipBox = new TipBox(Defines.Paint.PaintRes.TipBoxPrefab);
-            _tipBox.OkColor = Defines.Paint.PaintVars.TIP_OK_COLOR;
-            _tipBox.ErrorColor = Defines.Paint.PaintVars.TIP_ERROR_COLOR;
+            _tipBox = new TipBox(Defines.PaintRes.TipBoxPrefab);
+            _tipBox.OkColor = Defines.PaintVars.TIP_OK_COLOR;
+            _tipBox.ErrorColor = Defines.PaintVars.TIP_ERROR_COLOR;
 
             PaintUtils.Tipbox = _tipBox;
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
+using Assets.Scripts.Defines;
 using Assets.Scripts.Logicals.ARplay;
 using Assets.Scripts.UI;
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Assets.Scripts.Defines;
 using Assets.Scripts.Logicals.Games.Paint.UI;
 using Assets.Scripts.Logicals.Products;
 using Assets.Scripts.Logicals.Products.Model;
@@ -137,8 +138,8 @@ namespace Assets.Scripts.Logicals.Games.Paint
                 string dbFile = Path.Combine(_product.ResRootDir, "ardb.bytes");
                 m_ar = new PaintAR(dbFile);
             }
-            // The callback is added on every StartAR and never removed, so after several starts
-            // one init result reaches this handler several times.
+            // Removed first, so the callback is added once however often StartAR runs.
+            m_ar.OnARInitCallback -= OnARInitCallback;
             m_ar.OnARInitCallback += OnARInitCallback;
             m_ar.Start();
         }

@@ -125,12 +125,6 @@ namespace Assets.Scripts.Logicals.Hub.UI
 
         protected override void onDestroy()
         {
-            // 详情面板不在本面板之下，随之销毁
-            if (_detailPanel != null)
-            {
-                Destroy(_detailPanel.gameObject);
-                _detailPanel = null;
-            }
             base.onDestroy();
         }
 

@@ -149,7 +149,7 @@ namespace Assets.Scripts.Logicals.Games.Paint.UI
         protected void OnClickPreviewButton(GameObject go)
         {
             CyvezoDebug.Log("PaintScanningUI OnClickPreviewButton");
-            Singleton<NGUIManager>.Instance.Push<PaintARUIPanel>("Prefabs/UI/Paint/PaintScanningHelpUI", "auth");
+            Singleton<NGUIManager>.Instance.Push<PaintScanningHelpUIPanel>("Prefabs/UI/Paint/PaintScanningHelpUI", "auth");
         }
 
         protected void OnEnableHelpView(bool enable)

@@ -298,6 +298,7 @@ namespace Assets.Scripts.Logicals.Games.Paint.UI
 
             // The old scene object is destroyed only once the screen is fully covered, so the swap
             // is never seen.
+            if (_story != null) _story.Stop();
             if ( _storyGo != null )
             {
                 Destroy(_storyGo);
