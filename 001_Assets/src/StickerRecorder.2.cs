@@ -87,6 +87,7 @@ public class StickerRecorder : Cyvezo.Common.Singleton<StickerRecorder>
 
             // FileMode.Create truncates an existing file, so a shorter new recording leaves no old
             // bytes behind.
+            Directory.CreateDirectory(Assets.Scripts.Defines.StickerVars.MicRecordDir);
             using (var fs = new FileStream(Assets.Scripts.Defines.StickerVars.MicRecordDir + data.FileName, FileMode.Create, FileAccess.ReadWrite))
             {
                 fs.Write(byteArray, 0, byteArray.Length);
@@ -115,9 +116,10 @@ public class StickerRecorder : Cyvezo.Common.Singleton<StickerRecorder>
         var data = GetData(trackableName);
         if (data != null)
         {
-            // Only the database entry is removed; the audio file stays in the record directory.
+            // The database entry is removed, then the audio file in the record directory.
             _db.Records.Remove(data);
             _db.Save();
+            File.Delete(Assets.Scripts.Defines.StickerVars.MicRecordDir + data.FileName);
         }
     }
 

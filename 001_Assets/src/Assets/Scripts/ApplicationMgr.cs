@@ -86,7 +86,11 @@ namespace Assets.Scripts
                 return;
             s_gamesRegistered = true;
             Logicals.Games.GameScene.RegGame<Logicals.Games.TestAR.TestARGame>("testAR", null);
+            Logicals.Games.GameScene.RegGame<Logicals.Games.Sticker.StickerGame>("sticker", typeof(string), true);
             Logicals.Games.GameScene.RegGame<Logicals.Games.Paint.PaintGame>("paint", typeof(string), true);
+            Logicals.Games.GameScene.RegGame<Logicals.Games.Game_Card.CardGame>("card", typeof(string), true);
+            Logicals.Games.GameScene.RegGame<Logicals.Games.PapaDian.PapaDianGame>("papadian", typeof(string), true);
+            Logicals.Games.GameScene.RegGame<Logicals.Games.CardToPaint.CardToPaintGame>("cardtopaint", typeof(string), true);
         }
 
         protected override void OnUnInit()

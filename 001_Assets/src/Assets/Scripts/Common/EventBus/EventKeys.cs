@@ -18,5 +18,7 @@ namespace Assets.Scripts.Common.EventBus
         public const string EVENT_WAITUSERVOICE_HIDE = "EVENT_WAITUSERVOICE_HIDE";
         /// <summary>显示"再听一次录音"的界面（参数：Action&lt;bool&gt;）</summary>
         public const string EVENT_LISTEN_RECORDED_VOICE_AGAIN_SHOW = "EVENT_LISTEN_RECORDED_VOICE_AGAIN_SHOW";
+        /// <summary>贴纸录音已保存（参数：AudioClip）</summary>
+        public const string EVENT_RECORD_ACCOMPLISHED = "EVENT_RECORD_ACCOMPLISHED";
     }
 }

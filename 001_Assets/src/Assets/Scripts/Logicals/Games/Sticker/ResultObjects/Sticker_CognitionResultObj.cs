@@ -11,6 +11,7 @@ using Cyvezo.NGUI;
 using UnityEngine;
 using SolroRel.Core;
 using Common.DB;
+using Assets.Scripts.Common.EventBus;
 
 namespace Assets.Scripts.Logicals.Games.Sticker.ResultObjects
 {
@@ -100,14 +101,14 @@ namespace Assets.Scripts.Logicals.Games.Sticker.ResultObjects
         {
             base.onEnable();
             // Listening only while enabled; the handler stores the clip passed with the event.
-            EventDispatcher.AddEventListener<AudioClip>(" q", OnRecordSuccessCallback);
+            EventDispatcher.AddEventListener<AudioClip>(EventKeys.EVENT_RECORD_ACCOMPLISHED, OnRecordSuccessCallback);
         }
 
 
         protected override void onDisable()
         {
             base.onDisable();
-            EventDispatcher.RemoveEventListener<AudioClip>(" q", OnRecordSuccessCallback);
+            EventDispatcher.RemoveEventListener<AudioClip>(EventKeys.EVENT_RECORD_ACCOMPLISHED, OnRecordSuccessCallback);
         }
         #endregion
 

@@ -6,6 +6,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using static Assets.Scripts.Common.EventBus.EventKeys;
 
 namespace Assets.Scripts.Logicals.Games.Sticker.UI
 {

@@ -9,6 +9,7 @@ using Cyvezo.Common;
 using Cyvezo.Common.Utilities;
 using Cyvezo.NGUI;
 using UnityEngine;
+using static Assets.Scripts.Common.EventBus.EventKeys;
 
 namespace Assets.Scripts.Logicals.Games.Sticker.UI
 {
