@@ -127,20 +127,29 @@ namespace Host
                 return;
             }
             var parts = arg.Split(' ');
-            var go = Find(parts[0]);
-            if (go == null) Out.WriteLine("? no active node: " + parts[0]);
-            else UICamera.HostDrag(go, Point(string.Join(" ", parts, 1, parts.Length - 1), 0));
+            string path = string.Join(" ", parts, 0, parts.Length - 2);
+            var go = Find(path);
+            if (go == null) Out.WriteLine("? no active node: " + path);
+            else UICamera.HostDrag(go, Point(string.Join(" ", parts, parts.Length - 2, 2), 0));
         }
 
+        /// <summary>"type <node path> <text>": node paths may hold spaces, so the longest leading part naming an input wins.</summary>
         void TypeText(string arg)
         {
-            int sp = arg.IndexOf(' ');
-            string path = sp < 0 ? arg : arg.Substring(0, sp);
-            string text = sp < 0 ? "" : arg.Substring(sp + 1);
-            var go = Find(path);
-            var input = go != null ? go.GetComponent<UIInput>() : null;
-            if (input == null) Out.WriteLine("? no active input: " + path);
-            else input.value = text;
+            for (int sp = arg.LastIndexOf(' '); sp > 0; sp = arg.LastIndexOf(' ', sp - 1))
+            {
+                var go = EngineHost.FindByPath(arg.Substring(0, sp)) ?? FindQuiet(arg.Substring(0, sp));
+                var input = go != null ? go.GetComponent<UIInput>() : null;
+                if (input == null) continue;
+                input.value = arg.Substring(sp + 1);
+                return;
+            }
+            Out.WriteLine("? no active input in: " + arg);
+        }
+
+        GameObject FindQuiet(string path)
+        {
+            return ActiveNodes().LastOrDefault(g => ("/" + EngineHost.PathOf(g)).EndsWith("/" + path.Trim('/')));
         }
 
         static IEnumerable<GameObject> ActiveNodes()

@@ -91,6 +91,7 @@ namespace Assets.Scripts
             Logicals.Games.GameScene.RegGame<Logicals.Games.Game_Card.CardGame>("card", typeof(string), true);
             Logicals.Games.GameScene.RegGame<Logicals.Games.PapaDian.PapaDianGame>("papadian", typeof(string), true);
             Logicals.Games.GameScene.RegGame<Logicals.Games.CardToPaint.CardToPaintGame>("cardtopaint", typeof(string), true);
+            Logicals.Games.GameScene.RegGame<Logicals.Games.Worldmap.WorldmapGame>("worldmap", typeof(string), true);
         }
 
         protected override void OnUnInit()
