@@ -184,7 +184,8 @@ namespace HutongGames.PlayMaker
 
         /// <summary>variables: "name:Type[=value];…" (Type = GameObject, String, Bool, Float, Int, Vector2, Vector3,
         /// Quaternion, Object, Texture). states: "State:item,item;…" where an item is an action class name (created and
-        /// Reset) or "EVENT>NextState"; the first state is the start state; state "*" holds global transitions.</summary>
+        /// Reset; "Name(field=value|…)" also sets its fields, see SetFields) or "EVENT>NextState"; the first state is the
+        /// start state; state "*" holds global transitions.</summary>
         internal void Load(string variables, string states)
         {
             foreach (var part in Split(variables, ';'))
@@ -219,13 +220,44 @@ namespace HutongGames.PlayMaker
                     }
                     else if (!global)
                     {
-                        var type = ActionType(item);
+                        int paren = item.IndexOf('(');
+                        var type = ActionType(paren < 0 ? item : item.Substring(0, paren).Trim());
                         if (type == null) { Debug.LogError(Path + ": unknown action " + item); continue; }
                         var a = (FsmStateAction)Activator.CreateInstance(type);
                         a.Reset();
+                        if (paren >= 0) SetFields(a, item.Substring(paren + 1).TrimEnd(')'));
                         s.Actions.Add(a);
                     }
                 }
+            }
+        }
+
+        /// <summary>"field=value|a.b=value": sets public fields of an action (nested objects are created; an Fsm*
+        /// field gets a new variable holding the value).</summary>
+        void SetFields(object action, string assignments)
+        {
+            foreach (var part in Split(assignments, '|'))
+            {
+                int e = part.IndexOf('=');
+                var path = (e < 0 ? part : part.Substring(0, e)).Trim().Split('.');
+                string value = e < 0 ? "" : part.Substring(e + 1).Trim();
+                try
+                {
+                    object target = action;
+                    for (int i = 0; i < path.Length; i++)
+                    {
+                        var f = target.GetType().GetField(path[i], BindingFlags.Instance | BindingFlags.Public) ?? throw new MissingFieldException(target.GetType().Name, path[i]);
+                        if (i < path.Length - 1)
+                        {
+                            var inner = f.GetValue(target) ?? Activator.CreateInstance(f.FieldType);
+                            f.SetValue(target, inner); target = inner; continue;
+                        }
+                        var t = f.FieldType;
+                        if (typeof(NamedVariable).IsAssignableFrom(t)) { var v = (NamedVariable)Activator.CreateInstance(t); v.RawValue = value; f.SetValue(target, v); }
+                        else f.SetValue(target, t.IsEnum ? Enum.Parse(t, value, true) : Convert.ChangeType(value, t, CultureInfo.InvariantCulture));
+                    }
+                }
+                catch (Exception ex) { Debug.LogError(Path + ": bad action field " + part + ": " + ex.Message); }
             }
         }
 

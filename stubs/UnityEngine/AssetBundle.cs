@@ -1,6 +1,6 @@
 // Stand-in for Unity's UnityEngine.AssetBundle/AssetBundleManifest (the engine is not available here): a bundle file is
-// plain text whose first line is `asset <name> <kind>` (kind: prefab, text, manifest, or an art kind such as texture,
-// audio, material, shader, sprite -> blank placeholder) and whose remaining lines are the asset (prefab text / text /
+// plain text whose first line is `asset <name> <kind>` (kind: prefab, text, manifest, material (a line `shader <name>`),
+// or an art kind such as texture, audio, shader, sprite -> blank placeholder) and whose remaining lines are the asset (prefab text / text /
 // manifest lines `bundle: dep dep`).
 using System;
 using System.Collections.Generic;
@@ -49,11 +49,11 @@ namespace UnityEngine
                     case "prefab": m_asset = PrefabReader.Read(m_body, m_source, 2); if (m_asset) m_asset.name = m_assetName; break;
                     case "text": case "bytes": m_asset = new TextAsset(Encoding.UTF8.GetBytes(m_body), m_assetName); break;
                     case "manifest": m_asset = new AssetBundleManifest(m_body) { name = "AssetBundleManifest" }; break;
+                    case "material": m_asset = Material.FromText(m_body, m_assetName); break;
                     default:
                         var t = m_kind switch
                         {
-                            "texture" or "texture2d" or "image" => typeof(Texture2D), "audio" or "audioclip" => typeof(AudioClip), "material" => typeof(Material),
-                            "shader" => typeof(Shader), "sprite" => typeof(Sprite), "animation" or "animationclip" => typeof(AnimationClip),
+                            "texture" or "texture2d" or "image" => typeof(Texture2D), "audio" or "audioclip" => typeof(AudioClip),                             "shader" => typeof(Shader), "sprite" => typeof(Sprite), "animation" or "animationclip" => typeof(AnimationClip),
                             "controller" or "animatorcontroller" => typeof(RuntimeAnimatorController), "font" => typeof(Font), _ => null
                         };
                         if (t == null) { Debug.LogError("AssetBundle " + m_source + ": unknown asset kind '" + m_kind + "'"); return null; }

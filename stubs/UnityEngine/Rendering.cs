@@ -28,6 +28,15 @@ namespace UnityEngine
         public Shader shader { get; set; }
         public int renderQueue { get; set; } = 2000;
         public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
+        /// <summary>A material asset in plain text: a line "shader <name>" names its shader (default Standard).</summary>
+        internal static Material FromText(string text, string name)
+        {
+            var m = new Material(Shader.Find("Standard"));
+            foreach (var line in text.Split('\n'))
+                if (line.Trim().StartsWith("shader ")) m.shader = Shader.Find(line.Trim().Substring(7).Trim());
+            m.name = name;
+            return m;
+        }
         public Material(Material source) { shader = source.shader; renderQueue = source.renderQueue; m_props = new Dictionary<string, object>(source.m_props); name = source.name; }
         internal override Object CloneAsset() { var m = (Material)base.CloneAsset(); m.m_props = new Dictionary<string, object>(m_props); return m; }
         T Get<T>(string n, T def) => m_props.TryGetValue(n, out var v) && v is T t ? t : def;

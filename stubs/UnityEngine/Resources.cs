@@ -1,6 +1,7 @@
 // Stand-in for Unity's UnityEngine.Resources/TextAsset (the engine is not available here): Load reads
 // <EngineHost.ResourcesRoot>/<path> plus an extension: .prefab (plain prefab text, see PrefabReader) -> GameObject
-// template, text files -> TextAsset, images/.wav -> decoded; art no file holds comes back as a named blank placeholder.
+// template, text files -> TextAsset, images/.wav -> decoded, .mat (a line `shader <name>`) -> Material; art no file
+// holds comes back as a named blank placeholder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -74,6 +75,8 @@ namespace UnityEngine
             }
             if (Wants(t, typeof(AudioClip)) && (f = Find(path, new[] { ".wav" })) != null)
                 return Cached("wav:" + f, () => AudioClip.FromWav(File.ReadAllBytes(f), LastName(path)));
+            if (Wants(t, typeof(Material)) && (f = Find(path, new[] { ".mat" })) != null)
+                return Cached("mat:" + f, () => Material.FromText(File.ReadAllText(f), LastName(path)));
             if (IsArt(t)) return Cached("art:" + t.FullName + ":" + path, () => Placeholder(t, LastName(path)));
             return null;
         }

@@ -184,6 +184,7 @@ namespace Vuforia
                 foreach (var name in HostTracking.InView)
                     foreach (var b in active)
                         if (b.TrackableName == name && tracked.Count < max && IsFoundNow(b) == pass) tracked.Add(b);
+            if (tracked.Count > 0) VuforiaManager.Instance.Owner?.PlaceForTracking();
             foreach (var b in active)
                 b.SetStatus(tracked.Contains(b) ? TrackableBehaviour.Status.TRACKED : TrackableBehaviour.Status.NOT_FOUND);
         }

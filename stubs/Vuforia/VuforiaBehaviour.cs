@@ -66,8 +66,21 @@ namespace Vuforia
             foreach (var h in m_videoBg.ToArray()) Safe(h.OnVideoBackgroundConfigChanged);
         }
 
+        private Vector3 m_trackedPosition;
+        private Quaternion m_trackedRotation;
+
+        /// <summary>While a target is tracked, tracking places the AR camera (the world centre is the first target):
+        /// here always at the pose it started with, undoing what the app moved while no target was tracked.</summary>
+        internal void PlaceForTracking()
+        {
+            transform.position = m_trackedPosition;
+            transform.rotation = m_trackedRotation;
+        }
+
         private void Start()
         {
+            m_trackedPosition = transform.position;
+            m_trackedRotation = transform.rotation;
             var mgr = VuforiaManager.Instance;
             if (mgr.Owner != null && mgr.Owner != this)
                 Debug.LogWarning("Vuforia stand-in: a second VuforiaBehaviour starts; it takes over from " + mgr.Owner.name);

@@ -30,6 +30,9 @@ namespace Assets.Scripts.Sys
 
         private bool m_recording = false;
         private bool m_stopRequested = false;
+        // Counts the recordings; a wait loop left over from an earlier one (its coroutine host
+        // was destroyed mid-recording) sees a newer number and ends without calling back.
+        private int m_session = 0;
 
         private AudioRecorder()
         {
@@ -55,7 +58,7 @@ namespace Assets.Scripts.Sys
                 if (callback != null) callback(null, ERROR_NO_DEVICE);
                 return;
             }
-            if (m_recording)
+            if (m_recording && Microphone.IsRecording(null))
             {
                 LogError("正在录音，不能再次开始");
                 if (callback != null) callback(null, ERROR_BUSY);
@@ -64,9 +67,10 @@ namespace Assets.Scripts.Sys
 
             m_recording = true;
             m_stopRequested = false;
+            m_session++;
             AudioClip clip = Microphone.Start(null, false, LengthSec, nFreq);
             Log("开始录音: 最长{0}秒, {1}Hz", LengthSec, nFreq);
-            StartCoroutine(WaitRecordEnd(clip, callback));
+            StartCoroutine(WaitRecordEnd(clip, callback, m_session));
         }
 
         /// <summary>
@@ -80,11 +84,12 @@ namespace Assets.Scripts.Sys
             }
         }
 
-        private IEnumerator WaitRecordEnd(AudioClip clip, RecordCallback callback)
+        private IEnumerator WaitRecordEnd(AudioClip clip, RecordCallback callback, int session)
         {
             while (!m_stopRequested && Microphone.IsRecording(null))
             {
                 yield return null;
+                if (session != m_session) yield break;
             }
 
             // Stopped early: only the samples recorded so far; otherwise the whole clip.

@@ -28,9 +28,10 @@ namespace Cyvezo.ARFramework.Paint
             protected override JsonSerializerSettings GetJsonSettings()
             {
                 JsonSerializerSettings set = new JsonSerializerSettings();
-                // Ignore reference loops so serializing Unity types such as Vector2 and Matrix4x4
-                // does not fail.
                 set.ReferenceLoopHandling = ReferenceLoopHandling.Ignore;
+                // [Serializable] types (RecordData, Vector2, Matrix4x4) go by their fields, as Unity
+                // serializes them: their computed properties (normalized, inverse...) never end.
+                set.ContractResolver = new Newtonsoft.Json.Serialization.DefaultContractResolver { IgnoreSerializableAttribute = false };
                 return set;
             }
         }

@@ -91,6 +91,9 @@ namespace Assets.Scripts.Logicals.Games.CardToPaint
 
         protected override void _OnTrackingLost()
         {
+            // The base stops the condition check, clears the qualified flag and resets the tip box.
+            base._OnTrackingLost();
+
             // Guarded because tracking can be lost after the loading module is gone.
             if (Singleton<LoadingPicModule>.HasInstance)
             {

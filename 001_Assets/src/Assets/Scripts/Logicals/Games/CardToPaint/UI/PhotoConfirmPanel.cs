@@ -253,10 +253,11 @@ namespace Assets.Scripts.Logicals.Games.CardToPaint.UI
             }
             Singleton<LoadingPicModule>.Instance.Show(false);
             Singleton<AlertModule>.Instance.Show(msg, 2f);
-            // A save, whether it succeeds or fails, closes the panel and restarts the camera.
-            // Unlike exit, this path does not resume separation control.
+            // A save, whether it succeeds or fails, closes the panel, restarts the camera and, as
+            // exit does, resumes separation control.
             NGUIManager.Instance.Pop();
             Singleton<ARManager>.Instance.Sdk.StartCamera();
+            GameUtils.GetCurrentGame<IARGame>().AR.PauseSeperationControl(false);
         }
 
 

@@ -205,6 +205,7 @@ namespace Assets.Scripts.Logicals.Games.Game_Card.UI
             Singleton<NGUIManager>.Instance.Pop();
 
             Singleton<ARManager>.Instance.Sdk.StartCamera();
+            GameUtils.GetCurrentGame<IARGame>().AR.PauseSeperationControl(false);
         }
 
         private void ShareCallback(bool success, string errorMsg, SocialPlatform platform)

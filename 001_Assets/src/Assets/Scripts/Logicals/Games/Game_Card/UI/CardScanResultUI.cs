@@ -194,7 +194,7 @@ namespace Assets.Scripts.Logicals.Games.Game_Card.UI
             Log("OnClickTakePicButton");
 
             GameUtils.GetCurrentGame<IARGame>().AR.PauseSeperationControl(true);
-            // Separation control stays paused until CardConfirmPhotoUI's exit button releases it.
+            // Separation control stays paused until CardConfirmPhotoUI's exit or save releases it.
             Singleton<NGUIManager>.Instance.Push<CardConfirmPhotoUI>("Prefabs/UI/Card/PhotoConfirmUI", null);
         }
 

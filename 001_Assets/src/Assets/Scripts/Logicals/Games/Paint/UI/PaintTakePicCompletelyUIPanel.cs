@@ -170,7 +170,7 @@ namespace Assets.Scripts.Logicals.Games.Paint.UI
             // The camera is restarted here and in SavePhotoCallback, the two ways this panel
             // closes itself.
             ARManager.Instance.Sdk.StartCamera();
-            GameUtils.GetCurrentGame<PaintGame>().AR.PauseSeperationControl(false);
+            GameUtils.GetCurrentGame<PaintGame>()?.AR.PauseSeperationControl(false);
         }
 
         // 点击分享按钮

@@ -151,8 +151,7 @@ namespace Assets.Scripts.Logicals.Games.Paint.UI
             CyvezoDebug.Log("PaintUIPanel OnClickTellStoryButton");
             NGUIManager.Instance.Push<PaintTellStoryUIPanel>("Prefabs/UI/Paint/PaintTellStoryUI");
 
-            // The background model is destroyed when the story opens; m_modelGo is not nulled.
-            Object.Destroy(m_modelGo);
+            // The background model stays, hidden with this panel, so it shows again when the story closes.
         }
 
         private IEnumerator WaitToARMode()
