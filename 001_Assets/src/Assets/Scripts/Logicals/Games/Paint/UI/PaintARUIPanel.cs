@@ -301,6 +301,7 @@ namespace Assets.Scripts.Logicals.Games.Paint.UI
             else
             {
                 Singleton<ARManager>.Instance.Sdk.StopCamera();
+                Show(true);
                 Singleton<NGUIManager>.Instance.Push<PaintTakePicCompletelyUIPanel>("Prefabs/UI/Paint/PaintTakePicCompletelyUI", result.Data);
             }
         }
