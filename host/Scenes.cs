@@ -17,11 +17,14 @@ namespace Host
             { "Startup", new[] { "Assets.Scripts.AppEntry", "Assets.Scripts.Logicals.StartupScene.StartupScene", "prefab:Prefabs/UI/SplashScreen" } },
             { "Hub", new[] { "Assets.Scripts.Logicals.Hub.HubScene" } },
             { "Game", new[] { "Assets.Scripts.Logicals.Games.GameScene" } },
-            // Debug entries of the first commit, each its own scene.
-            { "TestWebAPI", new[] { "Assets.Scripts.Test.TestWebAPI" } },
+            // Debug entries of the first commit that run without scene content set in an editor, each its own scene.
             { "ScanTest", new[] { "Assets.Scripts.Test.Scan.ScanTestEntry" } },
             { "TimeRestrictionTest", new[] { "Assets.Scripts.Test.TimeRestrictionTest.TimeRestrictionTestEntry" } },
             { "TestAlert", new[] { "Assets.Scripts.Test.UI.TestAlert" } },
+            { "TestFilePath", new[] { "Assets.Scripts.Test.TestFilePath" } },
+            { "PlatformSettingsTest", new[] { "Assets.Scripts.Test.Test" } },
+            { "AnimatorEventTest", new[] { "Assets.Scripts.Test.AnimatorEventTestEntry" } },
+            { "Scene2DTest", new[] { "Assets.Scripts.Logicals.ARplay.Test.Scene2DTest" } },
         };
 
         /// <summary>The project's layers (Unity's user layers start at 8).</summary>

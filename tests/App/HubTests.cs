@@ -63,7 +63,7 @@ namespace Tests.App
                 Assert.Equal("ProductItem_10000", Centre);
                 app.Do("drag 300 360 700 360 5"); app.Do("wait 1");
                 Assert.Equal("ProductItem_10002", Centre);
-                app.Do("drag 700 360 660 360 5"); app.Do("wait 1");   // a short swipe moves nothing
+                app.Do("drag 660 360 700 360 5"); app.Do("wait 1");   // a short swipe moves nothing
                 Assert.Equal("ProductItem_10002", Centre);
 
                 File.WriteAllText(Description, File.ReadAllText(Description).Replace("}\",,worldmap", "}\",是,worldmap"));

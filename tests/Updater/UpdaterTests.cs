@@ -22,7 +22,7 @@ namespace Tests.Updater
         static string Md5(byte[] bytes) { return GameServer.Packages.Md5(bytes); }
         static readonly string InfoA = "1.2.0,1\na.txt," + Md5(Bytes("A")) + "\n";
 
-        static byte[] Zip(string entry, string text)
+        internal static byte[] Zip(string entry, string text)
         {
             var mem = new MemoryStream();
             using (var zip = new ZipArchive(mem, ZipArchiveMode.Create, true))
@@ -125,11 +125,9 @@ namespace Tests.Updater
         {
             using (new EngineScope())
             {
-                var mem = new MemoryStream();
-                using (var zip = new ZipArchive(mem, ZipArchiveMode.Create, true))
-                using (var w = new StreamWriter(zip.CreateEntry("inner/b.txt").Open())) w.Write("B");
-                string src = Folder("src", "a.txt", "A", "file_list.bytes", Row("a.txt", "A") + "pack.zip," + GameServer.Packages.Md5(mem.ToArray()) + "\n");
-                File.WriteAllBytes(Path.Combine(src, "pack.zip"), mem.ToArray());
+                byte[] pack = UpdaterTests.Zip("inner/b.txt", "B");
+                string src = Folder("src", "a.txt", "A", "file_list.bytes", Row("a.txt", "A") + "pack.zip," + GameServer.Packages.Md5(pack) + "\n");
+                File.WriteAllBytes(Path.Combine(src, "pack.zip"), pack);
                 string dst = Path.Combine(Application.persistentDataPath, "dst");
 
                 Assert.Equal(BuiltinAssetsCopy.Error.Ok, Copy(src, dst, "1.2.0"));
@@ -159,6 +157,11 @@ namespace Tests.Updater
                 Assert.Equal(BuiltinAssetsCopy.Error.FileListReadError, Copy(Folder("out", "file_list.bytes", Row("../a.txt", "A")), Path.Combine(root, "d2"), "1"));
                 Assert.Equal(BuiltinAssetsCopy.Error.FileCopyError, Copy(Folder("md5", "a.txt", "changed", "file_list.bytes", Row("a.txt", "A")), Path.Combine(root, "d3"), "1"));
                 Assert.Equal(BuiltinAssetsCopy.Error.UnzipError, Copy(Folder("zip", "p.zip", "not a zip", "file_list.bytes", Row("p.zip", "not a zip")), Path.Combine(root, "d4"), "1"));
+                byte[] escaping = UpdaterTests.Zip("../escaped.txt", "E");
+                string slip = Folder("slip", "file_list.bytes", "p.zip," + GameServer.Packages.Md5(escaping) + "\n");
+                File.WriteAllBytes(Path.Combine(slip, "p.zip"), escaping);
+                Assert.Equal(BuiltinAssetsCopy.Error.UnzipError, Copy(slip, Path.Combine(root, "d/d7"), "1"));
+                Assert.False(File.Exists(Path.Combine(root, "d/escaped.txt")), "an entry leaving the folder is not written");
                 Directory.CreateDirectory(Path.Combine(root, "d5", BuiltinAssetsCopy.TAG_FILE_NAME));   // a folder where the tag goes
                 Assert.Equal(BuiltinAssetsCopy.Error.CreateTagError, Copy(ok, Path.Combine(root, "d5"), "1"));
             }
