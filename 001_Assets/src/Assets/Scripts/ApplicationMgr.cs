@@ -57,6 +57,9 @@ namespace Assets.Scripts
             Singleton<HttpRpcManager>.Instance.SetLogger(Debugs.Log.Net);
             Singleton<SolroRel.Core.Downloader>.Instance.SetLogger(Debugs.Log.Downloader);
             Singleton<SolroRel.Core.Downloader>.Instance.Init(new SolroRel.Downloader.MD5Checksum());
+            // 更新操作的日志目录(须以路径分隔符结尾)
+            SolroRel.Core.OperationMgr.RecordFolder = System.IO.Path.Combine(FileVars.PersistentDataPath, "operations") + "/";
+            System.IO.Directory.CreateDirectory(SolroRel.Core.OperationMgr.RecordFolder);
 
             // The module's OnlineConfigs can be made once a process only, so it outlives UnInit.
             if (!Singleton<OnlineConfigModule>.HasInstance)
@@ -111,6 +114,8 @@ namespace Assets.Scripts
             Singleton<Cyvezo.Common.Platform.PlatformSettings>.DestroyInstance();
             Singleton<Options>.DestroyInstance();
             Singleton<LocalOptions>.DestroyInstance();
+            Singleton<Logicals.ARplay.ARCamera>.DestroyInstance();
+            Singleton<UI.LoadingPicModule>.DestroyInstance();
             base.OnUnInit();
         }
 
