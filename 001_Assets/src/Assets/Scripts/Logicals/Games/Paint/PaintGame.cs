@@ -153,6 +153,7 @@ namespace Assets.Scripts.Logicals.Games.Paint
             }
             m_ar.Stop();
             m_inARMode = false;
+            TimeRestrictionModule.Instance.OnLeaveEntertainment();
 
             // Loading-bar steps run after stopping so the loading screen is hidden only once its
             // progress animation finishes.

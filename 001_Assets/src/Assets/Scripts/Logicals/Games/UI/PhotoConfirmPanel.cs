@@ -228,10 +228,12 @@ namespace Assets.Scripts.Logicals.Games.UI
         Singleton<LoadingPicModule>.Instance.Show(false);
 
         Singleton<AlertModule>.Instance.Show(msg, 2f);
-        // Pops this panel and restarts the camera whether the save worked or not.
+        // Pops this panel, restarts the camera and, as exit does, resumes separation control
+        // whether the save worked or not.
         Singleton<NGUIManager>.Instance.Pop();
 
         Singleton<ARManager>.Instance.Sdk.StartCamera();
+        GameUtils.GetCurrentGame<IARGame>().AR.PauseSeperationControl(false);
     }
 
     /// <summary>
