@@ -115,6 +115,7 @@ namespace Assets.Scripts
             Singleton<Options>.DestroyInstance();
             Singleton<LocalOptions>.DestroyInstance();
             Singleton<Logicals.ARplay.ARCamera>.DestroyInstance();
+            Singleton<UI.LoadingPicModule>.DestroyInstance();
             base.OnUnInit();
         }
 

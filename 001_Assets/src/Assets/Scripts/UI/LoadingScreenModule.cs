@@ -83,7 +83,7 @@ namespace Assets.Scripts.UI
             {
                 return 0f;
             }
-            Log("加载进度 {0}%", Mathf.RoundToInt(progress * 100));
+            LogDebug("加载进度 {0}%", Mathf.RoundToInt(progress * 100));
             return view.SetProgress(progress);
         }
 

@@ -162,6 +162,7 @@ namespace Assets.Scripts.Logicals.Games.TestAR
             Log("需要等待{0}秒进入100%", time);
             yield return new WaitForSeconds(0.1f);
             // The UI is built only after the progress bar reaches 100%.
+            InitUI();
             LoadFinish();
 
             //开启tapToFocus
