@@ -112,6 +112,7 @@ namespace Assets.Scripts.Logicals.Games.CardToPaint
 
             // Pops the scanning panel that was pushed on a successful AR init.
             Singleton<NGUIManager>.Instance.Pop();
+            Singleton<TimeRestrictionModule>.Instance.OnLeaveEntertainment();
         }
 
         protected override void OnUpdate()

@@ -211,7 +211,7 @@ namespace Assets.Scripts.Logicals.Games.Game_Card
             Log("AR启动成功");            
 
             Singleton<NGUIManager>.Instance.Push<CardScanUI>("Prefabs/UI/Card/CardScanUI");
-            
+            Singleton<TimeRestrictionModule>.Instance.OnEnterEntertainment();
 
 			// Events are subscribed only after the AR has started, so tracking events cannot reach
 			// a game whose AR failed.

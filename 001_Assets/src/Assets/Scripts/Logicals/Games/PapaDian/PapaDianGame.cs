@@ -189,6 +189,7 @@ namespace Assets.Scripts.Logicals.Games.PapaDian
             {
                 Log("AR启动成功");
                 Singleton<NGUIManager>.Instance.Push<CardScanUI>("Prefabs/UI/Card/CardScanUI");
+                TimeRestrictionModule.Instance.OnEnterEntertainment();
                 // Tracking events are only listened to after AR is running; UnInit removes them
                 // again.
                 this.SubscribeEvents();
