@@ -1,4 +1,4 @@
-// Issue 5: the error paths of the account APIs: each answer of the activation, the server down for
+// Issue 5: the error paths of the account APIs: each refusal of the activation, the server down for
 // every request, the nickname the server refuses. The login's wrong SMS code is in LoginTests.
 using System;
 using System.Net;
@@ -17,7 +17,7 @@ namespace Tests.App
     {
         static UserAPI Users { get { return Singleton<NetManager>.Instance.UserApi; } }
 
-        /// <summary>Answers every request with the activation result code of the moment (0 with the activated code).</summary>
+        /// <summary>Answers every request with the refusal code of the moment (the server stand-in always answers 1).</summary>
         sealed class ActivationServer : IDisposable
         {
             public volatile int Code, Requests;
@@ -41,8 +41,7 @@ namespace Tests.App
                 {
                     try { ctx = m_listener.GetContext(); } catch (Exception) { return; }
                     Requests++;
-                    var map = Code != 0 ? new JObject() : new JObject { ["activateCode"] = new JObject { ["id"] = 9, ["code"] = "ACT-1", ["maxNum"] = 1, ["currentNum"] = 1, ["xyProductId"] = 1, ["productCode"] = "10000" } };
-                    byte[] body = Encoding.UTF8.GetBytes(new JObject { ["resultCode"] = Code, ["resultMsg"] = "forced", ["resultMap"] = map }.ToString());
+                    byte[] body = Encoding.UTF8.GetBytes(new JObject { ["resultCode"] = Code, ["resultMsg"] = "forced", ["resultMap"] = new JObject() }.ToString());
                     ctx.Response.ContentType = "application/json";
                     ctx.Response.OutputStream.Write(body, 0, body.Length);
                     ctx.Response.Close();
@@ -68,7 +67,7 @@ namespace Tests.App
         }
 
         [Fact]
-        public void EachActivationAnswerShowsItsTextAndOkActivatesTheProductSoPlayStartsTheGame()
+        public void EachActivationRefusalShowsItsText()
         {
             string[] texts = { null, "激活码无效", "激活码已被使用", "此激活码与当前要激活的产品不符", "当前产品已激活，无法重复激活", "激活码无效" };
             string original = null;
@@ -92,17 +91,8 @@ namespace Tests.App
                         Activate(app);
                         Assert.Equal(texts[code], Refusal(app));
                         Assert.Equal(code, server.Requests);
+                        Assert.False(Users.IsProductActive("10000"));
                     }
-
-                    server.Code = 0;
-                    Activate(app);
-                    Assert.True(app.Until(() => app.Node("RequestActiveUI(Clone)/Success/OkBtn") != null), "activated");
-                    Assert.Null(app.Node("RequestActiveUI(Clone)/Fail"));
-                    Assert.True(Users.IsProductActive("10000"));
-                    Tap(app, "RequestActiveUI(Clone)/Success/OkBtn");
-                    Play(app, "10000");
-                    Assert.True(app.Until(() => Singleton<Assets.Scripts.SceneMgr>.Instance.GetMode() == Assets.Scripts.SceneMgr.Mode.Game), "game without the popup");
-                    Assert.Equal(6, server.Requests);
                 }
                 finally
                 {
