@@ -63,10 +63,9 @@ namespace Tests.App
             using (var app = new AppHarness().Start())
             {
                 Assert.True(app.Until(StartupTests.InHub), "hub");
-                // The hub prefab keeps _TestARGameEntryBtn inactive and HubUIPanel never shows it: start the game as its click handler does.
-                Assert.Null(app.Node("_TestARGameEntryBtn"));
                 float bar = 0;   // the loading bar's mark: y 0 = 0 %, y 100 = 100 %
-                GameUtils.StartGame("testAR");
+                Assert.True(app.Until(() => app.Node("HubUI(Clone)/_TestARGameEntryBtn") != null), "test button");
+                app.Do("tap HubUI(Clone)/_TestARGameEntryBtn");
                 Assert.True(app.Until(() =>
                 {
                     var mark = app.Node("_bar/_progress");
