@@ -99,7 +99,7 @@ namespace Host
         {
             var go = EngineHost.FindByPath(path);
             if (go != null) return go;
-            var matches = ActiveNodes().Where(g => ("/" + EngineHost.PathOf(g)).EndsWith("/" + path.Trim('/'))).ToList();
+            var matches = EndingWith(path).ToList();
             if (matches.Count > 1)
             {
                 // Several: the one most recently created wins, as it lies on top.
@@ -138,7 +138,7 @@ namespace Host
         {
             for (int sp = arg.LastIndexOf(' '); sp > 0; sp = arg.LastIndexOf(' ', sp - 1))
             {
-                var go = EngineHost.FindByPath(arg.Substring(0, sp)) ?? FindQuiet(arg.Substring(0, sp));
+                var go = EngineHost.FindByPath(arg.Substring(0, sp)) ?? EndingWith(arg.Substring(0, sp)).LastOrDefault();
                 var input = go != null ? go.GetComponent<UIInput>() : null;
                 if (input == null) continue;
                 input.value = arg.Substring(sp + 1);
@@ -147,9 +147,10 @@ namespace Host
             Out.WriteLine("? no active input in: " + arg);
         }
 
-        GameObject FindQuiet(string path)
+        /// <summary>The active nodes whose path ends with the given path.</summary>
+        static IEnumerable<GameObject> EndingWith(string path)
         {
-            return ActiveNodes().LastOrDefault(g => ("/" + EngineHost.PathOf(g)).EndsWith("/" + path.Trim('/')));
+            return ActiveNodes().Where(g => ("/" + EngineHost.PathOf(g)).EndsWith("/" + path.Trim('/')));
         }
 
         static IEnumerable<GameObject> ActiveNodes()

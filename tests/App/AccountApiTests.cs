@@ -10,6 +10,7 @@ using Cyvezo.Common;
 using Newtonsoft.Json.Linq;
 using Xunit;
 using static Tests.App.LoginTests;
+using static Tests.App.Steps;
 
 namespace Tests.App
 {

@@ -12,6 +12,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
+using static Tests.App.Steps;
 
 namespace Tests.App
 {
@@ -42,14 +43,6 @@ namespace Tests.App
         {
             Steps.OpenProduct(app, code);
             Tap(app, "ProductDetail(Clone)/_play");
-        }
-
-        internal static void SendSms(AppHarness app, string mobile)
-        {
-            int mark = Mark(app);
-            app.Do("type RegisterUI(Clone)/Mobile " + mobile);
-            Tap(app, "RegisterUI(Clone)/SendSmsBtn");
-            Assert.True(app.Until(() => Since(app, mark, "ALERT 短信发送成功!") && Steps.SmsCode(mobile) != null && app.Node("RegisterUI(Clone)/SmsCode") != null), "SMS sent");
         }
 
         /// <summary>A PNG of the QR code of the text, as the camera would see it.</summary>

@@ -43,14 +43,23 @@ namespace Tests.App
             lock (s_sms) { string code; return s_sms.TryGetValue(mobile, out code) ? code : null; }
         }
 
+        /// <summary>In the login view: types the mobile, sends the SMS and waits for its success and the code field.</summary>
+        public static void SendSms(AppHarness app, string mobile)
+        {
+            lock (s_sms) s_sms.Remove(mobile);
+            int mark;
+            lock (app.Log) mark = app.Log.Count;
+            Assert.True(app.Until(() => app.Node("RegisterUI(Clone)/Mobile") != null), "login view");
+            app.Do("type RegisterUI(Clone)/Mobile " + mobile);
+            Assert.Equal("", app.Do("tap RegisterUI(Clone)/SendSmsBtn"));
+            Func<bool> sent = () => { lock (app.Log) return app.Log.FindIndex(mark, l => l.Contains("ALERT 短信发送成功!")) >= 0; };
+            Assert.True(app.Until(() => sent() && SmsCode(mobile) != null && app.Node("RegisterUI(Clone)/SmsCode") != null), "SMS sent");
+        }
+
         /// <summary>Fills the login view: mobile, send, the code the server printed, log on.</summary>
         public static void LogIn(AppHarness app, string mobile = "13800138000")
         {
-            lock (s_sms) s_sms.Remove(mobile);
-            Assert.True(app.Until(() => app.Node("RegisterUI(Clone)/Mobile") != null), "login view");
-            app.Do("type RegisterUI(Clone)/Mobile " + mobile);
-            app.Do("tap SendSmsBtn");
-            Assert.True(app.Until(() => SmsCode(mobile) != null && app.Node("RegisterUI(Clone)/SmsCode") != null), "SMS sent");
+            SendSms(app, mobile);
             app.Do("type RegisterUI(Clone)/SmsCode " + SmsCode(mobile));
             app.Do("tap LogonBtn");
             Assert.True(app.Until(() => Singleton<NetManager>.Instance.AuthApi.HasLogon), "logged on");
