@@ -2,7 +2,8 @@
 // http://127.0.0.1:<port>/ only. RPC paths (`user/registerOrLogin`, …) answer
 // {"resultCode","resultMsg","resultMap"} JSON (Rpcs.cs); `/cdn/<path>` serves the data folder and
 // the packages made from it (Packages.cs). Requests may carry their fields as a form body, a query
-// string or a JSON body. One console line per request.
+// string or a JSON body. One console line per request. `data/files/` holds the sample files of the
+// TestDownloader debug entry.
 // Usage: dotnet run --project stubs/GameServer -- --port <port> [--data <dir>] [--sms-interval <s>]
 using System;
 using System.Collections.Specialized;

@@ -62,7 +62,9 @@ public class UICamera : MonoBehaviour
 
     static void Notify(GameObject go, string message, object arg)
     {
-        if (go != null && go.activeInHierarchy) go.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
+        if (go == null || !go.activeInHierarchy) return;
+        HutongGames.PlayMaker.FsmEventData.FromNGUI(go, arg); // the sender and value an FSM event sent from this message carries
+        go.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
     }
 
     /// <summary>As a ray-cast would: only active objects are hit, and a button switched off with

@@ -23,6 +23,15 @@ namespace HutongGames.PlayMaker
         public float FloatData;
         public UnityEngine.Object ObjectData;
         public Vector2 Vector2Data;
+
+        /// <summary>Stand-in: set by the NGUI stand-in's UICamera before each message it delivers, as an NGUI to
+        /// PlayMaker event proxy does: the sender and the message's value (OnPress/OnSelect bool, OnScroll float,
+        /// OnDrag Vector2, OnDrop the dropped object), so actions of a state entered by that message can read them.</summary>
+        internal static void FromNGUI(GameObject sender, object value)
+        {
+            Fsm.EventData = new FsmEventData { GameObjectData = sender, BoolData = value is bool b && b, FloatData = value is float f ? f : 0f,
+                Vector2Data = value is Vector2 v ? v : Vector2.zero, ObjectData = value as UnityEngine.Object };
+        }
     }
 
     public class FsmState
@@ -183,9 +192,9 @@ namespace HutongGames.PlayMaker
         static Dictionary<string, Type> s_actionTypes;
 
         /// <summary>variables: "name:Type[=value];…" (Type = GameObject, String, Bool, Float, Int, Vector2, Vector3,
-        /// Quaternion, Object, Texture). states: "State:item,item;…" where an item is an action class name (created and
-        /// Reset; "Name(field=value|…)" also sets its fields, see SetFields) or "EVENT>NextState"; the first state is the
-        /// start state; state "*" holds global transitions.</summary>
+        /// Quaternion, Object, Texture; value as in Value). states: "State:item,item;…" where an item is an action class
+        /// name (created and Reset; "Name(field=value|…)" also sets its fields, see SetFields) or "EVENT>NextState"; the
+        /// first state is the start state; state "*" holds global transitions.</summary>
         internal void Load(string variables, string states)
         {
             foreach (var part in Split(variables, ';'))
@@ -199,7 +208,7 @@ namespace HutongGames.PlayMaker
                 var v = (NamedVariable)Activator.CreateInstance(type);
                 v.Name = name; v.UseVariable = true;
                 if (e >= 0)
-                    try { v.RawValue = rest.Substring(e + 1).Trim(); }
+                    try { v.RawValue = Literal(rest.Substring(e + 1).Trim(), v.ValueType, null); }
                     catch (Exception ex) { Debug.LogError(Path + ": bad value for " + name + ": " + ex.Message); }
                 Variables.Bind(v);
             }
@@ -212,30 +221,30 @@ namespace HutongGames.PlayMaker
                 if (c < 0) continue;
                 foreach (var item in Split(part.Substring(c + 1), ','))
                 {
-                    int g = item.IndexOf('>');
-                    if (g >= 0)
+                    int g = item.IndexOf('>'), paren = item.IndexOf('(');
+                    if (g >= 0 && (paren < 0 || g < paren))
                     {
                         string evt = item.Substring(0, g).Trim(), to = item.Substring(g + 1).Trim();
                         if (global) AddGlobalTransition(evt, to); else s.AddTransition(evt, to);
                     }
                     else if (!global)
                     {
-                        int paren = item.IndexOf('(');
                         var type = ActionType(paren < 0 ? item : item.Substring(0, paren).Trim());
                         if (type == null) { Debug.LogError(Path + ": unknown action " + item); continue; }
                         var a = (FsmStateAction)Activator.CreateInstance(type);
                         a.Reset();
-                        if (paren >= 0) SetFields(a, item.Substring(paren + 1).TrimEnd(')'));
+                        if (paren >= 0) SetFields(a, item.Substring(paren + 1, item.LastIndexOf(')') - paren - 1));
                         s.Actions.Add(a);
                     }
                 }
             }
         }
 
-        /// <summary>"field=value|a.b=value": sets public fields of an action (nested objects are created; an Fsm*
-        /// field gets a new variable holding the value).</summary>
+        /// <summary>"field=value|a.b=value": sets public fields (or properties) of an action (nested objects are
+        /// created); the value is read by Value.</summary>
         void SetFields(object action, string assignments)
         {
+            const BindingFlags pub = BindingFlags.Instance | BindingFlags.Public;
             foreach (var part in Split(assignments, '|'))
             {
                 int e = part.IndexOf('=');
@@ -246,25 +255,86 @@ namespace HutongGames.PlayMaker
                     object target = action;
                     for (int i = 0; i < path.Length; i++)
                     {
-                        var f = target.GetType().GetField(path[i], BindingFlags.Instance | BindingFlags.Public) ?? throw new MissingFieldException(target.GetType().Name, path[i]);
-                        if (i < path.Length - 1)
-                        {
-                            var inner = f.GetValue(target) ?? Activator.CreateInstance(f.FieldType);
-                            f.SetValue(target, inner); target = inner; continue;
-                        }
-                        var t = f.FieldType;
-                        if (typeof(NamedVariable).IsAssignableFrom(t)) { var v = (NamedVariable)Activator.CreateInstance(t); v.RawValue = value; f.SetValue(target, v); }
-                        else f.SetValue(target, t.IsEnum ? Enum.Parse(t, value, true) : Convert.ChangeType(value, t, CultureInfo.InvariantCulture));
+                        var f = target.GetType().GetField(path[i], pub);
+                        var p = f == null ? target.GetType().GetProperty(path[i], pub) : null;
+                        if (f == null && p == null) throw new MissingFieldException(target.GetType().Name, path[i]);
+                        var t = f != null ? f.FieldType : p.PropertyType;
+                        object v;
+                        if (i < path.Length - 1) { v = (f != null ? f.GetValue(target) : p.GetValue(target)) ?? Activator.CreateInstance(t); }
+                        else v = Value(value, t, (MemberInfo)f ?? p);
+                        if (f != null) f.SetValue(target, v); else p.SetValue(target, v);
+                        target = v;
                     }
                 }
                 catch (Exception ex) { Debug.LogError(Path + ": bad action field " + part + ": " + ex.Message); }
             }
         }
 
+        /// <summary>A field value: "[a,b]" for an array; "$name" names an FSM variable (an Fsm* field is bound to it,
+        /// an FsmOwnerDefault specifies that GameObject variable, an FsmVar refers to it); an FsmEvent is its name;
+        /// else an Fsm* field gets a new variable holding the literal (see Literal).</summary>
+        static object Value(string s, Type t, MemberInfo member)
+        {
+            if (t.IsArray)
+            {
+                var items = new List<string>(Split(s.StartsWith("[") && s.EndsWith("]") ? s.Substring(1, s.Length - 2) : s, ','));
+                var arr = Array.CreateInstance(t.GetElementType(), items.Count);
+                for (int i = 0; i < items.Count; i++) arr.SetValue(Value(items[i], t.GetElementType(), member), i);
+                return arr;
+            }
+            bool isVar = s.StartsWith("$");
+            if (t == typeof(FsmEvent)) return new FsmEvent(s);
+            if (t == typeof(FsmVar)) return isVar ? new FsmVar { variableName = s.Substring(1) } : new FsmVar(new FsmString { Value = s });
+            if (t == typeof(FsmOwnerDefault))
+                return new FsmOwnerDefault { OwnerOption = OwnerDefaultOption.SpecifyGameObject, GameObject = (FsmGameObject)Value(s, typeof(FsmGameObject), member) };
+            if (!typeof(NamedVariable).IsAssignableFrom(t)) return Literal(s, t, null);
+            if (isVar) return (NamedVariable)Activator.CreateInstance(t, s.Substring(1));
+            var v = (NamedVariable)Activator.CreateInstance(t);
+            v.RawValue = Literal(s, v.ValueType, member?.GetCustomAttribute<ObjectTypeAttribute>()?.ObjectType);
+            return v;
+        }
+
+        /// <summary>A literal: number, bool, string (quotes optional), enum name, (x,y[,z]) vector, (x,y,z) Euler
+        /// angles for a Quaternion; an asset (texture, clip…) is a Resources path.</summary>
+        static object Literal(string s, Type t, Type objectType)
+        {
+            var inv = CultureInfo.InvariantCulture;
+            if (s.Length > 1 && s[0] == '"' && s[s.Length - 1] == '"') s = s.Substring(1, s.Length - 2);
+            if (t == typeof(string) || t == typeof(object)) return s;
+            if (t.IsEnum) return Enum.Parse(t, s, true);
+            if (t == typeof(Vector2) || t == typeof(Vector3) || t == typeof(Quaternion))
+            {
+                var f = Array.ConvertAll(s.Trim('(', ')').Split(','), x => float.Parse(x.Trim(), inv));
+                if (t == typeof(Vector2)) return new Vector2(f[0], f[1]);
+                var v = new Vector3(f[0], f[1], f.Length > 2 ? f[2] : 0f);
+                return t == typeof(Vector3) ? v : (object)Quaternion.Euler(v.x, v.y, v.z);
+            }
+            if (typeof(UnityEngine.Object).IsAssignableFrom(t))
+            {
+                if (t == typeof(GameObject)) throw new FormatException("a GameObject comes from a variable ($name)");
+                return Resources.Load(s, objectType ?? t) ?? throw new FormatException("no asset " + s);
+            }
+            return Convert.ChangeType(s, t, inv);
+        }
+
+        /// <summary>Splits at sep outside (), [] and quotes.</summary>
         static IEnumerable<string> Split(string s, char sep)
         {
             if (string.IsNullOrEmpty(s)) yield break;
-            foreach (var p in s.Split(sep)) if (p.Trim().Length > 0) yield return p.Trim();
+            int depth = 0, from = 0; bool q = false;
+            for (int i = 0; i <= s.Length; i++)
+            {
+                char c = i < s.Length ? s[i] : sep;
+                if (c == '"') q = !q;
+                else if (!q && (c == '(' || c == '[')) depth++;
+                else if (!q && (c == ')' || c == ']')) depth--;
+                else if (c == sep && (i == s.Length || depth == 0 && !q))
+                {
+                    var p = s.Substring(from, i - from).Trim();
+                    if (p.Length > 0) yield return p;
+                    from = i + 1;
+                }
+            }
         }
 
         static Type ActionType(string name)

@@ -18,6 +18,7 @@ namespace HutongGames.PlayMaker
         /// <summary>Set to "use a variable" but none chosen: what PlayMaker shows as None.</summary>
         public bool IsNone => UseVariable && string.IsNullOrEmpty(Name);
         public virtual object RawValue { get => null; set { } }
+        internal virtual Type ValueType => typeof(object);
         public NamedVariable() { }
         public NamedVariable(string name) { Name = name; UseVariable = !string.IsNullOrEmpty(name); }
         public override string ToString() => Convert.ToString(RawValue, CultureInfo.InvariantCulture) ?? "";
@@ -32,6 +33,7 @@ namespace HutongGames.PlayMaker
             get => Value;
             set => Value = value is T t ? t : value == null || value is UnityEngine.Object ? default : (T)Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture);
         }
+        internal override Type ValueType => typeof(T);
         protected FsmValue() { }
         protected FsmValue(string name) : base(name) { }
     }

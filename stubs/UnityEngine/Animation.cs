@@ -1,6 +1,12 @@
-// Stand-in for Unity's animation types (the engine is not available here): Animator keeps its parameters and the state
-// the code plays (time from game time, length from a clip of the state's name or 1 s); legacy Animation keeps clip
-// states; AnimationCurve evaluates its keys; ParticleSystem keeps play state. Nothing moves.
+// Stand-in for Unity's animation types (the engine is not available here). Clips (`.anim`) and Animator controllers
+// (`.controller`) are plain text read by Resources and asset bundles (AnimationClip/RuntimeAnimatorController.FromText).
+// Animator: enters the controller's default state on enable; each frame (after Update) its state time advances by
+// deltaTime*speed, the clip events passed are sent to the object's receivers (parameter: the AnimationEvent, its string
+// or its int), OnStateUpdate, then trigger and exit-time transitions; StateMachineBehaviours (own instances per
+// Animator) get OnStateEnter/Update/Exit; Play/CrossFade switch states (a cross-fade lasts a fraction of the current
+// state's length). Legacy Animation keeps clip states on game time and fires their clips' events the same way. Logs
+// `ANIM <go> <state>` on every state entered, `ANIMEVT <go> <clip> <function> <string>` on every event. AnimationCurve
+// evaluates its keys; ParticleSystem keeps play state. Nothing moves.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -65,20 +71,160 @@ namespace UnityEngine
         public bool isFiredByAnimator { get; internal set; }
     }
 
+    /// <summary>Reading of the plain animation assets and delivery of clip events.</summary>
+    internal static class AnimText
+    {
+        /// <summary>The words of a line up to a `#` comment; "quoted strings" and [..]/(..) groups stay one word.</summary>
+        internal static List<string> Words(string line)
+        {
+            var l = new List<string>(); var sb = new System.Text.StringBuilder(); bool q = false; int d = 0;
+            foreach (char c in line)
+            {
+                if (!q && d == 0 && c == '#') break;
+                if (c == '"') q = !q; else if (!q && (c == '[' || c == '(')) d++; else if (!q && (c == ']' || c == ')') && d > 0) d--;
+                if (char.IsWhiteSpace(c) && !q && d == 0) { if (sb.Length > 0) { l.Add(sb.ToString()); sb.Clear(); } } else sb.Append(c);
+            }
+            if (sb.Length > 0) l.Add(sb.ToString());
+            return l;
+        }
+        internal static string Unquote(string s) => s.Length >= 2 && s[0] == '"' && s[s.Length - 1] == '"' ? s.Substring(1, s.Length - 2) : s;
+        internal static float Num(string s) => float.Parse(s, System.Globalization.CultureInfo.InvariantCulture);
+        internal static void Err(string src, int line, string msg) => Debug.LogError("Animation asset " + src + "(" + line + "): " + msg);
+
+        /// <summary>Sends a clip event to the receivers of that name on the object (as Unity does) and logs it.</summary>
+        internal static void Fire(GameObject g, AnimationClip clip, AnimationEvent proto, AnimationState legacy, AnimatorStateInfo info)
+        {
+            var e = new AnimationEvent { functionName = proto.functionName, stringParameter = proto.stringParameter, intParameter = proto.intParameter, time = proto.time, animationState = legacy };
+            if (legacy == null) { e.isFiredByAnimator = true; e.animatorStateInfo = info; e.animatorClipInfo = new AnimatorClipInfo { m_clip = clip, m_weight = 1f }; }
+            Debug.Log("ANIMEVT " + g.name + " " + clip.name + " " + e.functionName + " " + e.stringParameter);
+            bool any = false;
+            foreach (var c in g.m_components.ToArray())
+            {
+                if (!(c is MonoBehaviour mb) || c.m_destroyed) continue;
+                var m = LifeCycle.FindMessage(c.GetType(), e.functionName, 1); if (m == null) continue;
+                var ps = m.GetParameters(); var pt = ps.Length == 1 ? ps[0].ParameterType : null; any = true;
+                object arg = pt == null ? null : pt.IsInstanceOfType(e) ? e : pt == typeof(string) ? e.stringParameter : pt == typeof(int) ? e.intParameter
+                    : pt == typeof(float) ? (object)0f : pt.IsValueType ? Activator.CreateInstance(pt) : null;
+                Engine.Call(mb, m, arg, pt != null);
+            }
+            if (!any) Debug.LogWarning("'" + g.name + "' AnimationEvent '" + e.functionName + "' on clip '" + clip.name + "' has no receiver!");
+        }
+        /// <summary>Fires the clip's events whose time lies in (from, to] of the state's own time (wrapped for looping clips).</summary>
+        internal static void FireBetween(GameObject g, AnimationClip clip, float from, float to, bool loop, AnimationState legacy, Func<AnimatorStateInfo> info, Func<bool> alive)
+        {
+            if (clip == null || clip.m_events.Count == 0 || to <= from) return;
+            float len = clip.length;
+            foreach (var ev in clip.m_events.ToArray())
+            {
+                if (loop && len > 0f)
+                    for (double k = Math.Max(0, Math.Floor((from - ev.time) / len) + 1); ev.time + k * len <= to && alive(); k++) Fire(g, clip, ev, legacy, info());
+                else if (from < ev.time && ev.time <= to && alive()) Fire(g, clip, ev, legacy, info());
+            }
+        }
+        internal static bool Loops(AnimationClip c, WrapMode w) => w == WrapMode.Loop || w == WrapMode.PingPong || c != null && (c.wrapMode == WrapMode.Loop || c.wrapMode == WrapMode.PingPong) && w == WrapMode.Default;
+
+        /// <summary>Animation step of a frame (after Update, before LateUpdate): every active Animator and legacy Animation.</summary>
+        internal static void Tick(List<Component> comps)
+        {
+            foreach (var c in comps.ToArray())
+            {
+                if (c.m_destroyed || !(c is Behaviour b) || !b.isActiveAndEnabled) continue;
+                if (c is Animator a) a.Tick(Time.deltaTime); else if (c is Animation an) an.Tick();
+            }
+        }
+    }
+
     public sealed class AnimationClip : Object
     {
         public float length = 1f, frameRate = 30f;
         public WrapMode wrapMode;
         public bool legacy;
-        [NonSerialized] List<AnimationEvent> m_events = new List<AnimationEvent>();
+        [NonSerialized] internal List<AnimationEvent> m_events = new List<AnimationEvent>();
         public AnimationEvent[] events { get => m_events.ToArray(); set => m_events = new List<AnimationEvent>(value ?? new AnimationEvent[0]); }
         public void SampleAnimation(GameObject go, float time) { }
+
+        /// <summary>`length <s>`, `wrap <WrapMode>`, `event <time> <function> ["string" [int]]` lines; `#` comments.</summary>
+        internal static AnimationClip FromText(string text, string name, string source)
+        {
+            var clip = new AnimationClip { name = name }; var lines = text.Replace("\r\n", "\n").Split('\n');
+            for (int i = 0; i < lines.Length; i++)
+            {
+                var w = AnimText.Words(lines[i]); if (w.Count == 0) continue;
+                try
+                {
+                    if (w[0] == "length" && w.Count == 2) clip.length = AnimText.Num(w[1]);
+                    else if (w[0] == "wrap" && w.Count == 2) clip.wrapMode = (WrapMode)Enum.Parse(typeof(WrapMode), w[1], true);
+                    else if (w[0] == "event" && w.Count >= 3 && w.Count <= 5)
+                        clip.m_events.Add(new AnimationEvent { time = AnimText.Num(w[1]), functionName = w[2], stringParameter = w.Count > 3 ? AnimText.Unquote(w[3]) : "", intParameter = w.Count > 4 ? int.Parse(w[4]) : 0 });
+                    else AnimText.Err(source, i + 1, "expected `length <s>`, `wrap <mode>` or `event <time> <function> [\"string\" [int]]`");
+                }
+                catch (FormatException e) { AnimText.Err(source, i + 1, e.Message); }
+                catch (ArgumentException e) { AnimText.Err(source, i + 1, e.Message); }
+            }
+            clip.m_events.Sort((a, b) => a.time.CompareTo(b.time));
+            return clip;
+        }
     }
 
     public class RuntimeAnimatorController : Object
     {
+        internal sealed class State { public string name; public AnimationClip clip; public readonly List<(Type type, List<string> fields, string src, int line)> behaviours = new List<(Type, List<string>, string, int)>(); }
+        internal sealed class Transition { public string from, to, trigger; }
         [NonSerialized] internal AnimationClip[] m_clips = new AnimationClip[0];
+        [NonSerialized] internal List<State> m_states = new List<State>();
+        [NonSerialized] internal List<Transition> m_transitions = new List<Transition>();
         public AnimationClip[] animationClips => (AnimationClip[])m_clips.Clone();
+        internal State StateOf(string name) => m_states.Find(s => s.name == name);
+
+        /// <summary>`state <name> [clip path]` (the first is the default), indented `behaviour <class> field=value…` under a
+        /// state, `transition <from> <to> [trigger=<name>]` (no trigger: at the end of the from state's clip).</summary>
+        internal static RuntimeAnimatorController FromText(string text, string name, string source)
+        {
+            var rc = new RuntimeAnimatorController { name = name }; var lines = text.Replace("\r\n", "\n").Split('\n'); var clips = new List<AnimationClip>();
+            for (int i = 0; i < lines.Length; i++)
+            {
+                var w = AnimText.Words(lines[i]); if (w.Count == 0) continue;
+                if (w[0] == "state" && (w.Count == 2 || w.Count == 3))
+                {
+                    var st = new State { name = AnimText.Unquote(w[1]) };
+                    if (w.Count == 3 && (st.clip = Resources.Load<AnimationClip>(AnimText.Unquote(w[2]))) != null && !clips.Contains(st.clip)) clips.Add(st.clip);
+                    rc.m_states.Add(st);
+                }
+                else if (w[0] == "behaviour" && w.Count >= 2 && rc.m_states.Count > 0)
+                {
+                    var t = BehaviourType(w[1]);
+                    if (t == null) AnimText.Err(source, i + 1, "no StateMachineBehaviour class '" + w[1] + "'");
+                    else rc.m_states[rc.m_states.Count - 1].behaviours.Add((t, w.GetRange(2, w.Count - 2), source, i + 1));
+                }
+                else if (w[0] == "transition" && (w.Count == 3 || w.Count == 4 && w[3].StartsWith("trigger=")))
+                    rc.m_transitions.Add(new Transition { from = AnimText.Unquote(w[1]), to = AnimText.Unquote(w[2]), trigger = w.Count == 4 ? AnimText.Unquote(w[3].Substring(8)) : null });
+                else AnimText.Err(source, i + 1, "expected `state <name> [clip]`, `behaviour <class> field=value…` under a state or `transition <from> <to> [trigger=<name>]`");
+            }
+            rc.m_clips = clips.ToArray();
+            return rc;
+        }
+        static Type BehaviourType(string n)
+        {
+            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                Type[] ts; try { ts = asm.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException e) { ts = e.Types; }
+                foreach (var t in ts) if (t != null && (t.Name == n || t.FullName == n) && typeof(StateMachineBehaviour).IsAssignableFrom(t) && !t.IsAbstract) return t;
+            }
+            return null;
+        }
+        internal static StateMachineBehaviour NewBehaviour((Type type, List<string> fields, string src, int line) d)
+        {
+            var b = (StateMachineBehaviour)Engine.NewInstance(d.type);
+            foreach (var fv in d.fields)
+            {
+                int eq = fv.IndexOf('='); System.Reflection.FieldInfo f = null;
+                for (var k = d.type; eq > 0 && k != null && f == null; k = k.BaseType) f = k.GetField(fv.Substring(0, eq), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+                if (f == null) { AnimText.Err(d.src, d.line, "no field '" + fv + "' on " + d.type.Name); continue; }
+                try { f.SetValue(b, PrefabReader.Convert(null, fv.Substring(eq + 1), f.FieldType)); }
+                catch (Exception e) { AnimText.Err(d.src, d.line, fv + ": " + e.Message); }
+            }
+            return b;
+        }
     }
 
     public struct AnimatorClipInfo
@@ -108,10 +254,18 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        public RuntimeAnimatorController runtimeAnimatorController;
+        [SerializeField] RuntimeAnimatorController m_Controller;
+        /// <summary>Setting another controller drops the state; an active Animator enters the new default state.</summary>
+        public RuntimeAnimatorController runtimeAnimatorController
+        {
+            get => m_Controller;
+            set { if (ReferenceEquals(m_Controller, value)) return; m_Controller = value; m_cur = m_next = null; m_behaviours = null; if (isActiveAndEnabled) OnEngineEnableChanged(true); }
+        }
         public float speed = 1f;
         [NonSerialized] readonly Dictionary<int, object> m_params = new Dictionary<int, object>();
-        [NonSerialized] string m_state = "", m_next; [NonSerialized] double m_stateStart, m_fadeEnd;
+        sealed class Playing { public string name; public AnimationClip clip; public float time, from; }
+        [NonSerialized] Playing m_cur, m_next; [NonSerialized] float m_fade, m_fadeLen;
+        [NonSerialized] Dictionary<string, StateMachineBehaviour[]> m_behaviours;
 
         static readonly Dictionary<int, string> s_names = new Dictionary<int, string>();
         /// <summary>CRC32 of the name; the names hashed are remembered so a state played by hash keeps its name.</summary>
@@ -123,31 +277,87 @@ namespace UnityEngine
             return h;
         }
         static string NameOf(int hash) { string n; lock (s_names) if (!s_names.TryGetValue(hash, out n)) n = "#" + hash; return n.StartsWith("Base Layer.") ? n.Substring(11) : n; }
-        float LengthOf(string state)
+        /// <summary>The state's clip, else the controller's clip named like the state.</summary>
+        AnimationClip ClipOf(string state)
         {
-            if (runtimeAnimatorController != null) foreach (var c in runtimeAnimatorController.m_clips) if (c != null && c.name == state) return c.length;
-            return 1f;
+            var rc = runtimeAnimatorController; if (rc == null) return null;
+            var st = rc.StateOf(state); if (st?.clip != null) return st.clip;
+            foreach (var c in rc.m_clips) if (c != null && c.name == state) return c;
+            return null;
         }
-        AnimatorStateInfo Info(string state, double start) => new AnimatorStateInfo { m_name = state ?? "", m_time = (float)((Time.s_time - start) * speed), m_length = LengthOf(state), m_speed = speed };
-        bool FadeDone() { if (m_next != null && Time.s_time >= m_fadeEnd) { m_state = m_next; m_next = null; m_stateStart = m_fadeEnd; } return m_next == null; }
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { FadeDone(); return Info(m_state, m_stateStart); }
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => FadeDone() ? default : Info(m_next, m_fadeEnd);
-        public bool IsInTransition(int layerIndex) => !FadeDone();
+        static float Len(Playing p) => p.clip != null ? p.clip.length : 1f;
+        AnimatorStateInfo Info(Playing p) => p == null ? new AnimatorStateInfo { m_name = "", m_length = 1f, m_speed = speed }
+            : new AnimatorStateInfo { m_name = p.name, m_time = p.time, m_length = Len(p), m_speed = speed, m_loop = AnimText.Loops(p.clip, WrapMode.Default) };
+        StateMachineBehaviour[] Behaviours(string state)
+        {
+            var st = runtimeAnimatorController?.StateOf(state); if (st == null || st.behaviours.Count == 0) return Array.Empty<StateMachineBehaviour>();
+            m_behaviours ??= new Dictionary<string, StateMachineBehaviour[]>();
+            if (!m_behaviours.TryGetValue(state, out var bs)) m_behaviours[state] = bs = st.behaviours.ConvertAll(RuntimeAnimatorController.NewBehaviour).ToArray();
+            return bs;
+        }
+        void Notify(Playing p, int which)
+        {
+            foreach (var b in Behaviours(p.name))
+                try { if (which == 0) b.OnStateEnter(this, Info(p), 0); else if (which == 1) b.OnStateUpdate(this, Info(p), 0); else b.OnStateExit(this, Info(p), 0); }
+                catch (Exception e) { Debug.LogException(e, this); if (EngineHost.ThrowOnException) throw; }
+        }
+        Playing Enter(string state, float normalizedTime)
+        {
+            var p = new Playing { name = state ?? "", clip = ClipOf(state) };
+            p.time = (float.IsInfinity(normalizedTime) ? 0f : normalizedTime) * Len(p); p.from = p.time - 1e-5f;
+            Debug.Log("ANIM " + name + " " + p.name);
+            return p;
+        }
+        void Switch(string state, float normalizedTime)
+        {
+            var old = m_cur; m_next = null;
+            m_cur = Enter(state, normalizedTime);
+            if (old != null) Notify(old, 2);
+            Notify(m_cur, 0);
+        }
+        internal override bool EngineTracked => true;
+        internal override void OnEngineEnableChanged(bool on)
+        {
+            if (!on) { m_cur = m_next = null; return; }
+            var rc = runtimeAnimatorController;
+            if (m_cur == null && rc != null && rc.m_states.Count > 0) Switch(rc.m_states[0].name, 0f);
+        }
+        /// <summary>One frame: state time, clip events, behaviours' OnStateUpdate, the end of a cross-fade, transitions.</summary>
+        internal void Tick(float dt)
+        {
+            if (m_cur == null) return;
+            float d = dt * speed;
+            foreach (var p in m_next == null ? new[] { m_cur } : new[] { m_cur, m_next })
+            {
+                float from = p.from; p.time += d; p.from = p.time;
+                AnimText.FireBetween(gameObject, p.clip, from, p.time, AnimText.Loops(p.clip, WrapMode.Default), null, () => Info(p), () => isActiveAndEnabled);
+            }
+            if (m_cur == null) return;
+            if (m_next != null && (m_fade += d) >= m_fadeLen) { var old = m_cur; m_cur = m_next; m_next = null; Notify(old, 2); }
+            Notify(m_cur, 1);
+            var rc = runtimeAnimatorController; if (rc == null || m_next != null || m_cur == null) return;
+            foreach (var t in rc.m_transitions)
+                if (t.from == m_cur.name && t.trigger != null && m_params.TryGetValue(StringToHash(t.trigger), out var v) && v is bool b && b)
+                { m_params.Remove(StringToHash(t.trigger)); Switch(t.to, 0f); return; }
+            foreach (var t in rc.m_transitions)
+                if (t.from == m_cur.name && t.trigger == null && m_cur.time >= Len(m_cur)) { Switch(t.to, 0f); return; }
+        }
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => Info(m_cur);
+        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => m_next == null ? default : Info(m_next);
+        public bool IsInTransition(int layerIndex) => m_next != null;
         public void Play(string stateName) => Play(stateName, -1, 0f);
         public void Play(string stateName, int layer) => Play(stateName, layer, 0f);
-        public void Play(string stateName, int layer, float normalizedTime)
-        {
-            m_state = stateName; m_next = null;
-            m_stateStart = Time.s_time - (float.IsInfinity(normalizedTime) ? 0f : normalizedTime) * LengthOf(stateName) / Math.Max(0.0001f, speed);
-        }
+        public void Play(string stateName, int layer, float normalizedTime) => Switch(stateName, normalizedTime);
         public void CrossFade(string stateName, float transitionDuration) => CrossFade(stateName, transitionDuration, -1, 0f);
         public void CrossFade(int stateNameHash, float transitionDuration) => CrossFade(NameOf(stateNameHash), transitionDuration, -1, 0f);
         public void CrossFade(string stateName, float transitionDuration, int layer) => CrossFade(stateName, transitionDuration, layer, 0f);
+        /// <summary>The next state starts now (OnStateEnter); the current one leaves after transitionDuration × its length.</summary>
         public void CrossFade(string stateName, float transitionDuration, int layer, float normalizedTime)
         {
-            FadeDone();
-            if (transitionDuration <= 0f || string.IsNullOrEmpty(m_state)) { Play(stateName, layer, normalizedTime); return; }
-            m_next = stateName; m_fadeEnd = Time.s_time + transitionDuration * LengthOf(m_state);
+            if (transitionDuration <= 0f || m_cur == null) { Play(stateName, layer, normalizedTime); return; }
+            if (m_next != null) { var old = m_cur; m_cur = m_next; Notify(old, 2); }
+            m_next = Enter(stateName, normalizedTime); m_fade = 0f; m_fadeLen = transitionDuration * Len(m_cur);
+            Notify(m_next, 0);
         }
         public void SetTrigger(string name) => m_params[StringToHash(name)] = true;
         public void SetTrigger(int id) => m_params[id] = true;
@@ -161,22 +371,24 @@ namespace UnityEngine
 
     public sealed class AnimationState
     {
-        internal Animation m_owner; internal double m_start = -1; internal float m_pausedTime;
+        internal Animation m_owner; internal double m_start = -1; internal float m_pausedTime, m_from;
         public AnimationClip clip { get; internal set; }
         public string name { get; set; }
         public float speed { get; set; } = 1f;
         public float weight { get; set; } = 1f;
         public WrapMode wrapMode { get; set; }
         public float length => clip != null ? clip.length : 0f;
+        internal bool Ends => wrapMode == WrapMode.Once || wrapMode == WrapMode.Default;
         public bool enabled
         {
-            get { if (m_start < 0) return false; if ((wrapMode == WrapMode.Once || wrapMode == WrapMode.Default) && time >= length) { m_start = -1; return false; } return true; }
-            set { if (value && m_start < 0) m_start = Time.s_time; else if (!value) m_start = -1; }
+            get { if (m_start < 0) return false; if (Ends && time >= length) { m_start = -1; return false; } return true; }
+            set { if (value && m_start < 0) Start(0f); else if (!value) m_start = -1; }
         }
+        internal void Start(float at) { m_start = Time.s_time - at / Math.Max(0.0001f, speed); m_from = at - 1e-5f; }
         public float time
         {
             get => m_start < 0 ? m_pausedTime : (float)((Time.s_time - m_start) * speed);
-            set { if (m_start >= 0) m_start = Time.s_time - value / Math.Max(0.0001f, speed); else m_pausedTime = value; }
+            set { if (m_start >= 0) Start(value); else m_pausedTime = value; }
         }
         public float normalizedTime { get => length > 0 ? time / length : 0f; set => time = value * length; }
         [System.NonSerialized] internal List<Transform> m_mixing = new List<Transform>();
@@ -215,7 +427,7 @@ namespace UnityEngine
         {
             var st = this[animation]; if (st == null) return false;
             foreach (var s in States.Values) if (s != st) s.enabled = false;
-            st.m_start = Time.s_time; return true;
+            st.Start(0f); return true;
         }
         public void CrossFade(string animation) => Play(animation);
         public void CrossFade(string animation, float fadeLength) => Play(animation);
@@ -226,6 +438,17 @@ namespace UnityEngine
         public IEnumerator GetEnumerator() => new List<AnimationState>(States.Values).GetEnumerator();
         internal override bool EngineTracked => true;
         internal override void OnEngineEnableChanged(bool on) { if (on && playAutomatically && clip != null) Play(); }
+        /// <summary>One frame: each playing state fires its clip's events passed since the last frame; a Once state ends.</summary>
+        internal void Tick()
+        {
+            foreach (var s in new List<AnimationState>(States.Values))
+            {
+                if (s.m_start < 0) continue;
+                float from = s.m_from, to = s.time; s.m_from = to;
+                AnimText.FireBetween(gameObject, s.clip, from, to, AnimText.Loops(s.clip, s.wrapMode), s, () => default, () => isActiveAndEnabled && s.m_start >= 0);
+                if (s.Ends && s.time >= s.length) s.m_start = -1;
+            }
+        }
     }
 
     public sealed class ParticleSystem : Component

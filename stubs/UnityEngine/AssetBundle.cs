@@ -1,6 +1,7 @@
 // Stand-in for Unity's UnityEngine.AssetBundle/AssetBundleManifest (the engine is not available here): a bundle file is
 // plain text whose first line is `asset <name> <kind>` (kind: prefab, text, manifest, material (a line `shader <name>`),
-// or an art kind such as texture, audio, shader, sprite -> blank placeholder) and whose remaining lines are the asset (prefab text / text /
+// animation (.anim text), controller (.controller text), or an art kind such as texture, audio, shader, sprite -> blank
+// placeholder) and whose remaining lines are the asset (prefab text / text /
 // manifest lines `bundle: dep dep`).
 using System;
 using System.Collections.Generic;
@@ -50,11 +51,13 @@ namespace UnityEngine
                     case "text": case "bytes": m_asset = new TextAsset(Encoding.UTF8.GetBytes(m_body), m_assetName); break;
                     case "manifest": m_asset = new AssetBundleManifest(m_body) { name = "AssetBundleManifest" }; break;
                     case "material": m_asset = Material.FromText(m_body, m_assetName); break;
+                    case "animation": case "animationclip": m_asset = AnimationClip.FromText(m_body, m_assetName, m_source); break;
+                    case "controller": case "animatorcontroller": m_asset = RuntimeAnimatorController.FromText(m_body, m_assetName, m_source); break;
                     default:
                         var t = m_kind switch
                         {
-                            "texture" or "texture2d" or "image" => typeof(Texture2D), "audio" or "audioclip" => typeof(AudioClip),                             "shader" => typeof(Shader), "sprite" => typeof(Sprite), "animation" or "animationclip" => typeof(AnimationClip),
-                            "controller" or "animatorcontroller" => typeof(RuntimeAnimatorController), "font" => typeof(Font), _ => null
+                            "texture" or "texture2d" or "image" => typeof(Texture2D), "audio" or "audioclip" => typeof(AudioClip),
+                            "shader" => typeof(Shader), "sprite" => typeof(Sprite), "font" => typeof(Font), _ => null
                         };
                         if (t == null) { Debug.LogError("AssetBundle " + m_source + ": unknown asset kind '" + m_kind + "'"); return null; }
                         m_asset = Resources.Placeholder(t, m_assetName); break;

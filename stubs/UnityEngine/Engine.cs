@@ -1,6 +1,7 @@
 // Stand-in for Unity's native engine core (the engine is not available here): scene roots, component creation,
 // the MonoBehaviour life cycle (found by reflection, cached per type), activation, Destroy, Instantiate (deep copy
-// of serialized fields with references remapped), coroutines, Invoke, SendMessage and the frame loop run by EngineHost.
+// of serialized fields with references remapped), coroutines, Invoke, SendMessage and the frame loop run by EngineHost
+// (the animation step comes after the coroutines, before LateUpdate).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -519,7 +520,7 @@ namespace UnityEngine
                 while (Time.s_fixedTime + Time.fixedDeltaTime <= Time.s_time + 1e-6) { Time.s_fixedTime += Time.fixedDeltaTime; Time.s_inFixed = true; CallAll(l => l.FixedUpdate); Time.s_inFixed = false; }
                 RunStarts();
                 s_phase = 2; CallAll(l => l.Update);
-                s_phase = 3; RunInvokes(); RunCoroutines(false);
+                s_phase = 3; RunInvokes(); RunCoroutines(false); AnimText.Tick(s_engineComps);
                 s_phase = 4; CallAll(l => l.LateUpdate);
                 s_phase = 5; GUI.BeginPass(); CallAll(l => l.OnGUI); GUI.EndPass();
                 s_phase = 6; RunCoroutines(true);

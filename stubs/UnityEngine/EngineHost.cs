@@ -103,6 +103,9 @@ namespace UnityEngine
         public static void Pause(bool paused) => Engine.Broadcast(l => l.OnApplicationPause, paused, true);
         public static void Focus(bool focused) => Engine.Broadcast(l => l.OnApplicationFocus, focused, true);
 
+        /// <summary>Reads plain prefab text (see PrefabReader) into a template; Object.Instantiate makes it live.</summary>
+        public static GameObject ReadPrefab(string text, string source) => PrefabReader.Read(text, source, 1);
+
         public static GameObject[] GetRootObjects() => new List<GameObject>(Engine.Roots()).ToArray();
         /// <summary>Finds an active object by "/"-separated path from a scene root (first match among same-named roots).</summary>
         public static GameObject FindByPath(string path)

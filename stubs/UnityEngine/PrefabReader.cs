@@ -171,7 +171,7 @@ namespace UnityEngine
             return r;
         }
 
-        static object Convert(GameObject root, string v, Type t)
+        internal static object Convert(GameObject root, string v, Type t)
         {
             if (v == "null") return t.IsValueType ? Activator.CreateInstance(t) : null;
             if (t.IsArray || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)))

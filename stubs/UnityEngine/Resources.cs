@@ -1,7 +1,8 @@
 // Stand-in for Unity's UnityEngine.Resources/TextAsset (the engine is not available here): Load reads
-// <EngineHost.ResourcesRoot>/<path> plus an extension: .prefab (plain prefab text, see PrefabReader) -> GameObject
-// template, text files -> TextAsset, images/.wav -> decoded, .mat (a line `shader <name>`) -> Material; art no file
-// holds comes back as a named blank placeholder.
+// <EngineHost.ResourcesRoot>/<path> (any case) plus an extension: .prefab (plain prefab text, see PrefabReader) -> GameObject
+// template, text files -> TextAsset, images/.wav -> decoded, .mat (a line `shader <name>`) -> Material, .anim ->
+// AnimationClip, .controller -> RuntimeAnimatorController (plain text, see Animation.cs); art no file holds comes back
+// as a named blank placeholder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -35,12 +36,18 @@ namespace UnityEngine
         }
         static string Find(string path, string[] exts)
         {
-            var baseP = Path.Combine(EngineHost.ResourcesRoot, path.Replace('\\', '/').TrimStart('/'));
+            var rel = path.Replace('\\', '/').TrimStart('/'); var baseP = Path.Combine(EngineHost.ResourcesRoot, rel);
             foreach (var e in exts) if (File.Exists(baseP + e)) return baseP + e;
             var ext = Path.GetExtension(baseP);
             if (ext.Length > 0 && Array.IndexOf(exts, ext.ToLowerInvariant()) >= 0 && File.Exists(baseP)) return baseP;
+            // as in Unity, the path's case does not matter
+            var parts = rel.Split('/'); string dir = Directory.Exists(EngineHost.ResourcesRoot) ? EngineHost.ResourcesRoot : null;
+            for (int i = 0; i < parts.Length - 1 && dir != null; i++) dir = Array.Find(Directory.GetDirectories(dir), d => Same(Path.GetFileName(d), parts[i]));
+            if (dir == null) return null;
+            foreach (var e in exts) { var f = Array.Find(Directory.GetFiles(dir), x => Same(Path.GetFileName(x), parts[parts.Length - 1] + e)); if (f != null) return f; }
             return null;
         }
+        static bool Same(string a, string b) => string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
         static bool Wants(Type t, Type kind) => t == null || t == typeof(Object) || t.IsAssignableFrom(kind) || kind.IsAssignableFrom(t);
         static Object Cached(string key, Func<Object> make)
         {
@@ -77,6 +84,10 @@ namespace UnityEngine
                 return Cached("wav:" + f, () => AudioClip.FromWav(File.ReadAllBytes(f), LastName(path)));
             if (Wants(t, typeof(Material)) && (f = Find(path, new[] { ".mat" })) != null)
                 return Cached("mat:" + f, () => Material.FromText(File.ReadAllText(f), LastName(path)));
+            if (Wants(t, typeof(AnimationClip)) && (f = Find(path, new[] { ".anim" })) != null)
+                return Cached("anim:" + f, () => AnimationClip.FromText(File.ReadAllText(f), LastName(path), f));
+            if (Wants(t, typeof(RuntimeAnimatorController)) && (f = Find(path, new[] { ".controller" })) != null)
+                return Cached("controller:" + f, () => RuntimeAnimatorController.FromText(File.ReadAllText(f), LastName(path), f));
             if (IsArt(t)) return Cached("art:" + t.FullName + ":" + path, () => Placeholder(t, LastName(path)));
             return null;
         }

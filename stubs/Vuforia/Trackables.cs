@@ -37,8 +37,9 @@ namespace Vuforia
     {
         public enum Status { UNKNOWN, NOT_FOUND, DETECTED, TRACKED, EXTENDED_TRACKED }
 
-        internal string m_trackableName = "";
-        internal string m_dataSetPath = "";
+        // Serialized as Unity's target fields are, so a scene can name the target its behaviour stands for.
+        [SerializeField] internal string m_trackableName = "";
+        [SerializeField] internal string m_dataSetPath = "";
         internal Trackable m_trackable;
         private Status m_status = Status.UNKNOWN;
         private readonly List<ITrackableEventHandler> m_handlers = new List<ITrackableEventHandler>();

@@ -29,7 +29,9 @@ namespace Cyvezo.Common.ObjectPool
 
         void OnDestroy()
         {
-            PoolManager.Pools.Remove(poolName);
+            // A newer pool of the same name (a result shown again) stays registered.
+            SpawnPool p;
+            if (PoolManager.Pools.TryGetValue(poolName, out p) && ReferenceEquals(p, this)) PoolManager.Pools.Remove(poolName);
         }
 
         public Transform Spawn(Transform prefab, Vector3 position, Quaternion rotation, Transform parent)

@@ -22,8 +22,9 @@ namespace Assets.UnitTest
                     return;
                 }
                 // This request sits inside the dependency callback, so it runs only after the
-                // dependency file has loaded. A null asset signals failure.
-                mgr.Load("assets._prefabs.tansuoka.animals.anglerfish.anglerfishresroot.prefab.ab", (asset) =>
+                // dependency file has loaded. A null asset signals failure. Load takes the full path,
+                // so the short name is looked up first.
+                mgr.Load(mgr.GetAssetBundleFullName("assets._prefabs.tansuoka.animals.anglerfish.anglerfishresroot.prefab.ab"), (asset) =>
                 {
                     if (asset == null)
                     {

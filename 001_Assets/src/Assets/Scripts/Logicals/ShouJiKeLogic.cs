@@ -100,6 +100,8 @@ namespace Assets.Scripts.Logicals
             if (m_status == Status.Null && Time.realtimeSinceStartup > m_nextTimeToTip)
             {
                 Log("长时间无点击，自动点击一次");
+                // Re-armed here: with every avatar out the tap picks nobody, and nothing else re-arms it.
+                CalNextTipTime();
                 // A null sender marks the automatic tap; the click sound still plays for it.
                 OnCoverClick(null);
             }

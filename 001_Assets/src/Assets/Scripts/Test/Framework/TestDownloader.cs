@@ -13,16 +13,16 @@ using Cyvezo.Common;
 namespace Assets.Scripts.Test.Framework
 {
     /// <summary>
-    /// Test scene for the downloader: single or batch downloads from ROOT, with or without an MD5
+    /// Test scene for the downloader: single or batch downloads from m_root, with or without an MD5
     /// checksum, and a button to hash the saved files.
     /// </summary>
     class TestDownloader : AppEntryForTest
     {
         /// <summary>
         /// Every entry in m_pathList is appended to this base, so entries must be relative paths
-        /// without a leading slash.
+        /// without a leading slash. Set by the scene (the server stand-in's CDN).
         /// </summary>
-        private const string ROOT = "http://192.168.1.5/files/";
+        public string m_root = "http://192.168.1.5/files/";
 
         public int m_maxThreadCount = 5;
         public List<string> m_pathList = new List<string>();
@@ -55,7 +55,7 @@ namespace Assets.Scripts.Test.Framework
 
         string GetPath(string path)
         {
-            return ROOT + path;
+            return m_root + path;
         }
 
         void OnGUI()

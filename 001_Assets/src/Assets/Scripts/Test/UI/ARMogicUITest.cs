@@ -22,8 +22,8 @@ namespace Assets.Scripts.Test.UI
 
         void CreateARMogic()
         {
-            // Pushes and shows the panel; the string is passed as an argument to Push.
-            RecordingUIPanel panel = Singleton<NGUIManager>.Instance.Push<RecordingUIPanel>("Prefabs/UI/Sticker/RecordingUI", "cool~");
+            // Pushes and shows the panel; the string is passed to Push as the panel's "msg".
+            RecordingUIPanel panel = Singleton<NGUIManager>.Instance.Push<RecordingUIPanel>("Prefabs/UI/Sticker/RecordingUI", new System.Collections.Generic.Dictionary<string, string> { { "msg", "cool~" } });
             panel.Show();
         }
 
