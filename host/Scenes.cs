@@ -24,7 +24,7 @@ namespace Host
             // Debug entries of the first commit, each its own scene.
             { "ScanTest", new[] { "Assets.Scripts.Test.Scan.ScanTestEntry" } },
             { "TimeRestrictionTest", new[] { "Assets.Scripts.Test.TimeRestrictionTest.TimeRestrictionTestEntry" } },
-            { "TestAlert", new[] { "Assets.Scripts.Test.UI.TestAlert" } },
+            { "TestAlert", new[] { "Cyvezo.Common.ScreenDebugger", "Assets.Scripts.Test.UI.TestAlert" } },
             { "TestFilePath", new[] { "Assets.Scripts.Test.TestFilePath" } },
             { "PlatformSettingsTest", new[] { "Assets.Scripts.Test.Test" } },
             { "AnimatorEventTest", new[] { "Assets.Scripts.Test.AnimatorEventTestEntry" } },

@@ -101,9 +101,20 @@ namespace Tests.Updater
     {
         static BuiltinAssetsCopy.Error Copy(string src, string dst, string version, string list = "file_list.bytes")
         {
-            var task = new BuiltinAssetsCopy(src, list, dst, version, null) { TempDirectory = Path.Combine(Application.temporaryCachePath, "copy") }.Start();
-            Assert.True(EngineScope.RunUntil(() => task.Status != TaskStatus.TS_PENDING));
-            return task.Status == TaskStatus.TS_FINISHED ? BuiltinAssetsCopy.Error.Ok : (BuiltinAssetsCopy.Error)task.ErrorCode;
+            // The copy's last log line reaches the main thread through Loom's queue: wait for it here, so that it is
+            // not delivered into a later test.
+            string last = null;
+            Application.LogCallback onLog = (text, stack, type) => last = text;
+            Application.logMessageReceived += onLog;
+            try
+            {
+                var loom = Loom.Instance;
+                var task = new BuiltinAssetsCopy(src, list, dst, version, null) { TempDirectory = Path.Combine(Application.temporaryCachePath, "copy") }.Start();
+                Assert.True(EngineScope.RunUntil(() => task.Status != TaskStatus.TS_PENDING && last != null
+                    && (task.Status == TaskStatus.TS_FINISHED ? last.StartsWith("内置资源") : last.StartsWith("BuiltinAssetsCopy错误"))));
+                return task.Status == TaskStatus.TS_FINISHED ? BuiltinAssetsCopy.Error.Ok : (BuiltinAssetsCopy.Error)task.ErrorCode;
+            }
+            finally { Application.logMessageReceived -= onLog; }
         }
 
         static string Folder(string name, params string[] files)
