@@ -9,7 +9,6 @@
 // global) transition: OnExit on the old state's actions, then the new state is entered.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Reflection;
 using UnityEngine;
 
@@ -189,8 +188,6 @@ namespace HutongGames.PlayMaker
         }
 
         // ---- spec strings (set on PlayMakerFSM, e.g. by a prefab) ----
-        static Dictionary<string, Type> s_actionTypes;
-
         /// <summary>variables: "name:Type[=value];…" (Type = GameObject, String, Bool, Float, Int, Vector2, Vector3,
         /// Quaternion, Object, Texture; value as in Value). states: "State:item,item;…" where an item is an action class
         /// name (created and Reset; "Name(field=value|…)" also sets its fields, see SetFields) or "EVENT>NextState"; the
@@ -229,7 +226,7 @@ namespace HutongGames.PlayMaker
                     }
                     else if (!global)
                     {
-                        var type = ActionType(paren < 0 ? item : item.Substring(0, paren).Trim());
+                        var type = PrefabReader.ResolveType(paren < 0 ? item : item.Substring(0, paren).Trim(), typeof(FsmStateAction));
                         if (type == null) { Debug.LogError(Path + ": unknown action " + item); continue; }
                         var a = (FsmStateAction)Activator.CreateInstance(type);
                         a.Reset();
@@ -294,27 +291,13 @@ namespace HutongGames.PlayMaker
             return v;
         }
 
-        /// <summary>A literal: number, bool, string (quotes optional), enum name, (x,y[,z]) vector, (x,y,z) Euler
-        /// angles for a Quaternion; an asset (texture, clip…) is a Resources path.</summary>
+        /// <summary>A literal, read as a prefab field value is (PrefabReader.Convert: number, bool, string, enum name,
+        /// vector, (x,y,z) Euler angles for a Quaternion…); an asset (texture, clip…) is a Resources path.</summary>
         static object Literal(string s, Type t, Type objectType)
         {
-            var inv = CultureInfo.InvariantCulture;
-            if (s.Length > 1 && s[0] == '"' && s[s.Length - 1] == '"') s = s.Substring(1, s.Length - 2);
-            if (t == typeof(string) || t == typeof(object)) return s;
-            if (t.IsEnum) return Enum.Parse(t, s, true);
-            if (t == typeof(Vector2) || t == typeof(Vector3) || t == typeof(Quaternion))
-            {
-                var f = Array.ConvertAll(s.Trim('(', ')').Split(','), x => float.Parse(x.Trim(), inv));
-                if (t == typeof(Vector2)) return new Vector2(f[0], f[1]);
-                var v = new Vector3(f[0], f[1], f.Length > 2 ? f[2] : 0f);
-                return t == typeof(Vector3) ? v : (object)Quaternion.Euler(v.x, v.y, v.z);
-            }
-            if (typeof(UnityEngine.Object).IsAssignableFrom(t))
-            {
-                if (t == typeof(GameObject)) throw new FormatException("a GameObject comes from a variable ($name)");
-                return Resources.Load(s, objectType ?? t) ?? throw new FormatException("no asset " + s);
-            }
-            return Convert.ChangeType(s, t, inv);
+            if (!typeof(UnityEngine.Object).IsAssignableFrom(t)) return PrefabReader.Convert(null, s, t == typeof(object) ? typeof(string) : t);
+            if (t == typeof(GameObject)) throw new FormatException("a GameObject comes from a variable ($name)");
+            return Resources.Load(PrefabReader.Unquote(s), objectType ?? t) ?? throw new FormatException("no asset " + s);
         }
 
         /// <summary>Splits at sep outside (), [] and quotes.</summary>
@@ -335,23 +318,6 @@ namespace HutongGames.PlayMaker
                     from = i + 1;
                 }
             }
-        }
-
-        static Type ActionType(string name)
-        {
-            if (s_actionTypes == null)
-            {
-                var d = new Dictionary<string, Type>();
-                foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
-                {
-                    Type[] types;
-                    try { types = asm.GetTypes(); } catch (ReflectionTypeLoadException ex) { types = ex.Types; }
-                    foreach (var t in types)
-                        if (t != null && !t.IsAbstract && typeof(FsmStateAction).IsAssignableFrom(t)) d[t.Name] = t;
-                }
-                s_actionTypes = d;
-            }
-            return s_actionTypes.TryGetValue(name, out var r) ? r : null;
         }
     }
 

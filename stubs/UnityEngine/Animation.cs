@@ -87,7 +87,6 @@ namespace UnityEngine
             if (sb.Length > 0) l.Add(sb.ToString());
             return l;
         }
-        internal static string Unquote(string s) => s.Length >= 2 && s[0] == '"' && s[s.Length - 1] == '"' ? s.Substring(1, s.Length - 2) : s;
         internal static float Num(string s) => float.Parse(s, System.Globalization.CultureInfo.InvariantCulture);
         internal static void Err(string src, int line, string msg) => Debug.LogError("Animation asset " + src + "(" + line + "): " + msg);
 
@@ -155,7 +154,7 @@ namespace UnityEngine
                     if (w[0] == "length" && w.Count == 2) clip.length = AnimText.Num(w[1]);
                     else if (w[0] == "wrap" && w.Count == 2) clip.wrapMode = (WrapMode)Enum.Parse(typeof(WrapMode), w[1], true);
                     else if (w[0] == "event" && w.Count >= 3 && w.Count <= 5)
-                        clip.m_events.Add(new AnimationEvent { time = AnimText.Num(w[1]), functionName = w[2], stringParameter = w.Count > 3 ? AnimText.Unquote(w[3]) : "", intParameter = w.Count > 4 ? int.Parse(w[4]) : 0 });
+                        clip.m_events.Add(new AnimationEvent { time = AnimText.Num(w[1]), functionName = w[2], stringParameter = w.Count > 3 ? PrefabReader.Unquote(w[3]) : "", intParameter = w.Count > 4 ? int.Parse(w[4]) : 0 });
                     else AnimText.Err(source, i + 1, "expected `length <s>`, `wrap <mode>` or `event <time> <function> [\"string\" [int]]`");
                 }
                 catch (FormatException e) { AnimText.Err(source, i + 1, e.Message); }
@@ -186,42 +185,31 @@ namespace UnityEngine
                 var w = AnimText.Words(lines[i]); if (w.Count == 0) continue;
                 if (w[0] == "state" && (w.Count == 2 || w.Count == 3))
                 {
-                    var st = new State { name = AnimText.Unquote(w[1]) };
-                    if (w.Count == 3 && (st.clip = Resources.Load<AnimationClip>(AnimText.Unquote(w[2]))) != null && !clips.Contains(st.clip)) clips.Add(st.clip);
+                    var st = new State { name = PrefabReader.Unquote(w[1]) };
+                    if (w.Count == 3 && (st.clip = Resources.Load<AnimationClip>(PrefabReader.Unquote(w[2]))) != null && !clips.Contains(st.clip)) clips.Add(st.clip);
                     rc.m_states.Add(st);
                 }
                 else if (w[0] == "behaviour" && w.Count >= 2 && rc.m_states.Count > 0)
                 {
-                    var t = BehaviourType(w[1]);
+                    var t = PrefabReader.ResolveType(w[1], typeof(StateMachineBehaviour));
                     if (t == null) AnimText.Err(source, i + 1, "no StateMachineBehaviour class '" + w[1] + "'");
                     else rc.m_states[rc.m_states.Count - 1].behaviours.Add((t, w.GetRange(2, w.Count - 2), source, i + 1));
                 }
                 else if (w[0] == "transition" && (w.Count == 3 || w.Count == 4 && w[3].StartsWith("trigger=")))
-                    rc.m_transitions.Add(new Transition { from = AnimText.Unquote(w[1]), to = AnimText.Unquote(w[2]), trigger = w.Count == 4 ? AnimText.Unquote(w[3].Substring(8)) : null });
+                    rc.m_transitions.Add(new Transition { from = PrefabReader.Unquote(w[1]), to = PrefabReader.Unquote(w[2]), trigger = w.Count == 4 ? PrefabReader.Unquote(w[3].Substring(8)) : null });
                 else AnimText.Err(source, i + 1, "expected `state <name> [clip]`, `behaviour <class> field=value…` under a state or `transition <from> <to> [trigger=<name>]`");
             }
             rc.m_clips = clips.ToArray();
             return rc;
-        }
-        static Type BehaviourType(string n)
-        {
-            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                Type[] ts; try { ts = asm.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException e) { ts = e.Types; }
-                foreach (var t in ts) if (t != null && (t.Name == n || t.FullName == n) && typeof(StateMachineBehaviour).IsAssignableFrom(t) && !t.IsAbstract) return t;
-            }
-            return null;
         }
         internal static StateMachineBehaviour NewBehaviour((Type type, List<string> fields, string src, int line) d)
         {
             var b = (StateMachineBehaviour)Engine.NewInstance(d.type);
             foreach (var fv in d.fields)
             {
-                int eq = fv.IndexOf('='); System.Reflection.FieldInfo f = null;
-                for (var k = d.type; eq > 0 && k != null && f == null; k = k.BaseType) f = k.GetField(fv.Substring(0, eq), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
-                if (f == null) { AnimText.Err(d.src, d.line, "no field '" + fv + "' on " + d.type.Name); continue; }
-                try { f.SetValue(b, PrefabReader.Convert(null, fv.Substring(eq + 1), f.FieldType)); }
-                catch (Exception e) { AnimText.Err(d.src, d.line, fv + ": " + e.Message); }
+                int eq = fv.IndexOf('=');
+                if (eq <= 0) AnimText.Err(d.src, d.line, "expected field=value, not '" + fv + "'");
+                else PrefabReader.Apply(null, new PrefabReader.Assign { target = b, field = fv.Substring(0, eq), value = fv.Substring(eq + 1), line = d.line }, d.src);
             }
             return b;
         }

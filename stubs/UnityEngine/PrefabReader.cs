@@ -17,7 +17,7 @@ namespace UnityEngine
     internal static class PrefabReader
     {
         static readonly Dictionary<string, Type> s_types = new Dictionary<string, Type>();
-        sealed class Assign { public object target; public string field, value; public int line; }
+        internal sealed class Assign { public object target; public string field, value; public int line; }
 
         internal static GameObject Load(string file) => Read(File.ReadAllText(file), file, 1);
 
@@ -84,7 +84,7 @@ namespace UnityEngine
             if (sb.Length > 0) l.Add(sb.ToString());
             return l;
         }
-        static string Unquote(string s)
+        internal static string Unquote(string s)
         {
             if (s.Length < 2 || s[0] != '"' || s[s.Length - 1] != '"') return s;
             var sb = new StringBuilder();
@@ -96,34 +96,31 @@ namespace UnityEngine
             return sb.ToString();
         }
 
-        /// <summary>Resolves a class by simple (or full) name over all loaded assemblies, preferring Component types.</summary>
-        internal static Type ResolveType(string name)
+        internal static Type ResolveType(string name) => ResolveType(name, typeof(Component));
+        /// <summary>Resolves a class by simple (or full) name over all loaded assemblies, among the kinds of baseType.</summary>
+        internal static Type ResolveType(string name, Type baseType)
         {
             lock (s_types)
             {
-                if (s_types.TryGetValue(name, out var t)) return t;
+                var key = baseType.FullName + ":" + name;
+                if (s_types.TryGetValue(key, out var t)) return t;
                 Type best = null;
                 foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
                 {
                     Type[] types; try { types = asm.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types; }
                     foreach (var k in types)
                     {
-                        if (k == null || k.IsAbstract || (k.Name != name && k.FullName != name)) continue;
-                        if (typeof(Component).IsAssignableFrom(k))
-                        {
-                            if (best != null && typeof(Component).IsAssignableFrom(best)) Debug.LogWarning("Prefab component '" + name + "' is ambiguous: " + best.FullName + " / " + k.FullName + " (the first is used; write the full name to choose)");
-                            else best = k;
-                        }
-                        else if (best == null) best = k;
+                        if (k == null || k.IsAbstract || (k.Name != name && k.FullName != name) || !baseType.IsAssignableFrom(k)) continue;
+                        if (best != null) Debug.LogWarning("Class '" + name + "' is ambiguous: " + best.FullName + " / " + k.FullName + " (the first is used; write the full name to choose)");
+                        else best = k;
                     }
                 }
-                if (best != null && !typeof(Component).IsAssignableFrom(best)) best = null;
-                if (best != null) s_types[name] = best; // misses are not cached: an assembly may load later
+                if (best != null) s_types[key] = best; // misses are not cached: an assembly may load later
                 return best;
             }
         }
 
-        static void Apply(GameObject root, Assign a, string src)
+        internal static void Apply(GameObject root, Assign a, string src)
         {
             Type owner = a.target.GetType(); MemberInfo member = null; Type mt = null;
             var targets = a.target is GameObject g ? new object[] { g, g.m_transform } : new[] { a.target };
