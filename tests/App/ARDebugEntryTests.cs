@@ -6,39 +6,17 @@ using System.IO;
 using System.Linq;
 using Assets.Scripts.Logicals.ARplay;
 using Assets.Scripts.Sys;
-using Assets.Scripts.UI;
 using Cyvezo.ARFramework;
 using Cyvezo.Common;
 using UnityEngine;
 using Vuforia;
 using Xunit;
+using static Tests.App.DebugEntryTests;
 
 namespace Tests.App
 {
     public class ARDebugEntryTests
     {
-        /// <summary>Services the entries start and nothing here ends (no app entry runs).</summary>
-        static readonly Type[] Services = { typeof(ARCamera), typeof(ARManager), typeof(Common.Assets.AssetLoader), typeof(LoadingPicModule),
-            typeof(Cyvezo.Common.Platform.PlatformSettings), typeof(StickerRecorder), typeof(AudioRecorder) };
-
-        static void EndServices()
-        {
-            foreach (var t in Services) typeof(Singleton<>).MakeGenericType(t).GetMethod("DestroyInstance").Invoke(null, null);
-            ARUtils.EnableTapToFocus = false;
-        }
-
-        static void InScene(string name, Action<AppHarness> job, Action<AppHarness> before = null)
-        {
-            EndServices(); // a service another test left behind would still write to that test's folders
-            var app = new AppHarness();
-            try
-            {
-                if (before != null) before(app);
-                job(app.Start(name));
-            }
-            finally { EndServices(); app.Dispose(); }
-        }
-
         static int LogCount(AppHarness app, string text) { lock (app.Log) return app.Log.Count(l => l.Contains(text)); }
 
         [Fact]

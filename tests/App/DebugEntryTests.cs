@@ -12,23 +12,29 @@ namespace Tests.App
 {
     public class DebugEntryTests
     {
-        /// <summary>Opens a debug entry's scene for the job; then ends it and drops the services it set up (no app entry tears them down).</summary>
-        static void InScene(string name, Action<AppHarness> job)
+        /// <summary>Services the debug entries start and nothing ends (no app entry tears them down).</summary>
+        static readonly Type[] Services = { typeof(ApplicationBase), typeof(Common.Assets.AssetLoader), typeof(SolroRel.Core.Downloader),
+            typeof(SolroRel.ABSystem.AssetBundleManager), typeof(Cyvezo.NGUI.AlertModule), typeof(Cyvezo.NGUI.NGUIManager),
+            typeof(Cyvezo.Common.Platform.PlatformSettings), typeof(StickerRecorder), typeof(Assets.Scripts.Sys.AudioRecorder),
+            typeof(Assets.Scripts.Logicals.ARplay.ARCamera), typeof(Cyvezo.ARFramework.ARManager), typeof(Assets.Scripts.UI.LoadingPicModule) };
+
+        internal static void EndServices()
         {
+            foreach (var t in Services) typeof(Singleton<>).MakeGenericType(t).GetMethod("DestroyInstance").Invoke(null, null);
+            Cyvezo.ARFramework.ARUtils.EnableTapToFocus = false;
+        }
+
+        /// <summary>Opens a debug entry's scene for the job (before: set-up ahead of the start); then ends it and drops its services.</summary>
+        internal static void InScene(string name, Action<AppHarness> job, Action<AppHarness> before = null)
+        {
+            EndServices(); // a service another test left behind would still write to that test's folders
             var app = new AppHarness();
-            try { job(app.Start(name)); }
-            finally
+            try
             {
-                Singleton<ApplicationBase>.DestroyInstance();
-                Singleton<Common.Assets.AssetLoader>.DestroyInstance();
-                Singleton<SolroRel.Core.Downloader>.DestroyInstance();
-                Singleton<SolroRel.ABSystem.AssetBundleManager>.DestroyInstance();
-                Singleton<Cyvezo.NGUI.AlertModule>.DestroyInstance();
-                Singleton<Cyvezo.NGUI.NGUIManager>.DestroyInstance();
-                Singleton<Cyvezo.Common.Platform.PlatformSettings>.DestroyInstance();
-                Singleton<StickerRecorder>.DestroyInstance();
-                app.Dispose();
+                if (before != null) before(app);
+                job(app.Start(name));
             }
+            finally { EndServices(); app.Dispose(); }
         }
 
         static bool Shows(AppHarness app, string caption) { return app.Do("look").Contains("[" + caption + "]"); }
