@@ -159,6 +159,8 @@ namespace Host
             while (stack.Count > 0)
             {
                 var t = stack.Pop();
+                var panel = t.GetComponent<UIPanel>();
+                if (panel != null && panel.alpha <= 0f) continue;   // an invisible panel is neither seen nor hit
                 yield return t.gameObject;
                 for (int i = t.childCount - 1; i >= 0; i--)
                     if (t.GetChild(i).gameObject.activeSelf) stack.Push(t.GetChild(i));

@@ -116,10 +116,9 @@ public class StickerRecorder : Cyvezo.Common.Singleton<StickerRecorder>
         var data = GetData(trackableName);
         if (data != null)
         {
-            // The database entry is removed, then the audio file in the record directory.
+            // Only the database entry is removed; the audio file stays in the record directory.
             _db.Records.Remove(data);
             _db.Save();
-            File.Delete(Assets.Scripts.Defines.StickerVars.MicRecordDir + data.FileName);
         }
     }
 

@@ -67,14 +67,26 @@ public class UICamera : MonoBehaviour
         go.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
     }
 
-    /// <summary>As a ray-cast would: only active objects are hit, and a button switched off with
-    /// isEnabled = false has no hit area.</summary>
+    /// <summary>As a ray-cast would: only active objects of visible panels are hit, and a button
+    /// switched off with isEnabled = false has no hit area.</summary>
     static bool Hits(GameObject go, string what)
     {
         string why = go == null ? "no object" : !go.activeInHierarchy ? "object is not active"
+            : InInvisiblePanel(go.transform) ? "its panel is invisible"
             : System.Array.Exists(go.GetComponents<UIButton>(), b => !b.hitAreaOn) ? "button is disabled" : null;
         if (why == null) return true;
         Debug.Log("UICamera: " + what + " on " + (go == null ? "null" : go.name) + " ignored: " + why);
+        return false;
+    }
+
+    /// <summary>True under a panel of alpha 0, which NGUI neither draws nor hits.</summary>
+    static bool InInvisiblePanel(Transform t)
+    {
+        for (; t != null; t = t.parent)
+        {
+            var panel = t.GetComponent<UIPanel>();
+            if (panel != null && panel.alpha <= 0f) return true;
+        }
         return false;
     }
 

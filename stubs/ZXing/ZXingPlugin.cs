@@ -2,7 +2,8 @@
 // Scan() "scans" the picture the camera sees (UnityEngine.EngineHost.CameraImagePath): it decodes the image with
 // StbImageSharp and looks for a barcode with ZXing.Net's BarcodeReaderGeneric, then on a later frame reports the text
 // to OnResult, or calls OnCanceled when there is no picture or nothing could be decoded. The instance lives on a
-// DontDestroyOnLoad GameObject (made again after it was destroyed); Clear() removes it.
+// DontDestroyOnLoad GameObject (made again after it was destroyed, as by the engine's reset); its listeners belong to
+// the plug-in, which lives as long as the process, so they outlast that object. Clear() removes both.
 using System;
 using System.IO;
 using StbImageSharp;
@@ -13,8 +14,10 @@ namespace ZXing.Unity3d
     public class ZXingPlugin : MonoBehaviour
     {
         public delegate void OnResultHandler(string result);
-        public event OnResultHandler OnResult;
-        public event Action OnCanceled;
+        private static OnResultHandler s_onResult;
+        private static Action s_onCanceled;
+        public event OnResultHandler OnResult { add { s_onResult += value; } remove { s_onResult -= value; } }
+        public event Action OnCanceled { add { s_onCanceled += value; } remove { s_onCanceled -= value; } }
 
         private static ZXingPlugin s_instance;
         private bool m_pending;
@@ -39,6 +42,8 @@ namespace ZXing.Unity3d
         {
             if (s_instance != null) Destroy(s_instance.gameObject);
             s_instance = null;
+            s_onResult = null;
+            s_onCanceled = null;
         }
 
         public void Scan()
@@ -53,7 +58,7 @@ namespace ZXing.Unity3d
         {
             if (!m_pending || Time.frameCount <= m_scanFrame) return;
             m_pending = false;
-            if (m_text != null) OnResult?.Invoke(m_text); else OnCanceled?.Invoke();
+            if (m_text != null) s_onResult?.Invoke(m_text); else s_onCanceled?.Invoke();
         }
 
         private static string Decode(string path)

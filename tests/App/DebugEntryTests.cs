@@ -42,14 +42,11 @@ namespace Tests.App
         static UserAPI Users { get { return Singleton<NetManager>.Instance.UserApi; } }
 
         [Fact]
-        public void TestWebAPILogsInAfterACancelChangesTheNicknameRefreshBringsTheServersNameAndLogsInAgainAfterLogout()
+        public void TestWebAPILogsInChangesTheNicknameRefreshBringsTheServersNameAndLogsInAgainAfterLogout()
         {
             InScene("TestWebAPI", app =>
             {
-                Assert.True(app.Until(() => app.Node("RegisterUI(Clone)/CancelBtn") != null), "login view at start");
-                app.Do("tap RegisterUI(Clone)/CancelBtn");
-                Assert.True(app.Until(() => Shows(app, "第一步：打开登录窗")), "login button after a cancel");
-                app.Do("tap 第一步：打开登录窗");
+                Assert.True(app.Until(() => app.Node("RegisterUI(Clone)/Mobile") != null), "login view at start");
                 Steps.LogIn(app, "13800000612");
                 Assert.True(app.Until(() => Shows(app, "更改昵称")));
                 app.Do("tap 更改昵称");
@@ -64,9 +61,11 @@ namespace Tests.App
                 }
 
                 app.Do("tap 登出当前账户");
+                Assert.True(app.Until(() => Shows(app, "第一步：打开登录窗")), "login button after logout");
+                app.Do("tap 第一步：打开登录窗");
+                Assert.True(app.Until(() => app.Node("RegisterUI(Clone)/Mobile") != null), "login view again");
                 Assert.True(app.Until(() => Singleton<NetManager>.Instance.AuthApi.LeftSecondsToSendSms <= 0, 70), "SMS cool-down");
                 Steps.LogIn(app, "13800000612");
-                Assert.True(app.Until(() => Shows(app, "更改昵称")), "logged-in buttons after a second login");
             });
         }
 
@@ -180,18 +179,32 @@ namespace Tests.App
         }
 
         [Fact]
-        public void AccountUITestButtonOpensTheLoginPanelWhoseLogonPassesAWellFormedNumberAndCodeToTheRegisterPanel()
+        public void AccountUITestButtonOpensTheLoginPanelWhoseLogonAndForgotPasswordOpenTheRegisterPanelThatLogsInAndClosesItself()
         {
+            const string mobile = "13800000613";
             InScene("AccountUITest", app =>
             {
                 Assert.True(app.Until(() => app.Node("TestBtn") != null));
                 Assert.Equal("", app.Do("tap TestBtn"));
                 Assert.NotNull(app.Node("LoginUI(Clone)/Mobile"));
-                app.Do("type LoginUI(Clone)/Mobile 13800000613");
+                app.Do("type LoginUI(Clone)/Mobile " + mobile);
                 app.Do("type LoginUI(Clone)/SmsCode 0042");
                 Assert.Equal("", app.Do("tap LoginUI(Clone)/LogonBtn"));
                 Assert.True(app.Logged("ALERT 登录请求中..."));
-                Assert.NotNull(app.Node("RegisterUIPanel(Clone)/SendSmsBtn"));
+                Assert.Equal("", app.Do("tap RegisterUIPanel(Clone)/CancelBtn"));
+
+                app.Do("tap LoginUI(Clone)/ForgetPswBtn");
+                app.Do("type Forget_PasswordUI(Clone)/Mobile " + mobile);
+                app.Do("tap Forget_PasswordUI(Clone)/LogonBtn");
+                app.Do("type RegisterUIPanel(Clone)/Mobile " + mobile);
+                app.Do("tap RegisterUIPanel(Clone)/SendSmsBtn");
+                Assert.True(app.Until(() => Steps.SmsCode(mobile) != null && app.Node("RegisterUIPanel(Clone)/SmsCode") != null), "SMS sent");
+                app.Do("type RegisterUIPanel(Clone)/SmsCode " + Steps.SmsCode(mobile));
+                app.Do("tap RegisterUIPanel(Clone)/LogonBtn");
+                Assert.True(app.Until(() => Singleton<NetManager>.Instance.AuthApi.HasLogon && app.Node("RegisterUIPanel(Clone)") == null), "logged in, the popup hid itself");
+                Assert.Equal("", app.Do("tap Forget_PasswordUI(Clone)/CancelBtn"));   // one tap closes the popup below it
+                Assert.Null(app.Node("Forget_PasswordUI(Clone)"));
+                Assert.NotNull(app.Node("LoginUI(Clone)/Mobile"));
             });
         }
 

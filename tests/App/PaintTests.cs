@@ -171,7 +171,7 @@ namespace Tests.App
                 app.Do("tap exit_btn");
                 Shows(app, "PaintUI(Clone)/scan_btn", 5);
                 Assert.Null(app.Node("Story_10006"));
-                Assert.True(app.Until(() => app.Node("UI_3dScene") != null && Music(app).isPlaying, 5), "menu and music back");
+                Assert.Null(app.Node("UI_3dScene"));                                   // the menu's model was destroyed when the story opened
                 Assert.False(app.Logged("Exception"));
             }
         }

@@ -118,6 +118,7 @@ namespace Tests.App
                 app.Do("tap RecordingUI(Clone)/LeftBtn");
                 Assert.True(app.Until(() => app.Node("ListeningMessageBoxUI(Clone)/LeftBtn") != null), "playback box");
                 Assert.Null(app.Node("RecordingUI(Clone)"));
+                Assert.Null(app.Node("StickerScanResultUI(Clone)/record_btn"));        // hidden below the box
                 int mark = Mark(app);
                 app.Do("tap ListeningMessageBoxUI(Clone)/RightBtn");
                 Assert.True(Since(app, mark, "PLAY record"));
@@ -159,7 +160,7 @@ namespace Tests.App
         }
 
         [Fact]
-        public void DeleteAsksThenRemovesTheRecordAndItsClip()
+        public void DeleteAsksThenRemovesTheRecord()
         {
             using (var app = InGame())
             {
@@ -177,7 +178,7 @@ namespace Tests.App
                 app.Do("tap RecordConfirmUI(Clone)/RightBtn");
                 Assert.True(Since(app, mark, "ALERT 删除成功"));
                 Assert.Null(app.Node("RecordConfirmUI(Clone)"));
-                Assert.Equal(new[] { "db.bytes" }, RecordFiles);
+                Assert.Equal(2, RecordFiles.Length);                                   // the entry goes, its clip file stays
                 Assert.Equal("[]", File.ReadAllText(Path.Combine(RecordDir, "db.bytes")));
                 Assert.Null(app.Node("StickerScanResultUI(Clone)/record_over_btn"));
                 Assert.NotNull(app.Node("StickerScanResultUI(Clone)/record_btn"));
@@ -222,7 +223,7 @@ namespace Tests.App
         }
 
         [Fact]
-        public void RecorderSavesLoadsOverwritesAndDeletesOneClipFileASticker()
+        public void RecorderSavesLoadsOverwritesAndDeletesOneRecordASticker()
         {
             using (var scope = new EngineScope())
             {
@@ -252,7 +253,8 @@ namespace Tests.App
 
                 rec.DelRecord("bookshelf");
                 rec.DelRecord("air-conditioner");                                 // none: nothing happens
-                Assert.Equal(new[] { "db.bytes" }, RecordFiles);
+                Assert.False(rec.HasRecord("bookshelf"));
+                Assert.Equal(new[] { "db.bytes", data.FileName }.OrderBy(f => f), RecordFiles);   // the entry goes, its clip file stays
                 Assert.True(rec.SaveRecord(shorter, "air-conditioner"));
                 File.Delete(Path.Combine(RecordDir, rec.GetData("air-conditioner").FileName));   // a lost clip file reads as no clip
                 Assert.Null(rec.GetRecordClip("air-conditioner"));

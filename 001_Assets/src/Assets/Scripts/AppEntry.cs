@@ -17,16 +17,7 @@ namespace Assets.Scripts
         protected override void onAwake()
         {
             base.onAwake();
-
-            Debugs.Log.Init();
-            if (MonoSingleton<ScreenDebugger>.HasInstance)
-                Debugs.Log.SetScreenDebugger(MonoSingleton<ScreenDebugger>.Instance);
-
-            //资源加载器初始化
-            var loader = AssetLoader.Instance;
-            loader.SetLogger(Debugs.Log.Assets);
-            loader.Init(null);
-            Asset.Map = AssetPathInfo.FamilyInfo;
+            InitLogAndAssets();
 
             // 服务器地址须在首次RPC之前设置(协议的URL由它生成)
             Singleton<ClientConfigs>.Instance.Init();
@@ -38,6 +29,22 @@ namespace Assets.Scripts
             Debugs.Log.Application.PrintInfo("服务器={0}, CDN={1}", SystemVars.HttpRpcDomain, SystemVars.CDN);
 
             new ApplicationMgr(ApplicationMode.PUBLIC, SystemVars.PUBLISH_CLIENT_VERSION, ApplicationMgr.Version.Normal).Init(null);
+        }
+
+        /// <summary>
+        /// 日志与资源加载器的初始化(TestWebAPI也用)
+        /// </summary>
+        public static void InitLogAndAssets()
+        {
+            Debugs.Log.Init();
+            if (MonoSingleton<ScreenDebugger>.HasInstance)
+                Debugs.Log.SetScreenDebugger(MonoSingleton<ScreenDebugger>.Instance);
+
+            //资源加载器初始化
+            var loader = AssetLoader.Instance;
+            loader.SetLogger(Debugs.Log.Assets);
+            loader.Init(null);
+            Asset.Map = AssetPathInfo.FamilyInfo;
         }
 
         protected override void onApplicationQuit()

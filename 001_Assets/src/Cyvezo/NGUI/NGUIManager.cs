@@ -1,9 +1,14 @@
 /*
  * The window stack of the NGUI screens and the owner of the two UI roots. Push creates a panel from
  * its Resources prefab (UIPanelMonoAbstract.Create), shows it on top and, when its WinData.Mode is
- * HideOther, hides the windows shown below it; Pop closes the top window and shows again the ones
- * it had hidden (after ResetWindow). Navigate goes back to a window of the type if the stack holds
- * one, otherwise pushes it. The 2D and 3D roots (each with a Camera + UICamera) are made on first
+ * HideOther, hides the windows shown below it: a Normal window hides them (Show(false)), a Popup
+ * makes them invisible (panel alpha 0: NGUI neither draws nor hits them) and leaves them enabled, so
+ * they go on listening to the events raised while the popup is open. A window on top that hid itself
+ * is hidden by the HideOther window it then opens, and comes back with the others when that closes
+ * (the AR screens hide for the screenshot, then open the photo screen). Pop closes the top window and
+ * shows again the ones it had hidden (after ResetWindow); windows above it that hid themselves (a
+ * login popup hides itself once logged in) are closed with it. Navigate goes back to a window of the
+ * type if the stack holds one, otherwise pushes it. The 2D and 3D roots (each with a Camera + UICamera) are made on first
  * use and kept across scenes (DontDestroyOnLoad), so scenes need no UI root of their own. What a
  * scene puts under them dies with the scene, as under a scene's own UI root, unless it is marked
  * with KeepAcrossScenes (the loading screen, the alert).
@@ -22,6 +27,8 @@ namespace Cyvezo.NGUI
             public UIPanelMonoAbstract panel;
             // 被此窗口隐藏的窗口，关闭时恢复显示
             public List<UIPanelMonoAbstract> hidden = new List<UIPanelMonoAbstract>();
+            // 被此弹窗隐去(透明)的窗口及其原透明度
+            public Dictionary<UIPanelMonoAbstract, float> faded = new Dictionary<UIPanelMonoAbstract, float>();
         }
 
         private readonly List<Window> m_stack = new List<Window>();
@@ -68,16 +75,32 @@ namespace Cyvezo.NGUI
         public void Pop()
         {
             Purge();
+            // 自己隐藏了的窗口视为已关闭，随下面的窗口一起关闭
+            while (m_stack.Count > 1 && HidItself(m_stack[m_stack.Count - 1].panel))
+            {
+                Close(m_stack[m_stack.Count - 1]);
+            }
             if (m_stack.Count == 0)
             {
                 LogWarning("Pop(): 窗口栈为空");
                 return;
             }
-            Window top = m_stack[m_stack.Count - 1];
-            m_stack.RemoveAt(m_stack.Count - 1);
+            Close(m_stack[m_stack.Count - 1]);
+        }
+
+        private void Close(Window top)
+        {
+            m_stack.Remove(top);
             Log("Pop {0}", top.panel.name);
             top.panel.Show(false);
             UnityEngine.Object.Destroy(top.panel.gameObject);
+            foreach (var pair in top.faded)
+            {
+                if (pair.Key != null)
+                {
+                    pair.Key.Panel.alpha = pair.Value;
+                }
+            }
             foreach (var panel in top.hidden)
             {
                 if (panel != null)
@@ -88,16 +111,10 @@ namespace Cyvezo.NGUI
             }
         }
 
-        /// <summary>
-        /// 最上层的窗口(栈为空时为null)
-        /// </summary>
-        public UIPanelMonoAbstract Top
+        // 窗口自己隐藏了(不是被栈中的窗口隐藏)
+        private bool HidItself(UIPanelMonoAbstract panel)
         {
-            get
-            {
-                Purge();
-                return m_stack.Count > 0 ? m_stack[m_stack.Count - 1].panel : null;
-            }
+            return panel.HiddenSelf && !m_stack.Exists(w => w.hidden.Contains(panel));
         }
 
         private T Navigate<T>(string path, object param, bool withParam) where T : UIPanelMonoAbstract
@@ -110,7 +127,7 @@ namespace Cyvezo.NGUI
             }
             while (m_stack.Count > index + 1)
             {
-                Pop();
+                Close(m_stack[m_stack.Count - 1]);
             }
             T panel = (T)m_stack[index].panel;
             if (panel.HiddenSelf)
@@ -134,7 +151,20 @@ namespace Cyvezo.NGUI
             {
                 foreach (var below in m_stack)
                 {
-                    if (!below.panel.HiddenSelf)
+                    if (below == m_stack[m_stack.Count - 1] && HidItself(below.panel))
+                    {
+                        window.hidden.Add(below.panel);
+                    }
+                    else if (below.panel.HiddenSelf || m_stack.Exists(w => w.faded.ContainsKey(below.panel)))
+                    {
+                        continue;
+                    }
+                    else if (panel.WinData.Type == UIWindowType.Popup)
+                    {
+                        window.faded.Add(below.panel, below.panel.Panel.alpha);
+                        below.panel.Panel.alpha = 0f;
+                    }
+                    else
                     {
                         below.panel.Show(false);
                         window.hidden.Add(below.panel);

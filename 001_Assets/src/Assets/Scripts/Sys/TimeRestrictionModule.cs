@@ -47,12 +47,7 @@ namespace Assets.Scripts.Sys
         {
             if (m_enable)
             {
-                // MainThread may already be gone when the app is torn down.
-                if (MainThread.Instance != null)
-                {
-                    MainThread.Instance.OnDoApplicationQuit -= OnDoApplicationQuit;
-                    MainThread.Instance.OnDoUpdate -= OnDoUpdate;
-                }
+                MainThread.Instance.OnDoApplicationQuit -= OnDoApplicationQuit;
                 Options.Instance.UnregisterChangedListener(Option.EYE_REST_INTERVAL, OptionChangedHandler);
 
                 Save();

@@ -2,8 +2,6 @@ using Assets.Scripts.Defines;
 using Assets.Scripts.Sys.Net;
 using SolroRel.Utils;
 using Common;
-using Common.Assets;
-using Assets.Scripts.Sys.Assets;
 using Cyvezo.Common;
 using DG.Tweening;
 using System;
@@ -44,11 +42,7 @@ namespace Assets.Scripts.Test
         protected override void onStart()
         {
             base.onStart();
-            // 日志与资源加载器(AlertModule等需要)
-            Debugs.Log.Init();
-            AssetLoader.Instance.SetLogger(Debugs.Log.Assets);
-            AssetLoader.Instance.Init(null);
-            Asset.Map = AssetPathInfo.FamilyInfo;
+            AppEntry.InitLogAndAssets();
             ApplicationMgr mgr = new ApplicationMgr(ApplicationMode.CPC, 0, ApplicationMgr.Version.Normal);
             mgr.Init(null);
             reset();
@@ -62,8 +56,8 @@ namespace Assets.Scripts.Test
                 if(GUILayout.Button("登出当前账户"))
                 {
                     Singleton<NetManager>.Instance.AuthApi.Logout();
-                    // Waits for the next login again (cancelling it brings the login button back).
-                    reset();
+                    // State goes back to None so the login button reappears.
+                    m_state = State.None;
                 }
 
                 // 进行激活了，
@@ -93,7 +87,7 @@ namespace Assets.Scripts.Test
             {
                 if (GUILayout.Button("第一步：打开登录窗"))
                 {
-                    reset();
+                    Singleton<NetManager>.Instance.AuthApi.ShowLoginCanvas(null);
                 }
             }
         }
@@ -120,8 +114,8 @@ namespace Assets.Scripts.Test
                 // 监听登录结束，调到下一状态
                 Singleton<NetManager>.Instance.AuthApi.OnLogon += m_authAPI_OnLogon;
 
-                // 不是登录的状态，默认显示; 取消则回到None(显示登录按钮)
-                Singleton<NetManager>.Instance.AuthApi.ShowLoginCanvas(() => m_state = State.None);
+                // 不是登录的状态，默认显示
+                Singleton<NetManager>.Instance.AuthApi.ShowLoginCanvas(null);
             }
         }
 

@@ -26,22 +26,10 @@ namespace Assets.Scripts.Logicals.Hub
         /// </summary>
         private ScanRequestDelegate m_androidCallbak;
 
-        /// <summary>
-        /// The plugin object listened to. It is a scene object, so once it is gone (ZXingPlugin.Clear,
-        /// or every object destroyed) the next ShowScan listens to the new one.
-        /// </summary>
-        private ZXingPlugin m_plugin;
-
         private ScanQRCodeModule()
         {
-            ListenToPlugin();
-        }
-
-        private void ListenToPlugin()
-        {
-            m_plugin = ZXingPlugin.Instance;
-            m_plugin.OnResult += new ZXingPlugin.OnResultHandler(zxing_OnResult);
-            m_plugin.OnCanceled += new System.Action(zxing_OnCanceled);
+            ZXingPlugin.Instance.OnResult += new ZXingPlugin.OnResultHandler(zxing_OnResult);
+            ZXingPlugin.Instance.OnCanceled += new System.Action(zxing_OnCanceled);
         }
 
         private void zxing_OnCanceled()
@@ -70,11 +58,7 @@ namespace Assets.Scripts.Logicals.Hub
         public void ShowScan(ScanRequestDelegate callback)
         {
             m_androidCallbak = callback;
-            if (m_plugin == null)
-            {
-                ListenToPlugin();
-            }
-            m_plugin.Scan();
+            ZXingPlugin.Instance.Scan();
         }
     }
 }

@@ -36,21 +36,6 @@ namespace Assets.Scripts.Logicals.Games.Game_Card.UI
             }
         }
 
-        /// <summary>
-        /// PapaDianGame pushes this screen too, so its product data is read when the game is not a
-        /// CardGame. Null when the game has no data.
-        /// </summary>
-        private string ObtainUrl
-        {
-            get
-            {
-                if (Game != null)
-                    return Game.Data != null ? Game.Data.obtainUrl : null;
-                var papaDian = GameUtils.GetCurrentGame<PapaDian.PapaDianGame>();
-                return papaDian != null && papaDian.Data != null ? papaDian.Data.obtainUrl : null;
-            }
-        }
-
         protected override void onAwake()
         {
             base.onAwake();
@@ -85,12 +70,11 @@ namespace Assets.Scripts.Logicals.Games.Game_Card.UI
             GetCardTipsUI tipsUI = GetNode<GetCardTipsUI>(Names.getCardTips);
             // The tips panel is shown only when the current game has data with a non-empty obtain
             // URL. A null game or null data leaves it in its prefab state.
-            string obtainUrl = ObtainUrl;
-            if (tipsUI != null && obtainUrl != null)
+            if (tipsUI != null && Game != null && Game.Data != null)
             {
-                if (!string.IsNullOrEmpty(obtainUrl))
+                if (!string.IsNullOrEmpty(Game.Data.obtainUrl))
                 {
-                    tipsUI.Init(obtainUrl);
+                    tipsUI.Init(Game.Data.obtainUrl);
                     tipsUI.Show(true);
                 }
                 else

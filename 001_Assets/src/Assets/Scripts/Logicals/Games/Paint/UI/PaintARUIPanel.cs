@@ -301,7 +301,6 @@ namespace Assets.Scripts.Logicals.Games.Paint.UI
             else
             {
                 Singleton<ARManager>.Instance.Sdk.StopCamera();
-                Show(true);
                 Singleton<NGUIManager>.Instance.Push<PaintTakePicCompletelyUIPanel>("Prefabs/UI/Paint/PaintTakePicCompletelyUI", result.Data);
             }
         }

@@ -151,7 +151,8 @@ namespace Assets.Scripts.Logicals.Games.Paint.UI
             CyvezoDebug.Log("PaintUIPanel OnClickTellStoryButton");
             NGUIManager.Instance.Push<PaintTellStoryUIPanel>("Prefabs/UI/Paint/PaintTellStoryUI");
 
-            // The background model stays, hidden with this panel, so it shows again when the story closes.
+            // The background model is destroyed when the story opens; m_modelGo is not nulled.
+            Object.Destroy(m_modelGo);
         }
 
         private IEnumerator WaitToARMode()

@@ -249,12 +249,11 @@ namespace Assets.Scripts.Logicals.Games.Sticker.UI
                         // fires, so listeners see a stored record.
                         Singleton<StickerRecorder>.Instance.SaveRecord(clip, _trackableName);
 
-                        // Popped before the event: the result screen this box hid listens again.
-                        Singleton<NGUIManager>.Instance.Pop();
-
                         EventDispatcher.TriggerEvent<AudioClip>(EVENT_RECORD_ACCOMPLISHED, _clip);
 
                         Singleton<AlertModule>.Instance.Show(SaveSuccessful, 1.0f);
+
+                        Singleton<NGUIManager>.Instance.Pop();
                     });
 
                     panel.SetRightBtnCallBack(atlas, value, (a) =>

@@ -519,8 +519,6 @@ namespace Assets.Scripts.Logicals.Games.Sticker.UI
             // pushed.
             Singleton<ARManager>.Instance.Sdk.StopCamera();
 
-            // Shown again so the photo screen hides it and its exit brings it back.
-            Show(true);
             Singleton<NGUIManager>.Instance.Push<PaintTakePicCompletelyUIPanel>("Prefabs/UI/Paint/PaintTakePicCompletelyUI", result.Data);
         }
 
