@@ -50,7 +50,10 @@ namespace Host
                 case "key": EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true)); break;
                 case "show": Report(Vuforia.HostTracking.Show(arg), "show " + arg); break;
                 case "hide": Report(Vuforia.HostTracking.Hide(arg), "hide " + arg); break;
-                case "camera": EngineHost.CameraImagePath = FileArg(arg); break;
+                case "camera":
+                    EngineHost.HasCamera = arg != "off";
+                    EngineHost.CameraImagePath = arg == "off" ? null : FileArg(arg);
+                    break;
                 case "mic": EngineHost.MicrophoneWavPath = FileArg(arg); break;
                 case "touch": EngineHost.Tap(Point(arg, 0)); break;
                 case "doubletap": EngineHost.DoubleTap(Point(arg, 0)); break;

@@ -18,6 +18,7 @@
 //   TapGuiCaption(string caption)            an IMGUI Button/Toggle with that caption reacts in the next OnGUI pass.
 //   GuiCaptions / GuiTexts                   tappable captions / other texts drawn in the last OnGUI pass.
 //   CameraImagePath, MicrophoneWavPath       image the camera sees (null = blank), WAV the microphone records (null = silence).
+//   HasCamera                                false: the device has no camera (or its access is refused; default true).
 // App:     QuitRequested (set by Application.Quit), Quit()/Pause(bool)/Focus(bool) deliver OnApplicationQuit/Pause/Focus.
 // Misc:    EchoLog (Debug.Log* to stdout, default true), ThrowOnException (rethrow game exceptions from the life cycle and
 //          coroutines instead of only logging them), AppVersion (Application.version), ProjectRoot and folder paths.
@@ -76,7 +77,7 @@ namespace UnityEngine
         {
             Engine.Reset(); Time.ResetAll(); Input.ResetAll(); GUI.ResetAll(); Resources.ResetAll(); AssetBundle.ResetAll(); PlayerPrefs.ResetAll(); Microphone.ResetAll();
             AudioListener.volume = 1f; AudioListener.pause = false; Random.InitState(0);
-            QuitRequested = false; CameraImagePath = null; MicrophoneWavPath = null; Application.s_loadedLevelName = "";
+            QuitRequested = false; CameraImagePath = null; HasCamera = true; MicrophoneWavPath = null; Application.s_loadedLevelName = "";
             OnReset?.Invoke();
         }
 
@@ -96,6 +97,7 @@ namespace UnityEngine
         public static IReadOnlyList<string> GuiCaptions => GUI.s_lastCaptions;
         public static IReadOnlyList<string> GuiTexts => GUI.s_lastTexts;
         public static string CameraImagePath;
+        public static bool HasCamera = true;
         public static string MicrophoneWavPath;
 
         public static bool QuitRequested;

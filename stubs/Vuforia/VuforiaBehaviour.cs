@@ -2,7 +2,8 @@
 // VuforiaRuntimeUtilities (the Vuforia SDK is not available here). Start-up is simulated: on the behaviour's first
 // Start it "initialises" (any licence key is accepted, no licence logic), inits and starts the CameraDevice, creates
 // and starts the ObjectTracker, then calls its initialized and started callbacks (a callback registered after that is
-// called at once). Disabling the behaviour stops camera and tracker; enabling it again re-reads the settings and
+// called at once). A device without a camera (EngineHost.HasCamera false) fails instead: the init-error callbacks get
+// INIT_NO_CAMERA_ACCESS and nothing starts; start-up is tried again when the behaviour is enabled again. Disabling the behaviour stops camera and tracker; enabling it again re-reads the settings and
 // restarts them; destroying it de-initialises Vuforia. The private fields CameraDirection, CameraDeviceModeSetting and
 // MirrorVideoBackground are the ones the app writes by reflection before start-up.
 using System;
@@ -26,7 +27,7 @@ namespace Vuforia
         private readonly List<Action> m_initialized = new List<Action>(), m_started = new List<Action>();
         private readonly List<Action<VuforiaUnity.InitError>> m_initError = new List<Action<VuforiaUnity.InitError>>();
         private readonly List<IVideoBackgroundEventHandler> m_videoBg = new List<IVideoBackgroundEventHandler>();
-        private bool m_hasStarted;
+        private bool m_hasStarted, m_startTried;
 
         public void SetAppLicenseKey(string key) { mAppLicenseKey = key; }
         public void SetWorldCenterMode(WorldCenterMode mode) { mWorldCenterMode = mode; }
@@ -50,7 +51,6 @@ namespace Vuforia
         public void UnregisterVuforiaInitializedCallback(Action callback) { m_initialized.Remove(callback); }
         public void RegisterVuforiaStartedCallback(Action callback) { m_started.Add(callback); if (IsUp) callback(); }
         public void UnregisterVuforiaStartedCallback(Action callback) { m_started.Remove(callback); }
-        // Start-up never fails here, so init-error callbacks are kept but not called.
         public void RegisterVuforiaInitErrorCallback(Action<VuforiaUnity.InitError> callback) { m_initError.Add(callback); }
         public void UnregisterVuforiaInitErrorCallback(Action<VuforiaUnity.InitError> callback) { m_initError.Remove(callback); }
 
@@ -79,11 +79,18 @@ namespace Vuforia
 
         private void Start()
         {
+            m_startTried = true;
             m_trackedPosition = transform.position;
             m_trackedRotation = transform.rotation;
             var mgr = VuforiaManager.Instance;
             if (mgr.Owner != null && mgr.Owner != this)
                 Debug.LogWarning("Vuforia stand-in: a second VuforiaBehaviour starts; it takes over from " + mgr.Owner.name);
+            if (!EngineHost.HasCamera)
+            {
+                Debug.Log("Vuforia stand-in: no camera, start-up fails with INIT_NO_CAMERA_ACCESS");
+                foreach (var cb in m_initError.ToArray()) Safe(() => cb(VuforiaUnity.InitError.INIT_NO_CAMERA_ACCESS));
+                return;
+            }
             mgr.Owner = this;
             Debug.Log("Vuforia stand-in: initialised (licence key " + (string.IsNullOrEmpty(mAppLicenseKey) ? "missing" : "accepted") + ", no licence check)");
             CameraDevice.Instance.Reset();
@@ -112,9 +119,14 @@ namespace Vuforia
         }
 
         // Disabling stops the camera and the tracker; enabling re-inits the camera with the current settings and
-        // starts both again.
+        // starts both again (or, after a failed start-up, tries the start-up again).
         private void OnEnable()
         {
+            if (m_startTried && !m_hasStarted)
+            {
+                Start();
+                return;
+            }
             if (!IsUp) return;
             InitCamera();
             Resume();

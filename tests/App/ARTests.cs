@@ -132,6 +132,29 @@ namespace Tests.App
         }
 
         [Fact]
+        public void WithoutACameraTheARErrorScreenShowsItsBackReturnsToTheHubAndWithTheCameraBackTheGameStarts()
+        {
+            using (var app = new AppHarness().Start())
+            {
+                app.Do("camera off");
+                Steps.Trial(app, "10000");
+                Assert.True(app.Until(() => app.Node("ARInitErrorUI(Clone)/Back") != null), "AR error screen");
+                Assert.True(app.Logged("Vuforia 初始化失败"));
+                app.Do("tap ARInitErrorUI(Clone)/Back");
+                Assert.True(app.Until(StartupTests.InHub), "back in the hub");
+
+                app.Do("camera none");
+                Steps.OpenProduct(app, "10000");
+                app.Do("tap _play");
+                Assert.True(app.Until(() => app.Node("TryBtn") != null), "activation popup");
+                app.Do("tap TryBtn");
+                Assert.True(app.Until(() => app.Node("CardScanUI(Clone)") != null), "card scan screen");
+                Assert.True(ARManager.Instance.Sdk.IsTrackActive(), "AR camera tracking");
+                Assert.False(app.Logged("Exception"));
+            }
+        }
+
+        [Fact]
         public void AProductWhoseDatasetIsMissingFailsToStartItsARWithAToastAndReturnsToTheHub()
         {
             // The issue expects the AR error UI (ARInitErrorUI) with a back button; the code's card game ends in a toast and ExitGame.

@@ -98,6 +98,7 @@ namespace Assets.Scripts.Logicals.Games.Paint
             {
                 m_ar.Stop();
                 m_ar = null;
+                m_inARMode = false;
             }
             PaintUtils.Recorder = null;
             CameraFader.DestroyInstance();
