@@ -29,15 +29,17 @@ namespace Tests.App
             }
         }
 
-        /// <summary>Photo button, then on the confirm screen share (the stand-in does not share) and save: the
-        /// screenshot lands in the gallery folder as a picture of the screen and the confirm screen closes.</summary>
+        /// <summary>Photo button, then on the confirm screen share: the screenshot is shared to the first platform
+        /// (the share stand-in's folder) and, as after a share the code saves it, lands in the gallery folder as a
+        /// picture of the screen; the confirm screen closes.</summary>
         static void PhotoSharedAndSaved(AppHarness app, string photoBtn, string confirm)
         {
             app.Do("tap " + photoBtn);
             Shows(app, confirm + "/pic_texture", 5);
-            app.Do("tap share_btn"); app.Do("wait 1");
-            Assert.True(app.Logged("ALERT 分享失败"));
-            app.Do("tap save_btn");
+            app.Do("tap share_btn");
+            Assert.True(app.Logged("ALERT 分享成功！"));
+            Assert.Equal("豌豆星球", File.ReadAllText(Persistent("Shared/Session/share_1.txt")));
+            Assert.True(new Texture2D(2, 2).LoadImage(File.ReadAllBytes(Persistent("Shared/Session/share_1.png"))));
             string file = Persistent("Gallery/Screenshot_1.png");
             Assert.True(app.Until(() => File.Exists(file) && app.Logged("ALERT 保存相册成功"), 5), "saved to the gallery");
             var tex = new Texture2D(2, 2);

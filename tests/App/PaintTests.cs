@@ -75,7 +75,7 @@ namespace Tests.App
         }
 
         [Fact]
-        public void CaptureWaitsForTheConditionsThenShowsTheColouredModelPlaysItsVoiceSavesAPhotoAndBackGoesToMenuAndHub()
+        public void CaptureWaitsForTheConditionsThenShowsTheColouredModelPlaysItsVoiceSharesAndSavesAPhotoAndBackGoesToMenuAndHub()
         {
             using (var app = InMenu(new AppHarness().Start()))
             {
@@ -102,8 +102,10 @@ namespace Tests.App
                 Assert.True(model.transform.FindRecursively("(Vo)Story").GetComponent<AudioSource>().isPlaying);
 
                 app.Do("tap take_pic_btn");
-                Shows(app, "PaintTakePicCompletelyUI(Clone)/save_btn", 5);
-                app.Do("tap PaintTakePicCompletelyUI(Clone)/save_btn");
+                Shows(app, "PaintTakePicCompletelyUI(Clone)/share_btn", 5);
+                app.Do("tap PaintTakePicCompletelyUI(Clone)/share_btn");               // shared, then saved as the code does after a share
+                Assert.True(app.Logged("ALERT 分享成功！"));
+                Assert.Single(Directory.GetFiles(Path.Combine(Application.persistentDataPath, "Shared", "Session"), "*.png"));
                 string gallery = Path.Combine(Application.persistentDataPath, "Gallery");
                 Assert.True(app.Until(() => app.Logged("ALERT 保存相册成功") && Directory.Exists(gallery), 5), "photo saved");
                 var photo = new Texture2D(2, 2);

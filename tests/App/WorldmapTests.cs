@@ -114,12 +114,10 @@ namespace Tests.App
                 Assert.Null(app.Node("WroldMapScanResultUI(Clone)"));
                 Assert.False(CameraOn);
 
-                app.Do("tap PhotoConfirmUI(Clone)/share_btn");               // the share menu answers "not shared"
-                Assert.True(app.Until(() => Alert(app) != null && Alert(app).StartsWith("分享失败")), "share failure toast");
-                Assert.NotNull(app.Node("PhotoConfirmUI(Clone)"));
-
+                app.Do("tap PhotoConfirmUI(Clone)/share_btn");               // shared, then saved as the code does after a share
+                Assert.True(app.Logged("ALERT 分享成功！"));
+                Assert.Single(Directory.GetFiles(Path.Combine(Application.persistentDataPath, "Shared", "Session"), "*.png"));
                 string gallery = Path.Combine(Application.persistentDataPath, "Gallery");
-                app.Do("tap PhotoConfirmUI(Clone)/save_btn");
                 Assert.True(app.Until(() => Alert(app) == "保存相册成功！"), "saved toast");
                 Assert.Single(Directory.GetFiles(gallery, "*.png"));
                 Assert.True(app.Until(() => app.Node("WroldMapScanResultUI(Clone)") != null), "back on the result screen");

@@ -72,6 +72,8 @@ namespace Assets.Scripts
             Singleton<SoundManager>.Instance.Init();
             Singleton<PlayUISoundModule>.Instance.Init();
             Singleton<AlertModule>.Instance.Init();
+            Singleton<SocialManager>.Instance.SetLogger(Debugs.Log.Social);
+            Singleton<SocialManager>.Instance.Init();
             Singleton<TimeRestrictionModule>.Instance.SetEnable(true);
 
             RegisterGames();
@@ -103,6 +105,8 @@ namespace Assets.Scripts
             Singleton<Logicals.Products.ProductManager>.DestroyInstance();
             Singleton<SceneMgr>.DestroyInstance();
             Singleton<AlertModule>.DestroyInstance();
+            Singleton<SocialManager>.Instance.UnInit();
+            Singleton<SocialManager>.DestroyInstance();
             Singleton<PlayUISoundModule>.DestroyInstance();
             Singleton<SoundManager>.DestroyInstance();
             Singleton<NetManager>.DestroyInstance();

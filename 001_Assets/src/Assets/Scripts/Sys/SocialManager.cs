@@ -1,6 +1,7 @@
 /*
- * Share menu of the app. No social SDK (WeChat) is available on this platform, so a share request
- * is logged and answered at once as not shared.
+ * Share menu of the app. Init creates the platform's share SDK (ISocialSdk); a picture share hands
+ * the picture on in SharePicContent and passes the SDK's answer to the callback. UnInit disposes
+ * the SDK.
  */
 using Assets.Scripts.Sys.Sns;
 using Cyvezo.Common;
@@ -10,19 +11,31 @@ namespace Assets.Scripts.Sys
 {
     public class SocialManager : Singleton<SocialManager>
     {
+        private ISocialSdk m_sdk;
+
         private SocialManager() { }
+
+        protected override void OnInit(object param)
+        {
+            base.OnInit(param);
+            m_sdk = new global::Scripts.UMeng.WeChatSocialSdk();
+        }
+
+        protected override void OnUnInit()
+        {
+            m_sdk.Dispose();
+            m_sdk = null;
+            base.OnUnInit();
+        }
 
         /// <summary>
         /// 打开分享图片菜单，结果由callback返回
         /// </summary>
         public void OpenShareMenu_Pic(SocialPlatform[] platforms, Texture2D texture, SharePicContent content, ShareCallback callback)
         {
-            Log("分享图片: title={0}, 平台={1}, 图片={2}：没有可用的分享SDK，未分享",
-                content != null ? content.title : null, platforms != null ? string.Join(",", platforms) : "", texture != null ? texture.width + "x" + texture.height : "null");
-            if (callback != null)
-            {
-                callback(false, "没有可用的分享平台", SocialPlatform.Unknown);
-            }
+            Log("分享图片: title={0}, 平台={1}", content.title, string.Join(",", platforms));
+            content.texture = texture;
+            m_sdk.OpenShareMenu_Pic(platforms, content, callback);
         }
     }
 }

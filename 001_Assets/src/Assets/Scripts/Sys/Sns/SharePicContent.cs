@@ -1,3 +1,5 @@
+using UnityEngine;
+
 namespace Assets.Scripts.Sys.Sns
 {
     /// <summary>
@@ -6,5 +8,6 @@ namespace Assets.Scripts.Sys.Sns
     public class SharePicContent
     {
         public string title;
+        public Texture2D texture;
     }
 }
