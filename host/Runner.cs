@@ -136,9 +136,16 @@ namespace Host
             else UICamera.HostDrag(go, Point(string.Join(" ", parts, parts.Length - 2, 2), 0));
         }
 
-        /// <summary>"type <node path> <text>": node paths may hold spaces, so the longest leading part naming an input wins.</summary>
+        /// <summary>"type <node path> <text>": node paths may hold spaces, so the longest leading part naming an input wins;
+        /// "type #n <text>" types into the n-th IMGUI text field.</summary>
         void TypeText(string arg)
         {
+            int sp0 = arg.IndexOf(' '), field;
+            if (arg.StartsWith("#") && sp0 > 0 && int.TryParse(arg.Substring(1, sp0 - 1), out field))
+            {
+                EngineHost.TypeGuiField(field, arg.Substring(sp0 + 1));
+                return;
+            }
             for (int sp = arg.LastIndexOf(' '); sp > 0; sp = arg.LastIndexOf(' ', sp - 1))
             {
                 var go = EngineHost.FindByPath(arg.Substring(0, sp)) ?? EndingWith(arg.Substring(0, sp)).LastOrDefault();

@@ -1,6 +1,7 @@
 // Stand-in for Unity's UnityEngine.AudioClip/AudioSource/AudioListener/Microphone (the engine is not available here):
 // clips hold float samples; a source "plays" for the clip's length in game time and logs "PLAY <clip>"; the
-// microphone records EngineHost.MicrophoneWavPath (16-bit PCM WAV) or silence.
+// microphone records what it hears while it records: EngineHost.MicrophoneWavPath (16-bit PCM WAV) from the time the
+// host set it (or from the start), else silence.
 using System;
 using System.IO;
 
@@ -88,34 +89,54 @@ namespace UnityEngine
 
     public static class Microphone
     {
-        static string s_device; static double s_start; static AudioClip s_clip; static bool s_loop;
+        static string s_device; static double s_start; static AudioClip s_clip; static bool s_loop; static long s_heard;
+        // What the microphone hears: the WAV at EngineHost.MicrophoneWavPath, from the time it was set (or the start).
+        static string s_srcPath; static AudioClip s_src; static float[] s_srcData; static double s_srcStart;
         public static string[] devices => new[] { "StandIn Microphone" };
         public static AudioClip Start(string deviceName, bool loop, int lengthSec, int frequency)
         {
             var clip = AudioClip.Create("Microphone", Math.Max(1, lengthSec) * frequency, 1, frequency, false);
-            var p = EngineHost.MicrophoneWavPath;
-            if (p != null && File.Exists(p))
-            {
-                var wav = AudioClip.FromWav(File.ReadAllBytes(p), "wav");
-                if (wav != null)
-                {
-                    var src = new float[wav.samples * wav.channels]; wav.GetData(src, 0);
-                    var dst = new float[clip.samples]; double step = (double)wav.frequency / frequency;
-                    for (int i = 0; i < dst.Length; i++) { long s = (long)(i * step); if (s >= wav.samples) break; dst[i] = src[s * wav.channels]; }
-                    clip.SetData(dst, 0);
-                }
-                else Debug.LogWarning("Microphone: " + p + " is not a 16-bit PCM WAV; recording silence");
-            }
-            s_device = deviceName ?? ""; s_start = Time.s_time; s_clip = clip; s_loop = loop;
+            s_device = deviceName ?? ""; s_start = Time.s_time; s_clip = clip; s_loop = loop; s_heard = 0;
+            Listen(s_start);
             return clip;
         }
-        public static void End(string deviceName) { s_clip = null; s_device = null; }
+        public static void End(string deviceName) { Hear(); s_clip = null; s_device = null; }
         public static bool IsRecording(string deviceName) => s_clip != null && (s_loop || Time.s_time - s_start < s_clip.length);
         public static int GetPosition(string deviceName)
         {
+            Hear();
             if (s_clip == null) return 0; long p = (long)((Time.s_time - s_start) * s_clip.frequency);
             return (int)(s_loop ? p % s_clip.samples : Math.Min(p, s_clip.samples));
         }
-        internal static void ResetAll() { s_clip = null; s_device = null; }
+
+        /// <summary>Takes the WAV the host set as what is heard from `since` on (16-bit PCM, else silence).</summary>
+        static void Listen(double since)
+        {
+            s_srcPath = EngineHost.MicrophoneWavPath; s_srcStart = since; s_src = null;
+            if (s_srcPath == null || !File.Exists(s_srcPath)) return;
+            s_src = AudioClip.FromWav(File.ReadAllBytes(s_srcPath), "wav");
+            if (s_src == null) Debug.LogWarning("Microphone: " + s_srcPath + " is not a 16-bit PCM WAV; recording silence");
+            else { s_srcData = new float[s_src.samples * s_src.channels]; s_src.GetData(s_srcData, 0); }
+        }
+
+        /// <summary>Each frame (and before the clip is read): records what was heard since the last time.</summary>
+        internal static void Hear()
+        {
+            if (s_clip == null) return;
+            if (s_srcPath != EngineHost.MicrophoneWavPath) Listen(Time.s_time);
+            int freq = s_clip.frequency;
+            long upTo = (long)((Time.s_time - s_start) * freq);
+            if (!s_loop) upTo = Math.Min(upTo, s_clip.samples);
+            if (upTo <= s_heard) return;
+            var chunk = new float[upTo - s_heard];
+            for (long i = s_heard; i < upTo; i++)
+            {
+                long k = (long)((s_start + (double)i / freq - s_srcStart) * (s_src != null ? s_src.frequency : 0));
+                if (s_src != null && k >= 0 && k < s_src.samples) chunk[i - s_heard] = s_srcData[k * s_src.channels];
+            }
+            s_clip.SetData(chunk, (int)(s_heard % s_clip.samples));
+            s_heard = upTo;
+        }
+        internal static void ResetAll() { s_clip = null; s_device = null; s_srcPath = null; s_src = null; }
     }
 }

@@ -513,6 +513,7 @@ namespace UnityEngine
             try
             {
                 Time.Advance(EngineHost.FrameTime);
+                Microphone.Hear();
                 Application.DeliverOffThreadLogs();
                 Input.BeginFrame();
                 RunStarts();

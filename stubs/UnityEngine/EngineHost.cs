@@ -16,6 +16,7 @@
 //                                            (finger 0 = left button), as Unity simulates the mouse from touches.
 //   ScrollMouse(float delta)                 Input.GetAxis("Mouse ScrollWheel") in the next frame.
 //   TapGuiCaption(string caption)            an IMGUI Button/Toggle with that caption reacts in the next OnGUI pass.
+//   TypeGuiField(int n, string text)         the n-th IMGUI TextField drawn (from 1) returns that text in the next pass.
 //   GuiCaptions / GuiTexts                   tappable captions / other texts drawn in the last OnGUI pass.
 //   CameraImagePath, MicrophoneWavPath       image the camera sees (null = blank), WAV the microphone records (null = silence).
 //   HasCamera                                false: the device has no camera (or its access is refused; default true).
@@ -94,6 +95,7 @@ namespace UnityEngine
         public static void SetMouse(Vector2 position, bool leftButton) => Input.SetMouse(position, leftButton);
         public static void ScrollMouse(float delta) => Input.s_queuedScroll += delta;
         public static void TapGuiCaption(string caption) => GUI.QueueTap(caption);
+        public static void TypeGuiField(int n, string text) => GUI.QueueType(n, text);
         public static IReadOnlyList<string> GuiCaptions => GUI.s_lastCaptions;
         public static IReadOnlyList<string> GuiTexts => GUI.s_lastTexts;
         public static string CameraImagePath;

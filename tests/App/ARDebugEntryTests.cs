@@ -115,6 +115,7 @@ namespace Tests.App
         {
             InScene("RecorderTest", app =>
             {
+                app.Do("mic " + Wav(app.Scope.Dir));                               // given while it records: heard from then on
                 Assert.True(app.Until(() => app.Logged("finished"), 35));
                 var player = app.Node("Player").GetComponent<AudioSource>();
                 Assert.True(player.isPlaying);
@@ -131,9 +132,10 @@ namespace Tests.App
                 Assert.Equal(30f, player.clip.length, 1);
                 var data = new float[player.clip.samples];
                 player.clip.GetData(data, 0);
-                Assert.Equal(0.5f, data[data.Length / 60], 2);      // the first second heard the sound
+                Assert.Equal(0f, data[0]);                          // before the WAV was given: silence
+                Assert.Equal(0.5f, data[data.Length / 60], 2);      // then a second of its sound
                 Assert.Equal(0f, data[data.Length / 2]);
-            }, app => EngineHost.MicrophoneWavPath = Wav(app.Scope.Dir));
+            });
         }
 
         [Fact]
