@@ -21,14 +21,32 @@ namespace Cyvezo.Common
         private Coroutine m_shaking;
         private Vector3 m_rest;
 
-        void OnEnable() { s_current = this; }
-        void OnDisable() { if (s_current == this) s_current = null; }
+        void OnEnable()
+        {
+            s_current = this;
+        }
+        void OnDisable()
+        {
+            if (s_current == this)
+            {
+                s_current = null;
+            }
+        }
 
         public static void Shake(ShakeData data)
         {
-            if (s_current == null) return;
-            if (s_current.m_shaking != null) s_current.StopCoroutine(s_current.m_shaking);
-            else s_current.m_rest = s_current.transform.localPosition;
+            if (s_current == null)
+            {
+                return;
+            }
+            if (s_current.m_shaking != null)
+            {
+                s_current.StopCoroutine(s_current.m_shaking);
+            }
+            else
+            {
+                s_current.m_rest = s_current.transform.localPosition;
+            }
             s_current.m_shaking = s_current.StartCoroutine(s_current.Shaking(data));
         }
 

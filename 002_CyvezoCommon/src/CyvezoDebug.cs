@@ -18,19 +18,40 @@ namespace Cyvezo.Common
         public static void Log(string format, params object[] args)
         {
             string text = GeneralUtils.SafeFormat(format, args);
-            if (s_instance != null) s_instance.Log(text); else UnityEngine.Debug.Log(text);
+            if (s_instance != null)
+            {
+                s_instance.Log(text);
+            }
+            else
+            {
+                UnityEngine.Debug.Log(text);
+            }
         }
 
         public static void LogWarning(string format, params object[] args)
         {
             string text = GeneralUtils.SafeFormat(format, args);
-            if (s_instance != null) s_instance.LogWarning(text); else UnityEngine.Debug.LogWarning(text);
+            if (s_instance != null)
+            {
+                s_instance.LogWarning(text);
+            }
+            else
+            {
+                UnityEngine.Debug.LogWarning(text);
+            }
         }
 
         public static void LogError(string format, params object[] args)
         {
             string text = GeneralUtils.SafeFormat(format, args);
-            if (s_instance != null) s_instance.LogError(text); else UnityEngine.Debug.LogError(text);
+            if (s_instance != null)
+            {
+                s_instance.LogError(text);
+            }
+            else
+            {
+                UnityEngine.Debug.LogError(text);
+            }
         }
     }
 }

@@ -11,30 +11,57 @@ namespace Cyvezo.Common
     {
         private static readonly Dictionary<string, Delegate> s_events = new Dictionary<string, Delegate>();
 
-        public static void AddEventListener(string key, Action handler) { Add(key, handler); }
-        public static void AddEventListener<T>(string key, Action<T> handler) { Add(key, handler); }
-        public static void AddEventListener<T1, T2>(string key, Action<T1, T2> handler) { Add(key, handler); }
+        public static void AddEventListener(string key, Action handler)
+        {
+            Add(key, handler);
+        }
+        public static void AddEventListener<T>(string key, Action<T> handler)
+        {
+            Add(key, handler);
+        }
+        public static void AddEventListener<T1, T2>(string key, Action<T1, T2> handler)
+        {
+            Add(key, handler);
+        }
 
-        public static void RemoveEventListener(string key, Action handler) { Remove(key, handler); }
-        public static void RemoveEventListener<T>(string key, Action<T> handler) { Remove(key, handler); }
-        public static void RemoveEventListener<T1, T2>(string key, Action<T1, T2> handler) { Remove(key, handler); }
+        public static void RemoveEventListener(string key, Action handler)
+        {
+            Remove(key, handler);
+        }
+        public static void RemoveEventListener<T>(string key, Action<T> handler)
+        {
+            Remove(key, handler);
+        }
+        public static void RemoveEventListener<T1, T2>(string key, Action<T1, T2> handler)
+        {
+            Remove(key, handler);
+        }
 
         public static void TriggerEvent(string key)
         {
             var d = Get<Action>(key);
-            if (d != null) d();
+            if (d != null)
+            {
+                d();
+            }
         }
 
         public static void TriggerEvent<T>(string key, T arg)
         {
             var d = Get<Action<T>>(key);
-            if (d != null) d(arg);
+            if (d != null)
+            {
+                d(arg);
+            }
         }
 
         public static void TriggerEvent<T1, T2>(string key, T1 arg1, T2 arg2)
         {
             var d = Get<Action<T1, T2>>(key);
-            if (d != null) d(arg1, arg2);
+            if (d != null)
+            {
+                d(arg1, arg2);
+            }
         }
 
         private static void Add(string key, Delegate handler)
@@ -51,17 +78,33 @@ namespace Cyvezo.Common
         private static void Remove(string key, Delegate handler)
         {
             Delegate d;
-            if (!s_events.TryGetValue(key, out d)) return;
+            if (!s_events.TryGetValue(key, out d))
+            {
+                return;
+            }
             d = Delegate.Remove(d, handler);
-            if (d == null) s_events.Remove(key); else s_events[key] = d;
+            if (d == null)
+            {
+                s_events.Remove(key);
+            }
+            else
+            {
+                s_events[key] = d;
+            }
         }
 
         private static T Get<T>(string key) where T : class
         {
             Delegate d;
-            if (!s_events.TryGetValue(key, out d)) return null;
+            if (!s_events.TryGetValue(key, out d))
+            {
+                return null;
+            }
             var typed = d as T;
-            if (typed == null) CyvezoDebug.LogError("EventDispatcher: 事件'{0}'的参数类型不一致: {1} / {2}", key, d.GetType(), typeof(T));
+            if (typed == null)
+            {
+                CyvezoDebug.LogError("EventDispatcher: 事件'{0}'的参数类型不一致: {1} / {2}", key, d.GetType(), typeof(T));
+            }
             return typed;
         }
     }

@@ -23,7 +23,7 @@ namespace Cyvezo.Common
         public void SetLocale(Locale locale)
         {
             Current = locale;
-            CyvezoDebug.Log("Localization: locale = {0}", locale);
+            CyvezoDebug.Log("Localization: 语言设为 {0}", locale);
         }
     }
 }

@@ -41,24 +41,57 @@ namespace Cyvezo.Common
             m_screenDebugger = debugger;
         }
 
-        public void Print(string format, params object[] args) { Print(m_info.defaultLevel, format, args); }
-        public void PrintDebug(string format, params object[] args) { Print(LogLevel.Debug, format, args); }
-        public void PrintInfo(string format, params object[] args) { Print(LogLevel.Info, format, args); }
-        public void PrintWarning(string format, params object[] args) { Print(LogLevel.Warning, format, args); }
-        public void PrintError(string format, params object[] args) { Print(LogLevel.Error, format, args); }
+        public void Print(string format, params object[] args)
+        {
+            Print(m_info.defaultLevel, format, args);
+        }
+        public void PrintDebug(string format, params object[] args)
+        {
+            Print(LogLevel.Debug, format, args);
+        }
+        public void PrintInfo(string format, params object[] args)
+        {
+            Print(LogLevel.Info, format, args);
+        }
+        public void PrintWarning(string format, params object[] args)
+        {
+            Print(LogLevel.Warning, format, args);
+        }
+        public void PrintError(string format, params object[] args)
+        {
+            Print(LogLevel.Error, format, args);
+        }
 
         private void Print(LogLevel level, string format, object[] args)
         {
-            if (level < m_info.minLevel) return;
+            if (level < m_info.minLevel)
+            {
+                return;
+            }
             string text = string.Format("[{0}] {1}", m_name, GeneralUtils.SafeFormat(format, args));
-            if (m_info.verbose) text += Environment.NewLine + Environment.StackTrace;
+            if (m_info.verbose)
+            {
+                text += Environment.NewLine + Environment.StackTrace;
+            }
             if (m_info.consolePrinting)
             {
-                if (level >= LogLevel.Error) UnityEngine.Debug.LogError(text);
-                else if (level == LogLevel.Warning) UnityEngine.Debug.LogWarning(text);
-                else UnityEngine.Debug.Log(text);
+                if (level >= LogLevel.Error)
+                {
+                    UnityEngine.Debug.LogError(text);
+                }
+                else if (level == LogLevel.Warning)
+                {
+                    UnityEngine.Debug.LogWarning(text);
+                }
+                else
+                {
+                    UnityEngine.Debug.Log(text);
+                }
             }
-            if (m_info.screenPrinting && m_screenDebugger != null) m_screenDebugger.Print(level, text);
+            if (m_info.screenPrinting && m_screenDebugger != null)
+            {
+                m_screenDebugger.Print(level, text);
+            }
             if (m_info.filePrinting)
             {
                 lock (s_fileLock)

@@ -17,38 +17,101 @@ namespace Cyvezo.Common
         {
             get
             {
-                if (mTrans == null) mTrans = transform;
+                if (mTrans == null)
+                {
+                    mTrans = transform;
+                }
                 return mTrans;
             }
         }
 
-        void Awake() { mTrans = transform; onAwake(); }
-        void Start() { onStart(); }
-        void OnEnable() { onEnable(); }
-        void OnDisable() { onDisable(); }
-        void Update() { onUpdate(); }
-        void LateUpdate() { onLateUpdate(); }
-        void FixedUpdate() { onFixedUpdate(); }
-        void OnDestroy() { mDestroyed = true; onDestroy(); }
-        void OnApplicationQuit() { onApplicationQuit(); }
-        void OnApplicationPause(bool pause) { onApplicationPause(pause); }
-        void OnApplicationFocus(bool focus) { onApplicationFocus(focus); }
+        void Awake()
+        {
+            mTrans = transform;
+            onAwake();
+        }
+        void Start()
+        {
+            onStart();
+        }
+        void OnEnable()
+        {
+            onEnable();
+        }
+        void OnDisable()
+        {
+            onDisable();
+        }
+        void Update()
+        {
+            onUpdate();
+        }
+        void LateUpdate()
+        {
+            onLateUpdate();
+        }
+        void FixedUpdate()
+        {
+            onFixedUpdate();
+        }
+        void OnDestroy()
+        {
+            mDestroyed = true;
+            onDestroy();
+        }
+        void OnApplicationQuit()
+        {
+            onApplicationQuit();
+        }
+        void OnApplicationPause(bool pause)
+        {
+            onApplicationPause(pause);
+        }
+        void OnApplicationFocus(bool focus)
+        {
+            onApplicationFocus(focus);
+        }
 
-        protected virtual void onAwake() { }
-        protected virtual void onStart() { }
-        protected virtual void onEnable() { }
-        protected virtual void onDisable() { }
-        protected virtual void onUpdate() { }
-        protected virtual void onLateUpdate() { }
-        protected virtual void onFixedUpdate() { }
-        protected virtual void onDestroy() { }
-        protected virtual void onApplicationQuit() { }
-        protected virtual void onApplicationPause(bool pause) { }
-        protected virtual void onApplicationFocus(bool focus) { }
+        protected virtual void onAwake()
+        {
+        }
+        protected virtual void onStart()
+        {
+        }
+        protected virtual void onEnable()
+        {
+        }
+        protected virtual void onDisable()
+        {
+        }
+        protected virtual void onUpdate()
+        {
+        }
+        protected virtual void onLateUpdate()
+        {
+        }
+        protected virtual void onFixedUpdate()
+        {
+        }
+        protected virtual void onDestroy()
+        {
+        }
+        protected virtual void onApplicationQuit()
+        {
+        }
+        protected virtual void onApplicationPause(bool pause)
+        {
+        }
+        protected virtual void onApplicationFocus(bool focus)
+        {
+        }
 
         protected void Log(string format, params object[] args)
         {
-            if (debug) CyvezoDebug.Log(GetContent(format, args));
+            if (debug)
+            {
+                CyvezoDebug.Log(GetContent(format, args));
+            }
         }
         protected void LogWarning(string format, params object[] args)
         {
@@ -76,28 +139,46 @@ namespace Cyvezo.Common
         {
             get
             {
-                if (s_instance == null) s_instance = FindObjectOfType<T>();
+                if (s_instance == null)
+                {
+                    s_instance = FindObjectOfType<T>();
+                }
                 return s_instance;
             }
         }
 
-        public static bool HasInstance { get { return Instance != null; } }
+        public static bool HasInstance
+        {
+            get
+            {
+                return Instance != null;
+            }
+        }
 
         public static void DestroyInstance()
         {
-            if (s_instance != null) Destroy(s_instance.gameObject);
+            if (s_instance != null)
+            {
+                Destroy(s_instance.gameObject);
+            }
             s_instance = null;
         }
 
         protected override void onAwake()
         {
             base.onAwake();
-            if (s_instance == null) s_instance = (T)this;
+            if (s_instance == null)
+            {
+                s_instance = (T)this;
+            }
         }
 
         protected override void onDestroy()
         {
-            if (s_instance == this) s_instance = null;
+            if (s_instance == this)
+            {
+                s_instance = null;
+            }
             base.onDestroy();
         }
     }

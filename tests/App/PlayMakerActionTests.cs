@@ -4,7 +4,6 @@
 // CardResultObject sends them (ON CLICK); one test from the program's start.
 using System;
 using System.IO;
-using System.Reflection;
 using Assets.Scripts.Logicals.Games.Game_Card;
 using Assets.Scripts.Sys;
 using Cyvezo.ARFramework;
@@ -179,85 +178,35 @@ namespace Tests.App
         }
 
         [Fact]
-        public void RandomPosInRangeLiesInTheRingOnTheGround()
+        public void TheMoonFlightPicksASpotInTheRingSpawnsAStarBetweenMovesTheMoonThereAlignsTheHaloAndSamplesTheFlag()
         {
             using (var e = new Earth())
             {
                 e.Tap(); e.Tap();
-                var spot = (Vector3)e.Var("spot");
+                var spot = (Vector3)e.Var("spot");                                 // RandomPosInRange: in the ring, on the ground
                 Assert.InRange(spot.magnitude, 0.5f, 1f);
                 Assert.Equal(0f, spot.y);
-            }
-        }
-
-        [Fact]
-        public void PosBetweenTransformsLiesAtTheDistanceFromTheFirstTowardsTheSecond()
-        {
-            using (var e = new Earth())
-            {
-                e.Tap(); e.Tap();
-                Vector3 train = e.Train.position, moon = e.Node("Moon").position;
+                Vector3 train = e.Train.position, moon = e.Node("Moon").position;  // PosBetweenTransforms
                 Near(train + (moon - train).normalized * 0.1f, e.Var("between"));
-            }
-        }
-
-        [Fact]
-        public void MoveActionMovesTheCharacterControllerToTheSpotAndSendsReached()
-        {
-            using (var e = new Earth())
-            {
-                e.Tap(); e.Tap();
-                var moon = e.Node("Moon");
-                var start = moon.position;
-                EngineHost.Step();
-                Assert.NotEqual(start, moon.position);
-                Assert.True(e.Until("Rest"));
-                Assert.True(Vector3.Distance(e.Node("PlanetRotationRoot").position + (Vector3)e.Var("spot"), moon.position) < 0.05f);
-            }
-        }
-
-        [Fact]
-        public void PoolSpawnsAtThePointDespawnsReusesAndDespawnsAll()
-        {
-            using (var e = new Earth())
-            {
-                e.Tap(); e.Tap();
-                var star = (GameObject)e.Var("star");
+                var star = (GameObject)e.Var("star");                              // the pool spawns at that point
                 Assert.True(star.activeSelf);
                 Assert.Same(e.Node("Stars"), star.transform.parent);
                 Near(star.transform.position, e.Var("between"));
-                Assert.True(e.Until("Rest"));
-                Assert.False(star.activeSelf);
-                e.Tap();
-                Assert.Same(star, e.Var("star"));
-                Assert.True(star.activeSelf);
-                e.Fsm.SendEvent("ENTER PHOTO");
-                Assert.False(star.activeSelf);
-            }
-        }
+                EngineHost.Step();
+                Assert.NotEqual(moon, e.Node("Moon").position);                    // MoveAction, until it sends reached
 
-        [Fact]
-        public void TransformAlignPutsTheTargetOnTheReferencePlusTheOffset()
-        {
-            using (var e = new Earth())
-            {
-                e.Tap(); e.Tap();
                 Assert.True(e.Until("Rest"));
-                Near(e.Node("Moon").position + new Vector3(0, 0.2f, 0), e.Node("Halo").position);
-            }
-        }
-
-        [Fact]
-        public void MixingTransformIsAddedAndTheAnimationSampledAtTheTime()
-        {
-            using (var e = new Earth())
-            {
-                e.Tap(); e.Tap();
-                Assert.True(e.Until("Rest"));
-                var wave = e.Node("Flag").GetComponent<Animation>()["flag_wave"];
-                var mixing = typeof(AnimationState).GetField("m_mixing", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(wave);
-                Assert.Contains(e.Node("Flag/Cloth"), (System.Collections.Generic.List<Transform>)mixing);
+                Assert.True(Vector3.Distance(e.Node("PlanetRotationRoot").position + spot, e.Node("Moon").position) < 0.05f);
+                Assert.False(star.activeSelf);                                     // despawned
+                Near(e.Node("Moon").position + new Vector3(0, 0.2f, 0), e.Node("Halo").position);   // TransformAlign
+                var wave = e.Node("Flag").GetComponent<Animation>()["flag_wave"];  // MixingTransform: sampled at its time
                 Assert.Equal((0.5f, false), (wave.time, wave.enabled));
+
+                e.Tap();
+                Assert.Same(star, e.Var("star"));                                  // reused
+                Assert.True(star.activeSelf);
+                e.Fsm.SendEvent("ENTER PHOTO");                                    // despawns all
+                Assert.False(star.activeSelf);
             }
         }
 

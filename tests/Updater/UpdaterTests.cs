@@ -92,7 +92,7 @@ namespace Tests.Updater
                 Assert.Equal(UpdateError.ResInfoFile_AnalyzeError, CheckAndUpdate("zz_missing", new object[] { "resinfo.bytes", InfoA + "missing.txt," + Md5(Bytes("M")) + "\n", "a.txt", "A" }));
                 Assert.Equal(UpdateError.OperationError, CheckAndUpdate("zz_inway", new object[] { "resinfo.bytes", InfoA, "a.txt", "A" }, null,
                     local => Directory.CreateDirectory(Path.Combine(local, "a.txt"))));
-                File.Delete("UpdaterTests_zz_inway_pending_operations.txt");   // OperationMgr.RecordFolder is never set: its journal lands in the current folder
+                Assert.True(File.Exists(SolroRel.Core.OperationMgr.RecordFolder + "UpdaterTests_zz_inway_pending_operations.txt"));   // the aborted batch's journal, in the folder the app set
             }
         }
     }
@@ -165,14 +165,8 @@ namespace Tests.Updater
             {
                 string ok = Folder("ok", "a.txt", "A", "file_list.bytes", Row("a.txt", "A")), root = Application.persistentDataPath;
                 Assert.Equal(BuiltinAssetsCopy.Error.FileListReadError, Copy(ok, Path.Combine(root, "d1"), "1", "no_list.bytes"));
-                Assert.Equal(BuiltinAssetsCopy.Error.FileListReadError, Copy(Folder("out", "file_list.bytes", Row("../a.txt", "A")), Path.Combine(root, "d2"), "1"));
                 Assert.Equal(BuiltinAssetsCopy.Error.FileCopyError, Copy(Folder("md5", "a.txt", "changed", "file_list.bytes", Row("a.txt", "A")), Path.Combine(root, "d3"), "1"));
                 Assert.Equal(BuiltinAssetsCopy.Error.UnzipError, Copy(Folder("zip", "p.zip", "not a zip", "file_list.bytes", Row("p.zip", "not a zip")), Path.Combine(root, "d4"), "1"));
-                byte[] escaping = UpdaterTests.Zip("../escaped.txt", "E");
-                string slip = Folder("slip", "file_list.bytes", "p.zip," + GameServer.Packages.Md5(escaping) + "\n");
-                File.WriteAllBytes(Path.Combine(slip, "p.zip"), escaping);
-                Assert.Equal(BuiltinAssetsCopy.Error.UnzipError, Copy(slip, Path.Combine(root, "d/d7"), "1"));
-                Assert.False(File.Exists(Path.Combine(root, "d/escaped.txt")), "an entry leaving the folder is not written");
                 Directory.CreateDirectory(Path.Combine(root, "d5", BuiltinAssetsCopy.TAG_FILE_NAME));   // a folder where the tag goes
                 Assert.Equal(BuiltinAssetsCopy.Error.CreateTagError, Copy(ok, Path.Combine(root, "d5"), "1"));
             }

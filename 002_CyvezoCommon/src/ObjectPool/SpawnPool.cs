@@ -23,7 +23,10 @@ namespace Cyvezo.Common.ObjectPool
 
         void Awake()
         {
-            if (string.IsNullOrEmpty(poolName)) poolName = name;
+            if (string.IsNullOrEmpty(poolName))
+            {
+                poolName = name;
+            }
             PoolManager.Pools[poolName] = this;
         }
 
@@ -31,13 +34,19 @@ namespace Cyvezo.Common.ObjectPool
         {
             // A newer pool of the same name (a result shown again) stays registered.
             SpawnPool p;
-            if (PoolManager.Pools.TryGetValue(poolName, out p) && ReferenceEquals(p, this)) PoolManager.Pools.Remove(poolName);
+            if (PoolManager.Pools.TryGetValue(poolName, out p) && ReferenceEquals(p, this))
+            {
+                PoolManager.Pools.Remove(poolName);
+            }
         }
 
         public Transform Spawn(Transform prefab, Vector3 position, Quaternion rotation, Transform parent)
         {
             Transform inst = m_despawned.Find(t => t != null && m_prefabOf[t] == prefab);
-            if (inst != null) m_despawned.Remove(inst);
+            if (inst != null)
+            {
+                m_despawned.Remove(inst);
+            }
             else
             {
                 inst = Instantiate(prefab.gameObject).transform;
@@ -75,7 +84,10 @@ namespace Cyvezo.Common.ObjectPool
 
         public void Despawn(Transform instance, Transform parent)
         {
-            if (instance == null || !m_prefabOf.ContainsKey(instance) || m_despawned.Contains(instance)) return;
+            if (instance == null || !m_prefabOf.ContainsKey(instance) || m_despawned.Contains(instance))
+            {
+                return;
+            }
             instance.gameObject.SetActive(false);
             instance.SetParent(parent != null ? parent : transform, false);
             m_despawned.Add(instance);
@@ -93,7 +105,10 @@ namespace Cyvezo.Common.ObjectPool
 
         public void DespawnAll()
         {
-            foreach (var inst in new List<Transform>(m_prefabOf.Keys)) Despawn(inst);
+            foreach (var inst in new List<Transform>(m_prefabOf.Keys))
+            {
+                Despawn(inst);
+            }
         }
 
         private IEnumerator DespawnLater(Transform instance, float seconds, Transform parent)
@@ -105,7 +120,10 @@ namespace Cyvezo.Common.ObjectPool
         private Transform FindPrefab(string prefabName)
         {
             var prefab = prefabs.Find(p => p != null && p.name == prefabName);
-            if (prefab == null) CyvezoDebug.LogError("SpawnPool {0}: 没有名为{1}的prefab", poolName, prefabName);
+            if (prefab == null)
+            {
+                CyvezoDebug.LogError("SpawnPool {0}: 没有名为{1}的prefab", poolName, prefabName);
+            }
             return prefab;
         }
     }

@@ -1,7 +1,7 @@
 /*
  * Base of the app's network API classes (Assets.Scripts.Sys.Net.NetApi and its AuthenticationAPI /
  * UserAPI): a name and a Logger for the API's log lines, and the Init/UnInit pair that NetManager
- * calls. Lines go to the given Logger, or to CyvezoDebug when there is none.
+ * calls. Lines go to the given Logger.
  */
 using Cyvezo.Common;
 
@@ -35,38 +35,22 @@ namespace Common.Net
 
         protected void LogDebug(string format, params object[] args)
         {
-            string content = GetContent(format, args);
-            if (m_logger != null)
-                m_logger.PrintDebug(content);
-            else
-                CyvezoDebug.Log(content);
+            m_logger.PrintDebug(GetContent(format, args));
         }
 
         protected void LogInfo(string format, params object[] args)
         {
-            string content = GetContent(format, args);
-            if (m_logger != null)
-                m_logger.PrintInfo(content);
-            else
-                CyvezoDebug.Log(content);
+            m_logger.PrintInfo(GetContent(format, args));
         }
 
         protected void LogWarning(string format, params object[] args)
         {
-            string content = GetContent(format, args);
-            if (m_logger != null)
-                m_logger.PrintWarning(content);
-            else
-                CyvezoDebug.LogWarning(content);
+            m_logger.PrintWarning(GetContent(format, args));
         }
 
         protected void LogError(string format, params object[] args)
         {
-            string content = GetContent(format, args);
-            if (m_logger != null)
-                m_logger.PrintError(content);
-            else
-                CyvezoDebug.LogError(content);
+            m_logger.PrintError(GetContent(format, args));
         }
 
         private string GetContent(string format, object[] args)

@@ -89,7 +89,7 @@ namespace SolroRel.Core
 			this.SetMono (this.m_thread);
 		}
 
-		private IChecksum _checksumInterface = new MD5Checksum ();
+		private IChecksum _checksumInterface = null;
 
 		protected override void OnInit (object param)
 		{

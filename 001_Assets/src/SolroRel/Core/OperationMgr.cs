@@ -569,7 +569,7 @@ namespace SolroRel.Core {
                     ret = op.Execute();
                     // String.Join throws on a null array, so operations without arguments must
                     // expose an empty ArgsOfCommand.
-                    Log("执行操作'{0}', args='{1}',msg={2}", op.Command, String.Join(";", op.ArgsOfCommand ?? new string[0]), ret.Message);
+                    Log("执行操作'{0}', args='{1}',msg={2}", op.Command, String.Join(";", op.ArgsOfCommand), ret.Message);
                     if (!ret) {
                         LogError("operation abort: {0}", ret.Message);
 

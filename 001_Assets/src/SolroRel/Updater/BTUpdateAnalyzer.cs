@@ -2,15 +2,13 @@
  * Compares the file rows of the local resinfo (the installed package) with those of the downloaded
  * one (at the root of the unzipped folder). Files that are new or whose md5 changed are copied from
  * the unzipped folder into the local resinfo's folder; files the remote list no longer has are
- * removed there. Paths that leave either folder, or a listed file missing from the unzipped folder,
- * fail the analysis.
+ * removed there. A listed file missing from the unzipped folder fails the analysis.
  */
 using System;
 using System.Collections.Generic;
 using System.IO;
 using SolroRel.Operations;
 using SolroRel.Updater.Model;
-using SolroRel.Utils;
 using Cyvezo.Common;
 
 namespace SolroRel.Updater
@@ -40,13 +38,7 @@ namespace SolroRel.Updater
                 {
                     continue;
                 }
-                string dst = PathUtils.CombineInside(localDir, entry.path);
-                if (dst == null)
-                {
-                    CyvezoDebug.LogError("BTUpdateAnalyzer: 本地资源描述文件中的路径不合法,path={0}", entry.path);
-                    return false;
-                }
-                operationsAfterDownload.Add(new RemoveFile(dst));
+                operationsAfterDownload.Add(new RemoveFile(Path.Combine(localDir, entry.path)));
             }
 
             foreach (var entry in remoteResInfoFile.Entries)
@@ -56,13 +48,8 @@ namespace SolroRel.Updater
                 {
                     continue;
                 }
-                string src = PathUtils.CombineInside(remoteDir, entry.path);
-                string dst = PathUtils.CombineInside(localDir, entry.path);
-                if (src == null || dst == null)
-                {
-                    CyvezoDebug.LogError("BTUpdateAnalyzer: 下载的资源描述文件中的路径不合法,path={0}", entry.path);
-                    return false;
-                }
+                string src = Path.Combine(remoteDir, entry.path);
+                string dst = Path.Combine(localDir, entry.path);
                 if (!File.Exists(src))
                 {
                     CyvezoDebug.LogError("BTUpdateAnalyzer: 解压后的文件不存在,path={0}", src);

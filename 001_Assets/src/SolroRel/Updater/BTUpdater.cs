@@ -218,7 +218,6 @@ namespace SolroRel.Updater
         {
             if(PathUtils.IsUrl(uri)) return uri;
             uri = _serverResDir + uri;
-            if(PathUtils.IsUrl(uri)) return uri;
             if(string.IsNullOrEmpty(CDN))
             {
                 _logger.PrintError("BTUpdater.GetFullUriForResFile()错误：uri不是一个完整的uri，并且CDN为空，可能无法下载成功");

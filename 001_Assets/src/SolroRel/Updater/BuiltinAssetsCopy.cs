@@ -14,7 +14,6 @@ using System.IO;
 using SolroRel.Core;
 using SolroRel.Updater.Model;
 using SolroRel.Security;
-using SolroRel.Utils;
 using Cyvezo.Common;
 
 namespace SolroRel.Updater
@@ -96,14 +95,6 @@ namespace SolroRel.Updater
             try
             {
                 fileList.ReadCsv(fileListPath, 0);
-                foreach (var entry in fileList.Entris)
-                {
-                    if (PathUtils.CombineInside(_srcDir, entry.path) == null || PathUtils.CombineInside(_dstDir, entry.path) == null
-                        || PathUtils.CombineInside(TempDirectory, entry.path) == null)
-                    {
-                        throw new FormatException("文件列表中的路径不合法:" + entry.path);
-                    }
-                }
             }
             catch (Exception ex)
             {
@@ -117,11 +108,11 @@ namespace SolroRel.Updater
             foreach (var entry in fileList.Entris)
             {
                 bool unzip = _unzipFactory.NeedUnzip(entry.path);
-                string dst = PathUtils.CombineInside(unzip ? TempDirectory : _dstDir, entry.path);
+                string dst = Path.Combine(unzip ? TempDirectory : _dstDir, entry.path);
                 try
                 {
                     Directory.CreateDirectory(Path.GetDirectoryName(dst));
-                    File.Copy(PathUtils.CombineInside(_srcDir, entry.path), dst, true);
+                    File.Copy(Path.Combine(_srcDir, entry.path), dst, true);
                     if (!string.IsNullOrEmpty(entry.checksum) && !string.Equals(MD5.GetMD5HashFromFile(dst), entry.checksum, StringComparison.OrdinalIgnoreCase))
                     {
                         throw new IOException("md5校验失败");

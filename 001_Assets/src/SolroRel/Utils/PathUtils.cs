@@ -1,10 +1,10 @@
 /*
  * Path helpers. UnifiedPath gives the key form used by the bundle maps: '\' becomes '/', repeated
- * separators collapse to one and letters become lower case; applying it twice changes nothing.
+ * separators collapse to one and letters become lower case; applying it twice changes nothing. The
+ * others are FileUtils' helpers under the names the SolroRel code calls.
  */
-using System;
-using System.IO;
 using System.Text;
+using Cyvezo.Common.Utils;
 
 namespace SolroRel.Utils
 {
@@ -25,43 +25,19 @@ namespace SolroRel.Utils
             return sb.ToString();
         }
 
-        /// <summary>
-        /// 创建路径：目录(以分隔符结尾或已存在)则创建其本身，文件则创建其所在的目录
-        /// </summary>
         public static void CreatePath(string path)
         {
-            if (string.IsNullOrEmpty(path))
-                return;
-            string dir = IsDirectory(path) ? path : Path.GetDirectoryName(path);
-            if (!string.IsNullOrEmpty(dir) && !Directory.Exists(dir))
-                Directory.CreateDirectory(dir);
+            FileUtils.CreatePath(path);
         }
 
         public static bool IsDirectory(string path)
         {
-            if (string.IsNullOrEmpty(path))
-                return false;
-            char last = path[path.Length - 1];
-            return last == '/' || last == '\\' || Directory.Exists(path);
+            return FileUtils.IsDirectory(path);
         }
 
         public static bool IsUrl(string path)
         {
-            return !string.IsNullOrEmpty(path)
-                && (path.StartsWith("http://", StringComparison.OrdinalIgnoreCase)
-                    || path.StartsWith("https://", StringComparison.OrdinalIgnoreCase));
-        }
-
-        /// <summary>
-        /// dir + relativePath as a full path, or null when relativePath is rooted or leads out of dir
-        /// </summary>
-        internal static string CombineInside(string dir, string relativePath)
-        {
-            if (string.IsNullOrEmpty(relativePath) || Path.IsPathRooted(relativePath))
-                return null;
-            string baseDir = Path.GetFullPath(dir).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
-            string full = Path.GetFullPath(Path.Combine(baseDir, relativePath));
-            return full.StartsWith(baseDir, StringComparison.Ordinal) ? full : null;
+            return FileUtils.IsUrl(path);
         }
     }
 }

@@ -45,11 +45,6 @@ namespace Assets.Scripts.Sys
             nFreq = 16000;
         }
 
-        public bool IsRecording
-        {
-            get { return m_recording; }
-        }
-
         public void StartRecord(RecordCallback callback)
         {
             if (Microphone.devices == null || Microphone.devices.Length == 0)

@@ -10,7 +10,12 @@ namespace Assets.Scripts.Defines.CardToPaint
         private const string PERSISTENT_DIRECTORY = "cardtopaint/";
         private const string RECORD_DIR = "record/";
 
-        public static string RecordDir =>
-            Path.Combine(FileVars.PersistentDataPath, PERSISTENT_DIRECTORY, RECORD_DIR);
+        public static string RecordDir
+        {
+            get
+            {
+                return Path.Combine(FileVars.PersistentDataPath, PERSISTENT_DIRECTORY, RECORD_DIR);
+            }
+        }
     }
 }
