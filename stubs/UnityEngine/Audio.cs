@@ -100,11 +100,10 @@ namespace UnityEngine
             Listen(s_start);
             return clip;
         }
-        public static void End(string deviceName) { Hear(); s_clip = null; s_device = null; }
+        public static void End(string deviceName) { s_clip = null; s_device = null; }
         public static bool IsRecording(string deviceName) => s_clip != null && (s_loop || Time.s_time - s_start < s_clip.length);
         public static int GetPosition(string deviceName)
         {
-            Hear();
             if (s_clip == null) return 0; long p = (long)((Time.s_time - s_start) * s_clip.frequency);
             return (int)(s_loop ? p % s_clip.samples : Math.Min(p, s_clip.samples));
         }
@@ -119,7 +118,7 @@ namespace UnityEngine
             else { s_srcData = new float[s_src.samples * s_src.channels]; s_src.GetData(s_srcData, 0); }
         }
 
-        /// <summary>Each frame (and before the clip is read): records what was heard since the last time.</summary>
+        /// <summary>Each frame, as the engine advances the time: records what was heard since the last frame.</summary>
         internal static void Hear()
         {
             if (s_clip == null) return;
@@ -129,10 +128,10 @@ namespace UnityEngine
             if (!s_loop) upTo = Math.Min(upTo, s_clip.samples);
             if (upTo <= s_heard) return;
             var chunk = new float[upTo - s_heard];
-            for (long i = s_heard; i < upTo; i++)
+            for (long i = s_heard; i < upTo && s_src != null; i++)
             {
-                long k = (long)((s_start + (double)i / freq - s_srcStart) * (s_src != null ? s_src.frequency : 0));
-                if (s_src != null && k >= 0 && k < s_src.samples) chunk[i - s_heard] = s_srcData[k * s_src.channels];
+                long k = (long)((s_start + (double)i / freq - s_srcStart) * s_src.frequency);
+                if (k >= 0 && k < s_src.samples) chunk[i - s_heard] = s_srcData[k * s_src.channels];
             }
             s_clip.SetData(chunk, (int)(s_heard % s_clip.samples));
             s_heard = upTo;

@@ -3,9 +3,10 @@
 // Start it "initialises" (any licence key is accepted, no licence logic), inits and starts the CameraDevice, creates
 // and starts the ObjectTracker, then calls its initialized and started callbacks (a callback registered after that is
 // called at once). A device without a camera (EngineHost.HasCamera false) fails instead: the init-error callbacks get
-// INIT_NO_CAMERA_ACCESS and nothing starts; start-up is tried again when the behaviour is enabled again. Disabling the behaviour stops camera and tracker; enabling it again re-reads the settings and
-// restarts them; destroying it de-initialises Vuforia. The private fields CameraDirection, CameraDeviceModeSetting and
-// MirrorVideoBackground are the ones the app writes by reflection before start-up.
+// INIT_NO_CAMERA_ACCESS and nothing starts; start-up is tried again when the behaviour is enabled again. Disabling the
+// behaviour stops camera and tracker; enabling it again re-reads the settings and restarts them; destroying it
+// de-initialises Vuforia. The private fields CameraDirection, CameraDeviceModeSetting and MirrorVideoBackground are the
+// ones the app writes by reflection before start-up.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
