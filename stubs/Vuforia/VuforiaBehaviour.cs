@@ -3,10 +3,10 @@
 // Start it "initialises" (any licence key is accepted, no licence logic), inits and starts the CameraDevice, creates
 // and starts the ObjectTracker, then calls its initialized and started callbacks (a callback registered after that is
 // called at once). A device without a camera (EngineHost.HasCamera false) fails instead: the init-error callbacks get
-// INIT_NO_CAMERA_ACCESS and nothing starts; start-up is tried again when the behaviour is enabled again. Disabling the
-// behaviour stops camera and tracker; enabling it again re-reads the settings and restarts them; destroying it
-// de-initialises Vuforia. The private fields CameraDirection, CameraDeviceModeSetting and MirrorVideoBackground are the
-// ones the app writes by reflection before start-up.
+// INIT_NO_CAMERA_ACCESS and nothing starts; start-up is tried again in the frame after the behaviour is enabled again.
+// Disabling the behaviour stops camera and tracker; enabling it again re-reads the settings and restarts them;
+// destroying it de-initialises Vuforia. The private fields CameraDirection, CameraDeviceModeSetting and
+// MirrorVideoBackground are the ones the app writes by reflection before start-up.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -120,17 +120,24 @@ namespace Vuforia
         }
 
         // Disabling stops the camera and the tracker; enabling re-inits the camera with the current settings and
-        // starts both again (or, after a failed start-up, tries the start-up again).
+        // starts both again (or, after a failed start-up, tries the start-up again in the next frame, as a first
+        // start-up runs: after the code that enabled the behaviour has registered its callbacks).
         private void OnEnable()
         {
             if (m_startTried && !m_hasStarted)
             {
-                Start();
+                StartCoroutine(StartNextFrame());
                 return;
             }
             if (!IsUp) return;
             InitCamera();
             Resume();
+        }
+
+        private System.Collections.IEnumerator StartNextFrame()
+        {
+            yield return null;
+            Start();
         }
 
         private void OnDisable()

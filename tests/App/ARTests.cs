@@ -132,16 +132,21 @@ namespace Tests.App
         }
 
         [Fact]
-        public void WithoutACameraTheARErrorScreenShowsItsBackReturnsToTheHubAndWithTheCameraBackTheGameStarts()
+        public void WithoutACameraEachARGameFailsToTheHubAndWithTheCameraBackTheCardGameStarts()
         {
             using (var app = new AppHarness().Start())
             {
                 app.Do("camera off");
-                Steps.Trial(app, "10000");
+                Assert.True(app.Until(() => app.Node("CheckFirstPanel(Clone)/No") != null), "intro question");
+                app.Do("tap CheckFirstPanel(Clone)/No");
+                Assert.True(app.Until(() => app.Node("HubUI(Clone)/_TestARGameEntryBtn") != null), "test button");
+                app.Do("tap HubUI(Clone)/_TestARGameEntryBtn");
+                Assert.True(app.Until(() => app.Logged("ALERT AR初始化失败，返回主界面") && StartupTests.InHub()), "test AR game back in the hub");
+
+                Steps.TrialFromHub(app, "10000");   // the AR camera's second start-up, in the same run
                 Assert.True(app.Until(() => app.Node("ARInitErrorUI(Clone)/Back") != null), "AR error screen");
-                Assert.True(app.Logged("Vuforia 初始化失败"));
-                app.Do("tap ARInitErrorUI(Clone)/Back");
-                Assert.True(app.Until(StartupTests.InHub), "back in the hub");
+                Assert.True(app.Until(() => app.Logged("ALERT AR摄像头启动失败，返回主界面") && StartupTests.InHub()), "card game back in the hub");
+                Assert.True(app.Logged("ARCompoent:Vuforia初始化失败"));
 
                 app.Do("camera none");
                 Steps.OpenProduct(app, "10000");

@@ -91,6 +91,12 @@ namespace Tests.App
         {
             Assert.True(app.Until(() => app.Node("CheckFirstPanel(Clone)/No") != null), "intro question");
             app.Do("tap CheckFirstPanel(Clone)/No");
+            TrialFromHub(app, code);
+        }
+
+        /// <summary>From the hub past its intro question: download, play, log in, trial.</summary>
+        public static void TrialFromHub(AppHarness app, string code)
+        {
             Download(app, code);
             if (app.Node("ProductDetail(Clone)") == null) OpenProduct(app, code);
             app.Do("tap _play");
