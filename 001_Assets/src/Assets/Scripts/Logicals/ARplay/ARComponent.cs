@@ -108,6 +108,12 @@ namespace Assets.Scripts.Logicals.ARplay
                 m_arCam = null;
             }
 
+            if (_loadCoroutine != null)
+            {
+                MainThread.Instance.StopCoroutine(_loadCoroutine);
+                _loadCoroutine = null;
+            }
+
             if (_arLoader != null)
             {
                 _arLoader.Unload();
@@ -244,6 +250,8 @@ namespace Assets.Scripts.Logicals.ARplay
         /// </summary>
         private ARLoader _arLoader;
 
+        private UnityEngine.Coroutine _loadCoroutine;
+
         /// <summary>
         /// 加载AR识别库
         /// </summary>
@@ -262,7 +270,7 @@ namespace Assets.Scripts.Logicals.ARplay
             }
 
             // This class is not a MonoBehaviour, so the coroutine is hosted on MainThread.
-            MainThread.Instance.StartCoroutine(WaitLoadAR(_arLoader.Load(Database.GetRes())));
+            _loadCoroutine = MainThread.Instance.StartCoroutine(WaitLoadAR(_arLoader.Load(Database.GetRes())));
         }
 
         private IEnumerator WaitLoadAR(ITask<List<TrackableEventHandlerAbstract>> task)
