@@ -68,8 +68,8 @@ namespace Assets.Scripts.Logicals.ARplay
                 {
                     _logger.PrintError("加载AR配置文件错误:path={0},ex={1}", _dbfileName, ex.ToString());
 
-                    // A failed read leaves _db set. A later call would skip the read and return
-                    // true with an empty database.
+                    // A failed read clears _db, so a later call reads the file again.
+                    _db = null;
                     TriggerCallback(SolroRel.Core.TaskResult.Fail(-1, "AR配置文件加载失败"));
                     return false;
                 }
