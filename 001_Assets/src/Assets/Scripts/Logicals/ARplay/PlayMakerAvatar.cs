@@ -97,8 +97,8 @@ namespace Assets.Scripts.Logicals.ARplay
         {
             base.OnResLoaded();
 
-            // Without an avatar, the FSM stays disabled and no click handlers are attached.
-            if (this.Avatar == null)
+            // Without an avatar or an FSM, the FSM stays disabled and no click handlers are attached.
+            if (this.Avatar == null || m_fsm == null)
             {
                 return;
             }
