@@ -1,4 +1,4 @@
-// Stand-in for Unity's immediate-mode GUI (GUI/GUILayout/GUIStyle/GUIText; the engine is not available here): OnGUI
+// Stand-in for Unity's immediate-mode GUI (GUI/GUILayout/GUIStyle/GUISkin/GUIText; the engine is not available here): OnGUI
 // runs once a frame; the captions drawn are recorded for EngineHost.GuiCaptions/GuiTexts, and a Button returns true
 // in the pass after EngineHost.TapGuiCaption(caption) (the tap is consumed); a TextField (numbered 1, 2… in the order
 // drawn, recorded as `field #n "text"`) returns the text EngineHost.TypeGuiField(n, text) gave it, in the next pass.
@@ -21,12 +21,19 @@ namespace UnityEngine
         public TextAnchor alignment;
         public bool wordWrap;
         public GUIStyle() { }
+        public GUIStyle(GUIStyle other) { fontSize = other.fontSize; fontStyle = other.fontStyle; alignment = other.alignment; wordWrap = other.wordWrap; }
+    }
+
+    public class GUISkin
+    {
+        public GUIStyle button = new GUIStyle();
     }
 
     public sealed class GUILayoutOption { internal readonly string m_kind; internal readonly float m_value; internal GUILayoutOption(string kind, float value) { m_kind = kind; m_value = value; } }
 
     public static class GUI
     {
+        public static GUISkin skin = new GUISkin();
         internal static List<string> s_lastCaptions = new List<string>(), s_lastTexts = new List<string>();
         static List<string> s_captions = new List<string>(), s_texts = new List<string>();
         static readonly List<string> s_taps = new List<string>(); static List<string> s_activeTaps = new List<string>();

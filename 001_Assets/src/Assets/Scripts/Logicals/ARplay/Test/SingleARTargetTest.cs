@@ -96,6 +96,11 @@ namespace Assets.Scripts.Logicals.ARplay.Test
                 return;
             }
 
+            if (m_style == null)
+            {
+                m_style = new GUIStyle(GUI.skin.button);
+            }
+
             if (!m_handler.IsTrackingFound)
             {
                 if (GUILayout.Button("设置为发现", m_style))
