@@ -71,7 +71,7 @@ namespace Assets.Scripts.Logicals.ARplay.UI
             m_tween_flash.ResetToBeginning();
             m_tween_flash.PlayForward();
 
-            // Keep the texture so the back button can destroy it and save and share can read it.
+            // Keep the texture so save and share can read it; back and the save callback destroy it.
             m_createdPhoto = photo;
             m_photoTexture.mainTexture = photo;
         }
@@ -84,8 +84,7 @@ namespace Assets.Scripts.Logicals.ARplay.UI
 
         private void OnBackClick(GameObject go)
         {
-            // Only the back path destroys the texture; saving and sharing close the panel without
-            // releasing it.
+            // The back path and the save callback destroy the texture before closing the panel.
             if (m_createdPhoto != null)
             {
                 Destroy(m_createdPhoto);
@@ -158,6 +157,11 @@ namespace Assets.Scripts.Logicals.ARplay.UI
             Singleton<LoadingPicModule>.Instance.Show(false);
             Singleton<AlertModule>.Instance.SetPositionRef(m_alertRef);
             Singleton<AlertModule>.Instance.Show(prompt, 2f);
+            if (m_createdPhoto != null)
+            {
+                Destroy(m_createdPhoto);
+                m_createdPhoto = null;
+            }
             Finish();
         }
 
