@@ -220,11 +220,12 @@ namespace Assets.Scripts.Logicals.ARplay.UI
 
         void WaitPhotoCreateCallback(AsyncCallResult<Texture2D> result)
         {
-            // Restore the UI whether or not capture worked; on failure the target stays paused.
+            // Restore the UI whether or not capture worked; on failure the target is resumed.
             ShowUILayer();
             if (!result.Success)
             {
                 LogError($"拍照失败:{result.Error}");
+                Active();
                 return;
             }
             OnPhotoCreated(result.Data);
@@ -675,8 +676,9 @@ namespace Assets.Scripts.Logicals.ARplay.UI
                         Vector3 rotate = m_rootForCam.rotation.eulerAngles;
                         rotate.x -= rotation.y * m_mono.m_rotationY_Sensitive;
                         // Vertical movement tilts the camera pivot, clamped to 10 to 60 degrees;
-                        // eulerAngles gives 0 to 360, so a small negative tilt reads near 360 and
-                        // clamps to 60.
+                        // eulerAngles gives 0 to 360, so the pitch is wrapped to -180 to 180 first
+                        // and a small negative tilt clamps to 10.
+                        rotate.x = Mathf.DeltaAngle(0f, rotate.x);
                         rotate.x = Mathf.Clamp(rotate.x, rotate_x_lowerLimit, rotate_x_upperLimit);
                         rotate.y = 0;
                         rotate.z = 0;
