@@ -21,6 +21,7 @@ namespace Assets.Scripts.Logicals.Games.CardToPaint
         private CardToPaintAR m_ar;
         private PaintRecorder m_recorder;
         private string _depFilePath;
+        private bool m_scanningPushed;
 
         public CardToPaintGame()
         {
@@ -91,6 +92,7 @@ namespace Assets.Scripts.Logicals.Games.CardToPaint
         public override void UnInit()
         {
             Singleton<PlayUISoundModule>.Instance.Unload(PlayUISoundModule.SoundType.Click);
+            Singleton<PlayUISoundModule>.Instance.Unload(PlayUISoundModule.SoundType.TakePhoto);
 
             // Unloads the dependency file that Init loaded; this runs even when Init exited early.
             Singleton<AssetLoader2>.Instance.UnloadDepFile(_depFilePath);
@@ -111,8 +113,12 @@ namespace Assets.Scripts.Logicals.Games.CardToPaint
             }
 
             // Pops the scanning panel that was pushed on a successful AR init.
-            Singleton<NGUIManager>.Instance.Pop();
-            Singleton<TimeRestrictionModule>.Instance.OnLeaveEntertainment();
+            if (m_scanningPushed)
+            {
+                Singleton<NGUIManager>.Instance.Pop();
+                m_scanningPushed = false;
+                Singleton<TimeRestrictionModule>.Instance.OnLeaveEntertainment();
+            }
         }
 
         protected override void OnUpdate()
@@ -155,11 +161,12 @@ namespace Assets.Scripts.Logicals.Games.CardToPaint
 
             Log("AR启动成功");
 
-            // UI sounds are loaded only after AR succeeds; UnInit unloads only the click sound.
+            // UI sounds are loaded only after AR succeeds; UnInit unloads both sounds.
             Singleton<PlayUISoundModule>.Instance.Load(PlayUISoundModule.SoundType.Click);
             Singleton<PlayUISoundModule>.Instance.Load(PlayUISoundModule.SoundType.TakePhoto);
 
             Singleton<NGUIManager>.Instance.Push<ScanningUIPanel>("Prefabs/UI/CardToPaint/ScanningPanel", null);
+            m_scanningPushed = true;
 
             // Entering the entertainment time limit starts only once AR is running.
             Singleton<TimeRestrictionModule>.Instance.OnEnterEntertainment();
