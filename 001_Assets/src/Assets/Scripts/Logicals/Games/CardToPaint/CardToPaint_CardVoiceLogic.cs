@@ -88,8 +88,8 @@ namespace Assets.Scripts.Logicals.Games.CardToPaint
         {
             base.OnShow();
             // The isPlaying check stops a repeated show from restarting the music from the
-            // beginning; this assumes the BGM node was found.
-            if (!_bgmAudio.isPlaying)
+            // beginning; nothing plays when the BGM node is absent.
+            if (_bgmAudio != null && !_bgmAudio.isPlaying)
             {
                 SoundUtils.Play(_bgmAudio);
             }
