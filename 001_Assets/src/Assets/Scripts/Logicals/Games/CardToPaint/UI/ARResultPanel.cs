@@ -192,6 +192,10 @@ namespace Assets.Scripts.Logicals.Games.CardToPaint.UI
                     m_voiceBtnUI.Show(true);
                 }
             }
+            else if (m_voiceBtnUI != null)
+            {
+                m_voiceBtnUI.Show(false);
+            }
                     
         }
 
