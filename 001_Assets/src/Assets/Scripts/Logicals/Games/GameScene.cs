@@ -197,8 +197,11 @@ namespace Assets.Scripts.Logicals.Games
         {
             // The statics are cleared so that Current and CurrentGame return null between game
             // sessions.
-            s_current = null;
-            s_game = null;
+            if (s_current == this)
+            {
+                s_current = null;
+                s_game = null;
+            }
             base.onDestroy();
         }
 
