@@ -54,6 +54,7 @@ namespace Assets.Scripts.Logicals.Games.Game_Card
 	    private VoiceBtnUI m_voiceBtnPanel;
 
 	    private CardAR m_ar;
+	    private bool m_scanUIPushed;
 	    private string _depFilePath;
 	    private Assets.Scripts.Logicals.Products.Model.Product _product;
 
@@ -142,13 +143,17 @@ namespace Assets.Scripts.Logicals.Games.Game_Card
 			}
 
 			// Pops the CardScanUI pushed in OnARInitCallback.
-			Singleton<NGUIManager>.Instance.Pop();
+			if (m_scanUIPushed)
+			{
+				Singleton<NGUIManager>.Instance.Pop();
+				m_scanUIPushed = false;
+				Singleton<TimeRestrictionModule>.Instance.OnLeaveEntertainment();
+			}
 			DestroyUI();
 
 
             Singleton<PlayUISoundModule>.Instance.Unload(PlayUISoundModule.SoundType.TakePhoto);
             Singleton<PlayUISoundModule>.Instance.Unload(PlayUISoundModule.SoundType.Click); 
-            Singleton<TimeRestrictionModule>.Instance.OnLeaveEntertainment();
 		}
 
 		protected override void OnUpdate()
@@ -211,6 +216,7 @@ namespace Assets.Scripts.Logicals.Games.Game_Card
             Log("AR启动成功");            
 
             Singleton<NGUIManager>.Instance.Push<CardScanUI>("Prefabs/UI/Card/CardScanUI");
+            m_scanUIPushed = true;
             Singleton<TimeRestrictionModule>.Instance.OnEnterEntertainment();
 
 			// Events are subscribed only after the AR has started, so tracking events cannot reach
