@@ -81,7 +81,8 @@ namespace Assets.Scripts.Logicals.Games.Game_Card
 			init();
 
 			//打开状态机的初始化
-			m_fsm.enabled = true;
+			if (m_fsm != null)
+				m_fsm.enabled = true;
 
 			//avatar具体选择
 			bool found = false;
@@ -195,7 +196,7 @@ namespace Assets.Scripts.Logicals.Games.Game_Card
 			m_avatar = avatarAnimator.gameObject;
 
 			//设置已经创建好的Avatar到对应的Fsm参数中
-			var fsmVar = m_fsm.FsmVariables.FindFsmGameObject("_target");
+			var fsmVar = m_fsm != null ? m_fsm.FsmVariables.FindFsmGameObject("_target") : null;
 			// The FSM variable "_target" receives the avatar so FSM actions can act on it. If the
 			// variable is missing, this only warns.
 			if (fsmVar != null)
