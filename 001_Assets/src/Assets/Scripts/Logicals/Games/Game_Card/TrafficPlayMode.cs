@@ -198,13 +198,13 @@ namespace Assets.Scripts.Logicals.Games.Game_Card
 			public float CaculateWeight(Vector3 input){
 				input_cur = input;
 				
-				var pre_pos = camera.ScreenToWorldPoint(input_pre+camera.transform.forward*Vector3.SqrMagnitude((target.transform.position-camera.transform.position)));
-				var cur_pos = camera.ScreenToWorldPoint(input_cur+camera.transform.forward*Vector3.SqrMagnitude((target.transform.position-camera.transform.position)));
+				var pre_pos = camera.ScreenToWorldPoint(input_pre+camera.transform.forward*Vector3.Magnitude((target.transform.position-camera.transform.position)));
+				var cur_pos = camera.ScreenToWorldPoint(input_cur+camera.transform.forward*Vector3.Magnitude((target.transform.position-camera.transform.position)));
 				
 				var v = cur_pos - pre_pos ;
 				
 				input_pre = input_cur;
-				return Vector3.Magnitude(v)*Mathf.Cos(Vector3.Angle(-target.right,v));
+				return Vector3.Magnitude(v)*Mathf.Cos(Vector3.Angle(-target.right,v)*Mathf.Deg2Rad);
 			}
 			
 		}
