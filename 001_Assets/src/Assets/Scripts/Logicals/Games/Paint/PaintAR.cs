@@ -41,12 +41,17 @@ namespace Assets.Scripts.Logicals.Games.Paint
             _tipBox.OkColor = PaintVars.TIP_OK_COLOR;
             _tipBox.ErrorColor = PaintVars.TIP_ERROR_COLOR;
             PaintUtils.Tipbox = _tipBox;
+            TipBox startedTipBox = _tipBox;
 
             // base.Start runs only after a one-second wait behind the loading screen, and never if
-            // the AR config fails to load.
+            // Stop ran meanwhile or the AR config fails to load.
             MainThread.Instance.StartCoroutine(WaitToARMode(() =>
             {
                 //vuforia初始化可能需要的等待时间
+                if (_tipBox != startedTipBox)
+                {
+                    return;
+                }
                 if (!LoadARConfig())
                 {
                     return;
