@@ -296,6 +296,7 @@ namespace Assets.Scripts.Logicals.Games.Paint.UI
             if (!result.Success)
             {
                 Show(true);
+                GameUtils.GetCurrentGame<PaintGame>().AR.PauseSeperationControl(false);
                 LogError(string.Format("拍照失败:{0}", result.Error));
             }
             else
