@@ -267,8 +267,14 @@ namespace Assets.Scripts.Logicals.Games.Paint.UI
             Singleton<LoadingPicModule>.Instance.Show(false);
 
             Singleton<AlertModule>.Instance.Show(msg, 2.0f);
+            if (m_createdPhoto != null)
+            {
+                Destroy(m_createdPhoto);
+                m_createdPhoto = null;
+            }
             Singleton<NGUIManager>.Instance.Pop();
             ARManager.Instance.Sdk.StartCamera();
+            GameUtils.GetCurrentGame<PaintGame>()?.AR.PauseSeperationControl(false);
         }
 
         private void ShareCallback(bool success, string errorMsg, SocialPlatform platform)
