@@ -197,7 +197,7 @@ namespace Assets.Scripts.Logicals.Games.Paint.UI
 
         protected void OnClickPreSectionButton(GameObject go)
         {
-            if (_preButton.isEnabled == false)
+            if (_preButton.isEnabled == false || _camFadePanel.gameObject.activeSelf)
             {
                 return;
             }
@@ -230,7 +230,7 @@ namespace Assets.Scripts.Logicals.Games.Paint.UI
 
         protected void OnClickNextSectionButton(GameObject go)
         {
-            if (_nextButton.isEnabled == false)
+            if (_nextButton.isEnabled == false || _camFadePanel.gameObject.activeSelf)
             {
                 return;
             }
@@ -316,8 +316,10 @@ namespace Assets.Scripts.Logicals.Games.Paint.UI
             if( loadingTask.Status != SolroRel.Core.TaskStatus.TS_FINISHED )
             {
                 LogError("加载故事资源失败:path={0},error={1}", resPath, loadingTask.Message);
-                // On a failed load the fade panel stays active and opaque, and the old scene is
+                // On a failed load the fade panel is hidden again, and the old scene is
                 // already gone.
+                _camFadePanel.alpha = 0;
+                _camFadePanel.gameObject.SetActive(false);
                 yield break;
             }
 
