@@ -173,7 +173,7 @@ namespace Tests.App
                 app.Do("tap exit_btn");
                 Shows(app, "PaintUI(Clone)/scan_btn", 5);
                 Assert.Null(app.Node("Story_10006"));
-                Assert.Null(app.Node("UI_3dScene"));                                   // the menu's model was destroyed when the story opened
+                Assert.NotNull(app.Node("UI_3dScene"));                                // the menu's model was hidden while the story played
                 Assert.False(app.Logged("Exception"));
             }
         }

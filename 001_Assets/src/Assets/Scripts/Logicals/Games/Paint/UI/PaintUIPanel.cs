@@ -66,7 +66,7 @@ namespace Assets.Scripts.Logicals.Games.Paint.UI
             string modelResPath = Assets.Scripts.Defines.FileVars.GetBundleName(game.Product.GetAbsolutePath("UI_3dScene"));
 
             // The model loads asynchronously; if the panel is disabled before it arrives, the
-            // model still activates and its music starts.
+            // model stays hidden and its music waits until the panel is enabled again.
             Cyvezo.Common.Singleton<SolroRel.ABSystem.AssetLoader2>.Instance.Load(modelResPath, 
                 (Object asset) =>
                 {
@@ -83,14 +83,27 @@ namespace Assets.Scripts.Logicals.Games.Paint.UI
                         return;
                     }
 
+                    if (this == null)
+                    {
+                        Object.Destroy(go);
+                        return;
+                    }
+
                     m_modelGo = go;
                     m_modelGo.name = m_modelGo.name.Replace("(Clone)", string.Empty);
+                    if (!isActiveAndEnabled)
+                    {
+                        m_modelGo.SetActive(false);
+                    }
                     // Music is optional; without a _BGM child, m_bgm stays null.
                     var bgm = m_modelGo.transform.FindRecursively(BGM_GO);
                     if (bgm != null)
                     {
                         m_bgm = bgm.GetComponent<AudioSource>();
-                        Singleton<SoundManager>.Instance.Play(m_bgm);
+                        if (isActiveAndEnabled)
+                        {
+                            Singleton<SoundManager>.Instance.Play(m_bgm);
+                        }
                     }
 
                 });
@@ -151,8 +164,12 @@ namespace Assets.Scripts.Logicals.Games.Paint.UI
             CyvezoDebug.Log("PaintUIPanel OnClickTellStoryButton");
             NGUIManager.Instance.Push<PaintTellStoryUIPanel>("Prefabs/UI/Paint/PaintTellStoryUI");
 
-            // The background model is destroyed when the story opens; m_modelGo is not nulled.
-            Object.Destroy(m_modelGo);
+            // The background model is hidden when the story opens and shown again on enable.
+            if (m_modelGo != null)
+            {
+                m_modelGo.SetActive(false);
+            }
+            SoundUtils.Stop(m_bgm);
         }
 
         private IEnumerator WaitToARMode()
