@@ -31,6 +31,7 @@ namespace Assets.Scripts.Logicals.Games.PapaDian
         private PapaDianAR _ar;
         private string _depFilePath;
         private Product _product;
+        private bool _scanUIPushed;
         /// <summary>
         /// 名称，应与目录名一致
         /// </summary>
@@ -122,10 +123,14 @@ namespace Assets.Scripts.Logicals.Games.PapaDian
             }
 
             // Pops the scan UI pushed when AR started successfully.
-            NGUIManager.Instance.Pop();
+            if (_scanUIPushed)
+            {
+                NGUIManager.Instance.Pop();
+                _scanUIPushed = false;
+                TimeRestrictionModule.Instance.OnLeaveEntertainment();
+            }
             PlayUISoundModule.Instance.Unload(PlayUISoundModule.SoundType.TakePhoto);
             PlayUISoundModule.Instance.Unload(PlayUISoundModule.SoundType.Click);
-            TimeRestrictionModule.Instance.OnLeaveEntertainment();
         }
 
         /// <summary>
@@ -189,6 +194,7 @@ namespace Assets.Scripts.Logicals.Games.PapaDian
             {
                 Log("AR启动成功");
                 Singleton<NGUIManager>.Instance.Push<CardScanUI>("Prefabs/UI/Card/CardScanUI");
+                _scanUIPushed = true;
                 TimeRestrictionModule.Instance.OnEnterEntertainment();
                 // Tracking events are only listened to after AR is running; UnInit removes them
                 // again.
