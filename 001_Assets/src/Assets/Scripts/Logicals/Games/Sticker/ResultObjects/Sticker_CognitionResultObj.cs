@@ -173,6 +173,8 @@ namespace Assets.Scripts.Logicals.Games.Sticker.ResultObjects
         #region 公共接口
         public void StopAll()
         {
+            StopAllCoroutines();
+            isSpeaking = false;
             DeactiveAllPM();
             Idle();
             StopAudios();
@@ -201,6 +203,8 @@ namespace Assets.Scripts.Logicals.Games.Sticker.ResultObjects
         public void StartRecord()
         {
             //关闭所有pm，播放待机动画，停止已有的音频
+            StopAllCoroutines();
+            isSpeaking = false;
             DeactiveAllPM();
             Idle();
             StopAudios();
