@@ -30,6 +30,7 @@ namespace Assets.Scripts.Logicals.Games.Sticker
          private Product _product;
         private string _depFilePath;
         private StickerAR _ar;
+        private bool _entered;
 
         /// <summary>
         /// 名称，应与目录名一致
@@ -95,10 +96,15 @@ namespace Assets.Scripts.Logicals.Games.Sticker
                 _ar.Stop();
                 _ar = null;
             }
-            NGUIManager.Instance.Pop();
+            if (_entered)
+                NGUIManager.Instance.Pop();
             PlayUISoundModule.Instance.Unload(PlayUISoundModule.SoundType.TakePhoto);
             PlayUISoundModule.Instance.Unload(PlayUISoundModule.SoundType.Click);
-            TimeRestrictionModule.Instance.OnLeaveEntertainment();
+            if (_entered)
+            {
+                _entered = false;
+                TimeRestrictionModule.Instance.OnLeaveEntertainment();
+            }
         }
 
         protected override void OnUpdate()
@@ -141,6 +147,7 @@ namespace Assets.Scripts.Logicals.Games.Sticker
                 // Entertainment time tracking starts only once AR has started successfully; UnInit
                 // reports leaving it.
                 TimeRestrictionModule.Instance.OnEnterEntertainment();
+                _entered = true;
                 Singleton<PlayUISoundModule>.Instance.Load(PlayUISoundModule.SoundType.Click);
                 Singleton<PlayUISoundModule>.Instance.Load(PlayUISoundModule.SoundType.TakePhoto);
 
