@@ -32,9 +32,10 @@ namespace Assets.Scripts.Logicals.Hub.UI
         private string m_targetProductCode;
         /// <summary>
         /// Runs once the hide animation ends; only the activate button sets it, and the scan step
-        /// clears it.
+        /// or a new show clears it.
         /// </summary>
         private Action m_onClosedCallback;
+        private Coroutine m_hideCoroutine;
         private Action _onTryClickCallback;
 
         protected override void onAwake()
@@ -65,12 +66,18 @@ namespace Assets.Scripts.Logicals.Hub.UI
                 // The hide path deactivates the object, so showing must reactivate it before the
                 // show animation plays.
                 gameObject.SetActive(true);
+                if (m_hideCoroutine != null)
+                {
+                    StopCoroutine(m_hideCoroutine);
+                    m_hideCoroutine = null;
+                }
+                m_onClosedCallback = null;
                 m_animation.Play(m_showAni);
             }
             else
             {
                 m_animation.Play(m_hideAni);
-                StartCoroutine(WaitHideAniFinish());
+                m_hideCoroutine = StartCoroutine(WaitHideAniFinish());
             }
         }
 
@@ -80,6 +87,7 @@ namespace Assets.Scripts.Logicals.Hub.UI
             // The wait matches the hide clip's length. For example, a 0.4-second clip deactivates
             // the popup and runs the close callback 0.4 seconds after Show(false).
             yield return new WaitForSeconds(m_animation[m_hideAni].length);
+            m_hideCoroutine = null;
             gameObject.SetActive(false);
             Log("关闭");
             if(m_onClosedCallback != null)
