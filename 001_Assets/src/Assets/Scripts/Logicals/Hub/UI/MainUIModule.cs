@@ -116,6 +116,8 @@ namespace Assets.Scripts.Logicals.Hub.UI
             m_userAPI.OnUserDataRefreshed-=OnUserTotalRefreshed;
             m_userAPI = null;
             m_authAPI.OnLogon -= m_authAPI_OnLogon;
+            m_authAPI.OnLogon -= m_authAPI_OnLogon_ShowInfo;
+            m_authAPI.OnLoginCanceled -= m_authAPI_OnCanceled_ShowInfo;
             m_authAPI = null;
 
             base.OnDestroyInstance();
@@ -252,6 +254,8 @@ namespace Assets.Scripts.Logicals.Hub.UI
             {
                 if (!m_authAPI.HasLogon)
                 {
+                    m_authAPI.OnLogon -= m_authAPI_OnLogon_ShowInfo;
+                    m_authAPI.OnLoginCanceled -= m_authAPI_OnCanceled_ShowInfo;
                     m_authAPI.OnLogon += m_authAPI_OnLogon_ShowInfo;
                     m_authAPI.OnLoginCanceled += m_authAPI_OnCanceled_ShowInfo;
                 }
@@ -278,11 +282,13 @@ namespace Assets.Scripts.Logicals.Hub.UI
         private void m_authAPI_OnLogon_ShowInfo()
         {
             m_authAPI.OnLogon -= m_authAPI_OnLogon_ShowInfo;
+            m_authAPI.OnLoginCanceled -= m_authAPI_OnCanceled_ShowInfo;
             m_infoView.Show(true);
         }
         private void m_authAPI_OnCanceled_ShowInfo()
         {
             m_authAPI.OnLogon -= m_authAPI_OnLogon_ShowInfo;
+            m_authAPI.OnLoginCanceled -= m_authAPI_OnCanceled_ShowInfo;
         }
 
 
