@@ -148,7 +148,7 @@ namespace Assets.Scripts.Logicals.Hub.UI
                     }
                     else
                     {
-                        Log("Play按钮点击:激活码还有{0}次可用，显示有剩余次数的激活面板");
+                        Log(string.Format("Play按钮点击:激活码还有{0}次可用，显示有剩余次数的激活面板", vali.LeftActiveCount));
                         ActiveProduct_0_HasCodeUI hasCodeUI= MainUIModule.Instance.GetActiveProduct_0_HasCodeUI();
                         // Passes the remaining count and the code value to the panel, so it can
                         // show how many uses are left.
