@@ -391,7 +391,7 @@ namespace Assets.Scripts.Logicals.Hub.UI
             while (true)
             {
                 //更新factor
-                factor = t / time;
+                factor = time > 0.0f ? t / time : 1.0f;
                 // Clamping keeps the last frame exactly on toPercentage, e.g. t=0.55 with time=0.5
                 // gives factor 1, not 1.1.
                 if (factor > 1.0f)
@@ -412,9 +412,9 @@ namespace Assets.Scripts.Logicals.Hub.UI
                     OnMoving(factor);
                 }
 
-                // Breaks only after a frame where t exceeds time, so the final clamped position is
+                // Breaks only after a frame where t reaches time, so the final clamped position is
                 // always applied; time 0 gives a single frame at the target.
-                if (t > time)
+                if (t >= time)
                 {
                     break;
                 }
