@@ -228,8 +228,7 @@ namespace Assets.Scripts.Logicals.Login.UI
         }
 
         /// <summary>
-        /// A valid code is exactly 4 characters that int.TryParse accepts. "0042" passes. "12a4"
-        /// and "" fail.
+        /// A valid code is exactly 4 digits. "0042" passes. "-123", "12a4" and "" fail.
         /// </summary>
         private bool CheckSmsCode()
         {
@@ -245,8 +244,8 @@ namespace Assets.Scripts.Logicals.Login.UI
             }
 
             int smsCodeInt = 0;
-            // TryParse allows a leading sign, so "-123" passes both checks.
-            if(!int.TryParse(smsCode, out smsCodeInt))
+            // NumberStyles.None accepts digits only, so a sign or padding spaces fail here.
+            if(!int.TryParse(smsCode, System.Globalization.NumberStyles.None, null, out smsCodeInt))
             {
                 this.LogWarning("验证码不是4位整数");
                 return false;
