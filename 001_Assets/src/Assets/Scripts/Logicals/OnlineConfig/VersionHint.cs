@@ -10,8 +10,8 @@ using Cyvezo.Common;
 namespace Assets.Scripts.Logicals.OnlineConfig
 {
     /// <summary>
-    /// Remote notice of a newer version, sent as JSON matching Data. Only the Android fields are
-    /// read.
+    /// Remote notice of a newer version, sent as JSON matching Data. The iOS fields are read on
+    /// iOS, the Android fields elsewhere.
     /// </summary>
     public class VersionHint : OnlineConfigAbstract
     {
@@ -36,15 +36,19 @@ namespace Assets.Scripts.Logicals.OnlineConfig
 
         protected override void OnDataUpdated(string newData)
         {
-            string val = string.Empty;
+            string val = newData;
 
             Logger.PrintDebug("VersionHint.Init():值={0};", val);
 
             try
             {
-                // A JSON "null" payload returns null rather than throwing, which leaves m_data
-                // null.
+                // A JSON "null" payload returns null rather than throwing, so defaults are
+                // applied in that case.
                 m_data = JsonConvert.DeserializeObject<Data>(newData);
+                if (m_data == null)
+                {
+                    DefaultValue();
+                }
             }
             catch (Exception ex)
             {
@@ -67,7 +71,7 @@ namespace Assets.Scripts.Logicals.OnlineConfig
         {
             get
             {
-                return m_data.v_android;
+                return IsIOS ? m_data.v_ios : m_data.v_android;
             }
         }
 
@@ -75,7 +79,7 @@ namespace Assets.Scripts.Logicals.OnlineConfig
         {
             get
             {
-                return m_data.desc_android;
+                return IsIOS ? m_data.desc_ios : m_data.desc_android;
             }
         }
 
@@ -83,7 +87,15 @@ namespace Assets.Scripts.Logicals.OnlineConfig
         {
             get
             {
-                return m_data.build_version_android;
+                return IsIOS ? m_data.build_version_ios : m_data.build_version_android;
+            }
+        }
+
+        private static bool IsIOS
+        {
+            get
+            {
+                return UnityEngine.Application.platform == UnityEngine.RuntimePlatform.IPhonePlayer;
             }
         }
 
