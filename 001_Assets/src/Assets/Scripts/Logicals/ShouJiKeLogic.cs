@@ -172,6 +172,7 @@ namespace Assets.Scripts.Logicals
             }
 
             // Assumes the cover was found in Init; the animator needs a state named exactly "待机".
+            m_coverAnimator.speed = 1;
             m_coverAnimator.CrossFade("待机", 0.1f);
         }
 
