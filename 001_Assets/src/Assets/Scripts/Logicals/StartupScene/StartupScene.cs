@@ -34,6 +34,8 @@ namespace Assets.Scripts.Logicals.StartupScene
         float m_loadingUIShowTime;
         // 启动任务数
         int m_taskCount;
+        // 更新检查结果
+        AppUpdateResult m_appUpdateResult = AppUpdateResult.Ok;
 
         enum ProgressBlock : int
         {
@@ -476,11 +478,16 @@ namespace Assets.Scripts.Logicals.StartupScene
                 yield return 1;
             }
 
-            // The check result (store update required or optional) is not read here. Every success
-            // proceeds the same way.
+            // A required store update stops startup here. Other successes proceed the same way.
             if (task.Status == TaskStatus.TS_FAILED)
             {
                 FatalError("检查更新：发生异常");
+                yield break;
+            }
+
+            if (m_appUpdateResult == AppUpdateResult.UpdateFromStore)
+            {
+                FatalError("检查更新：版本过旧，请前往商店更新");
                 yield break;
             }
 
@@ -557,6 +564,7 @@ namespace Assets.Scripts.Logicals.StartupScene
                     
                     //--强制更新
                     case SolroRel.Updater.UpdateState.US_UPDATE_FROM_STORE:
+                        m_appUpdateResult = AppUpdateResult.UpdateFromStore;
                         task.Success(AppUpdateResult.UpdateFromStore);
                         break;
 
