@@ -27,6 +27,10 @@ namespace Assets.Scripts.Sys.OnlineConfig
             try
             {
                 m_data = Newtonsoft.Json.JsonConvert.DeserializeObject<Data>(json);
+                if (m_data == null)
+                {
+                    DefaultValue();
+                }
             }
             catch (Exception ex)
             {
@@ -53,24 +57,23 @@ namespace Assets.Scripts.Sys.OnlineConfig
         public bool HasNewVersion()
         {
             int clientVersion = Cyvezo.Common.AppContext.ClientVersion;
-            //android
             return ServerVersion > clientVersion;
         }
 
         /// <summary>
         /// 新版本的文本
         /// </summary>
-        public string NewVersion { get { return m_data.v_android; } }
+        public string NewVersion { get { return IsIOS ? m_data.v_ios : m_data.v_android; } }
 
-        public string Description { get { return m_data.desc_android; } }
+        public string Description { get { return IsIOS ? m_data.desc_ios : m_data.desc_android; } }
+
+        static bool IsIOS { get { return UnityEngine.Application.platform == UnityEngine.RuntimePlatform.IPhonePlayer; } }
 
         int ServerVersion
         {
             get
             {
-                //android
-                return m_data.build_version_android;
-
+                return IsIOS ? m_data.build_version_ios : m_data.build_version_android;
             }
         }
 
