@@ -27,13 +27,13 @@ namespace Assets.Scripts.Sys.Storyboard.Actions
             // Name is a Resources path. The load and instantiate run on every pass, so a step that
             // is reset and replayed creates another copy.
             GameObject go = Resources.Load<GameObject>(Name);
-            go = GameObject.Instantiate(go) as GameObject;
-            go.transform.position = Position;
-
             if (go == null)
             {
                 CyvezoDebug.LogError("can't create item named {0}", Name);
+                return ActionStatus.AS_END;
             }
+            go = GameObject.Instantiate(go) as GameObject;
+            go.transform.position = Position;
 
             return ActionStatus.AS_END;
         }
