@@ -80,6 +80,10 @@ namespace Assets.Scripts.Sys.Storyboard.Actions
 
         protected override ActionStatus Behaviour()
         {
+            if (_go == null)
+            {
+                return ActionStatus.AS_END;
+            }
             _go.transform.position += _direction * Time.deltaTime * Speed;
             // Lerp with a fixed 0.1 covers a tenth of the remaining turn each frame, so the turn
             // rate depends on frame rate.
