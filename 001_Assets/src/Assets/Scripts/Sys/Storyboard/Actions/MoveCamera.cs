@@ -56,6 +56,11 @@ namespace Assets.Scripts.Sys.Storyboard.Actions
 
         protected override ActionStatus Behaviour()
         {            
+            if (Camera.main == null)
+            {
+                return ActionStatus.AS_END;
+            }
+
             Camera.main.transform.localPosition += _direction * Time.deltaTime * Speed;
 
             // Same end test as Move: a squared distance under 0.8, about 0.89 units, so the camera
