@@ -13,6 +13,8 @@ namespace Assets.Scripts.Sys.Storyboard.Actions
     {
         private Animator _animator;
 
+        private int _beginFrame;
+
         public string Name
         {
             get;
@@ -42,6 +44,12 @@ namespace Assets.Scripts.Sys.Storyboard.Actions
             base.OnBegin();
 
             GameObject src = GetActor(Name);
+            if (src == null)
+            {
+                _animator = null;
+                CyvezoDebug.LogError("actor {0} is missing!", Name);
+                return;
+            }
 
 
             // GetComponentInChildren checks the actor itself and then its descendants, and takes
@@ -53,15 +61,20 @@ namespace Assets.Scripts.Sys.Storyboard.Actions
                 return;
             }
             _animator.Play(Animation);
+            _beginFrame = Time.frameCount;
         }
 
         protected override ActionStatus Behaviour()
         {
-            if (WaitForEnd)
+            if (WaitForEnd && _animator != null)
             {
                 // normalizedTime counts loops: 1.0 marks the end of the first pass, so a looping
                 // state ends this step after one loop. Play takes effect at the Animator's next
-                // update, so on the begin frame this reads the state that was playing before.
+                // update, so the begin frame, which still reads the state playing before, is skipped.
+                if (Time.frameCount == _beginFrame)
+                {
+                    return ActionStatus.AS_RUNNING;
+                }
                 return _animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1.0 ? ActionStatus.AS_END : ActionStatus.AS_RUNNING;
             }
             else
