@@ -22,7 +22,10 @@ namespace Assets.Scripts.Sys.Storyboard.Actions
             GameObject target = GetActor(RefPosition);
             // Local position is copied to local position, so the camera lands on the reference in
             // world space only when both share the same parent space.
-            Camera.main.transform.localPosition = target.transform.localPosition;
+            if (target != null)
+            {
+                Camera.main.transform.localPosition = target.transform.localPosition;
+            }
 
             EventDispatcher.TriggerEvent("Paint_STORYMODE_SECTION_CHANGEEND");
 
