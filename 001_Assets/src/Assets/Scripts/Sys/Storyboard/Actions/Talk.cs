@@ -62,18 +62,25 @@ namespace Assets.Scripts.Sys.Storyboard.Actions
         {
             base.OnBegin();
 
+            _audio = null;
             GameObject src = GetActor(Name);
+            if (src == null)
+            {
+                CyvezoDebug.LogError("actor {0} is missing!", Name);
+                return;
+            }
             // The first Animator on the actor or its descendants is used.
             Animator anim = src.GetComponentInChildren<Animator>();
             if (anim == null)
             {
                 CyvezoDebug.LogError("actor {0} Animator component is missing!", Name);
-                return;
             }
-
-            // CrossFade's 0.1 is a fraction of the state's length, not seconds, so the blend is
-            // softer than the immediate switch Play makes in Move and PlayAnimation.
-            anim.CrossFade(Animation, 0.1f);
+            else
+            {
+                // CrossFade's 0.1 is a fraction of the state's length, not seconds, so the blend is
+                // softer than the immediate switch Play makes in Move and PlayAnimation.
+                anim.CrossFade(Animation, 0.1f);
+            }
 
             _audio = GetResource<AudioSource>(Sound);
             Singleton<SoundManager>.Instance.Play(_audio);
@@ -82,7 +89,7 @@ namespace Assets.Scripts.Sys.Storyboard.Actions
         protected override ActionStatus Behaviour()
         {
             // The wait ends when the clip finishes or when anything stops the source.
-            return WaitForEnd ? (!_audio.isPlaying ? ActionStatus.AS_END : ActionStatus.AS_RUNNING) : ActionStatus.AS_END;
+            return WaitForEnd ? ((_audio == null || !_audio.isPlaying) ? ActionStatus.AS_END : ActionStatus.AS_RUNNING) : ActionStatus.AS_END;
         }
     }
 }
