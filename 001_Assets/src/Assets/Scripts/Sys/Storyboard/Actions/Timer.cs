@@ -23,6 +23,14 @@ namespace Assets.Scripts.Sys.Storyboard.Actions
             set;
         }
 
+        protected override void OnBegin()
+        {
+            base.OnBegin();
+
+            // A replay, or a reset while it waits, counts from zero again.
+            _current = 0;
+        }
+
         protected override ActionStatus Behaviour()
         {
             _current += Time.deltaTime;
