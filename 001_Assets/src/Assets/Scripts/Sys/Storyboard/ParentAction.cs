@@ -35,7 +35,10 @@ namespace Assets.Scripts.Sys.Storyboard
 
         public virtual void RemoveChild(Action action)
         {
-            abl.Remove(action);
+            if (abl.Remove(action))
+            {
+                action.Parent = null;
+            }
         }
 
         public virtual Action this[int index]
