@@ -48,6 +48,7 @@ namespace Assets.Scripts.Sys
             if (m_enable)
             {
                 MainThread.Instance.OnDoApplicationQuit -= OnDoApplicationQuit;
+                MainThread.Instance.OnDoUpdate -= OnDoUpdate;
                 Options.Instance.UnregisterChangedListener(Option.EYE_REST_INTERVAL, OptionChangedHandler);
 
                 Save();
@@ -77,6 +78,8 @@ namespace Assets.Scripts.Sys
             {
                 MainThread.Instance.OnDoApplicationQuit -= OnDoApplicationQuit;
                 Options.Instance.UnregisterChangedListener(Option.EYE_REST_INTERVAL, OptionChangedHandler);
+
+                Save();
             }
         }
 
@@ -149,12 +152,12 @@ namespace Assets.Scripts.Sys
 
         public void OnLeaveEntertainment()
         {
+            MainThread.Instance.OnDoUpdate -= OnDoUpdate;
+
             if (!m_enable)
             {
                 return;
             }
-
-            MainThread.Instance.OnDoUpdate -= OnDoUpdate;
 
             m_data.lastIdleTime = DateTime.Now;
 
@@ -163,6 +166,12 @@ namespace Assets.Scripts.Sys
 
         private void OnDoUpdate()
         {
+            // The countdown pauses while the module is disabled and goes on when it is enabled.
+            if (!m_enable)
+            {
+                return;
+            }
+
             // Uses scaled frame time, so a changed Time.timeScale changes the countdown rate.
             m_data.leftPlaySeconds -= Time.deltaTime;
             if (m_data.leftPlaySeconds <= 0)
@@ -204,6 +213,7 @@ namespace Assets.Scripts.Sys
         {
             m_data.inRestState = true;
             m_data.restStartTime = DateTime.Now;
+            m_data.lastIdleTime = m_data.restStartTime;
         }
 
         /**
