@@ -58,6 +58,7 @@ namespace Assets.Scripts.Test
                     Singleton<NetManager>.Instance.AuthApi.Logout();
                     // State goes back to None so the login button reappears.
                     m_state = State.None;
+                    Singleton<NetManager>.Instance.AuthApi.OnLogon += m_authAPI_OnLogon;
                 }
 
                 // 进行激活了，
