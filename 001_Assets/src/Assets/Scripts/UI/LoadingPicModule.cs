@@ -1,6 +1,7 @@
 /*
  * Loads the LoadingPicUI prefab from a fixed resource path when the singleton is initialised, then
- * passes show, text and progress calls on to it. Show and SetText do nothing when the load failed.
+ * passes show, text and progress calls on to it. Show, SetText and SetProgress do nothing when the
+ * load failed.
  * FadeLength reports the view's fade time, or 0 when there is no view. Destroying the singleton
  * destroys the view's game object.
  */
@@ -66,7 +67,10 @@ namespace Assets.Scripts.UI
         /// </summary>
         public void SetProgress(float progress)
         {
-            m_view.SetProgress(progress);
+            if (null != m_view)
+            {
+                m_view.SetProgress(progress);
+            }
         }
 
         public float FadeLength
