@@ -48,6 +48,7 @@ public abstract class UITweener : MonoBehaviour
     public void SetOnFinished(EventDelegate del) => EventDelegate.Set(onFinished, del);
     public void AddOnFinished(EventDelegate.Callback del) => EventDelegate.Add(onFinished, del);
     public void AddOnFinished(EventDelegate del) => EventDelegate.Add(onFinished, del);
+    public void RemoveOnFinished(EventDelegate del) => onFinished.Remove(del);
 
     void Update()
     {

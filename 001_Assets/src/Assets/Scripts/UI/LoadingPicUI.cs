@@ -98,12 +98,14 @@ namespace Assets.Scripts.UI
             if(show == true)
             {
                 gameObject.SetActive(true);
+                m_tween.RemoveOnFinished(new EventDelegate(fadeoutFinish));
                 LoadingInit();
             }
             else
             {
-                // The handler is one-shot so the deactivation runs only at the end of this hide,
-                // and not when a later show plays the same tween forward.
+                // The handler is one-shot, and a show during the fade takes it out again, so the
+                // deactivation runs only at the end of this hide and not when a show plays the
+                // tween forward.
                 EventDelegate onfinish = new EventDelegate(fadeoutFinish);
                 onfinish.oneShot = true;
                 m_tween.AddOnFinished(onfinish);
