@@ -377,6 +377,11 @@ namespace Common.Assets {
                     if (bundle == null) {
                         Cyvezo.Common.CyvezoDebug.LogError("AssetBundleRoot {0} 对资源 {1} 进行创建依赖项 {2} 时，该依赖项创建失败。",
                             m_manifestFileName, assetName, dependencies[i]);
+                        for (int j = 0; j < i; j++) {
+                            if (dpBundles[j] != null) {
+                                dpBundles[j].Unload(false);
+                            }
+                        }
                         return null;
                     }
                     // Only bundles opened by this call are recorded, so the cleanup loop unloads
@@ -401,6 +406,11 @@ namespace Common.Assets {
             if (tbundle == null) {
                 Cyvezo.Common.CyvezoDebug.LogError("AssetBundleRoot {0} 对资源 {1} 进行创建本体资源 {2} 时，该本体AssetBundle创建失败。", 
                     m_manifestFileName, assetName, map.bundlePath);
+                for (int j = 0; j < dpBundles.Length; j++) {
+                    if (dpBundles[j] != null) {
+                        dpBundles[j].Unload(false);
+                    }
+                }
                 return null;
             }
 
