@@ -47,6 +47,8 @@ namespace Common.Scripts.Animators
 
         protected override void OnStop()
         {
+            if (!m_audio)
+                return;
             // At 0.01 seconds or less, the fade is skipped and the sound stops at once.
             if (m_fadeOutLength <= 0.01f)
             {
