@@ -34,8 +34,12 @@ namespace Common.Scripts.Animators
 
         private void play()
         {
-            // The previous coroutine is not stopped, so a second fire while scaling runs both at
-            // once on the same transform.
+            // The previous coroutine is stopped, so a second fire while scaling restarts from the
+            // current scale on the same transform.
+            if (m_Coroutine != null)
+            {
+                StopCoroutine(m_Coroutine);
+            }
             m_Coroutine = StartCoroutine(ScaleCoroutine());
         }
 
