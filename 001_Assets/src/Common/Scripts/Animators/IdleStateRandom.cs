@@ -78,12 +78,11 @@ namespace Common.Scripts.Animators
                 {
                     animator.SetTrigger(m_breaks[0]);
                 }
-                else
+                else if (m_breaks.Count > 1)
                 {
-                    // The integer Random.Range excludes its upper bound, so with three triggers
-                    // this picks 0 or 1. A repeat of the last index moves one forward, wrapping to
-                    // 0.
-                    int newIndex = Random.Range(0, m_breaks.Count - 1);
+                    // The integer Random.Range excludes its upper bound, so every trigger can be
+                    // drawn. A repeat of the last index moves one forward, wrapping to 0.
+                    int newIndex = Random.Range(0, m_breaks.Count);
                     if (m_lastIndex == newIndex)
                     {
                         newIndex++;
