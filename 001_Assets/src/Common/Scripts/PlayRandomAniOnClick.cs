@@ -155,6 +155,9 @@ namespace Common.Scripts
 
         private void onClick(GameObject go)
         {
+            if (m_breaks.Count == 0)
+                return;
+
             if(m_breaks.Count == 1)
             {
                 // Animator.CrossFade takes a transition duration normalized to the state length,
@@ -163,9 +166,9 @@ namespace Common.Scripts
             }
             else
             {
-                // With four states Random.Range returns 0 to 2. A repeat of the previous index is
+                // With four states Random.Range returns 0 to 3. A repeat of the previous index is
                 // pushed one forward, wrapping at the end.
-                int newIndex = Random.Range(0, m_breaks.Count - 1);
+                int newIndex = Random.Range(0, m_breaks.Count);
                 if (m_lastIndex == newIndex)
                 {
                     newIndex++;
