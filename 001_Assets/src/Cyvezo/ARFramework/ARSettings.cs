@@ -29,6 +29,7 @@ namespace Cyvezo.ARFramework
             this.mSdk = sdk;
              
             this.mStorage = storage;
+            load();
         }
 
         public void Uninitialize()
