@@ -152,6 +152,10 @@ namespace Cyvezo.ARFramework.Paint
                 return false;
             }
 
+            // A cached texture holds the old painting; dropping it makes the next request read the
+            // new file.
+            m_texDic.Remove(trackableName);
+
             // Records are added only for new names, which keeps m_dic and the Dbf list in step.
             if (!isEdit)
             {
@@ -218,8 +222,9 @@ namespace Cyvezo.ARFramework.Paint
             tex.filterMode = FilterMode.Bilinear;
             tex.LoadImage(result.ReadAllFromStream());
 
-            // The new texture is not stored in m_texDic, so each read decodes again and UnInit
-            // does not destroy it.
+            // The new texture is stored in m_texDic, so later requests reuse it and UnInit
+            // destroys it.
+            m_texDic.Add(callback.trackableName, tex);
             callback.Fire(tex);
         }
 
