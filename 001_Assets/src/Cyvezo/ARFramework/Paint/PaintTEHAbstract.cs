@@ -15,6 +15,7 @@ namespace Cyvezo.ARFramework.Paint
     public abstract class PaintTEHAbstract : VuforiaImageTEH
     {
         private Coroutine m_checkCoroutine;
+        private Coroutine m_nestedCoroutine;
         private Texture2D m_createdTex;
         private bool _qualified;    //是否已达标
 
@@ -63,7 +64,7 @@ namespace Cyvezo.ARFramework.Paint
             if (IsTrackingFound && _qualified)
             {
                 PaintUtils.InitRefPlane(Trans, Size);
-                StartCoroutine(CaptureTexture());
+                m_checkCoroutine = StartCoroutine(CaptureTexture());
             }
         }
 
@@ -93,6 +94,15 @@ namespace Cyvezo.ARFramework.Paint
             {
                 StopCoroutine(m_checkCoroutine);
                 m_checkCoroutine = null;
+            }
+            if (m_nestedCoroutine != null)
+            {
+                StopCoroutine(m_nestedCoroutine);
+                m_nestedCoroutine = null;
+                if (!Application.isEditor)
+                {
+                    CameraDevice.Instance.SetFrameFormat(Vuforia.Image.PIXEL_FORMAT.RGB888, false);
+                }
             }
             // This forces CheckConditions to pass again after re-detection before Capture will
             // work.
@@ -160,18 +170,21 @@ namespace Cyvezo.ARFramework.Paint
             PaintUtils.DoOnQualified();
 
             // Subclass work in OnQualified finishes before the frame is captured.
-            yield return StartCoroutine(OnQualified());
+            m_nestedCoroutine = StartCoroutine(OnQualified());
+            yield return m_nestedCoroutine;
 
             // The editor reads the video background texture; devices read the raw camera image
             // through Vuforia.
             if (Application.isEditor)
             {
-                yield return StartCoroutine(GetTexture());
+                m_nestedCoroutine = StartCoroutine(GetTexture());
             }
             else
             {
-                yield return StartCoroutine(GetTexture2());
+                m_nestedCoroutine = StartCoroutine(GetTexture2());
             }
+            yield return m_nestedCoroutine;
+            m_nestedCoroutine = null;
             // The tip box fades and the reference plane is hidden only after the frame and MVP
             // have been taken from it.
             PaintUtils.DoOnCamTextureReady();
@@ -235,12 +248,15 @@ namespace Cyvezo.ARFramework.Paint
         {
             if (Application.isEditor)
             {
-                yield return StartCoroutine(GetTexture());
+                m_nestedCoroutine = StartCoroutine(GetTexture());
             }
             else
             {
-                yield return StartCoroutine(GetTexture2());
+                m_nestedCoroutine = StartCoroutine(GetTexture2());
             }
+            yield return m_nestedCoroutine;
+            m_nestedCoroutine = null;
+            PaintUtils.DoOnCamTextureReady();
 
             if (IsResReady)
             {
