@@ -85,6 +85,8 @@ namespace Cyvezo.ARFramework.Paint
 
         public void Destroy()
         {
+            StopCoroutine();
+
             if (_tipBox != null)
             {
                 GameObject.Destroy(_tipBox);
