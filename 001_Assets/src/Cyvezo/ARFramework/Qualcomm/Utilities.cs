@@ -21,7 +21,11 @@ namespace Cyvezo.ARFramework.Qualcomm
             Vuforia.DataSet dataset = null;
 
             Vuforia.ObjectTracker imageTracker = Vuforia.TrackerManager.Instance.GetTracker<Vuforia.ObjectTracker>();
-            // Nothing checks the tracker for null, so this throws if ObjectTracker does not exist.
+            // Returns without action if ObjectTracker does not exist.
+            if (imageTracker == null)
+            {
+                return;
+            }
             IEnumerable<Vuforia.DataSet> activeDataSets = imageTracker.GetActiveDataSets();
             dataset = Find(activeDataSets, datasetPath);
             if (dataset != null)
@@ -110,6 +114,11 @@ namespace Cyvezo.ARFramework.Qualcomm
         public static Vuforia.DataSet LoadDataSet(string path, Vuforia.VuforiaUnity.StorageType storageType, bool active)
         {
             Vuforia.ObjectTracker imageTracker = Vuforia.TrackerManager.Instance.GetTracker<Vuforia.ObjectTracker>();
+            if (imageTracker == null)
+            {
+                Debug.LogError("LoadDataSet失败，ImageTracker= null");
+                return null;
+            }
             IEnumerable<Vuforia.DataSet> loadedDataSets = imageTracker.GetDataSets();
             Vuforia.DataSet dataset = null;
             dataset = Find(loadedDataSets, path);
