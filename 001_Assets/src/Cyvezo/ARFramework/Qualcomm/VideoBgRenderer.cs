@@ -40,6 +40,12 @@ namespace Cyvezo.ARFramework.Qualcomm
         {
             QualcommManager.Instance.VuforiaBehavior.UnregisterVideoBgEventHandler(this);
 
+            if (mWaitCoroutine != null)
+            {
+                MainThread.Instance.StopCoroutine(mWaitCoroutine);
+                mWaitCoroutine = null;
+            }
+
             VuforiaRenderer.Instance.SetVideoBackgroundTexture(null, -1);
         }
 
