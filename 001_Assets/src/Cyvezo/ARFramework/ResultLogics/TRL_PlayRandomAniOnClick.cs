@@ -90,13 +90,13 @@ namespace Cyvezo.ARFramework.ResultLogics{
 		}
 
 		private void onClick(GameObject go){
-			// An empty list gets past this check and fails at Random.Range with zero.
+			// An empty list returns here before reaching Random.Range.
+			if (m_breaks.Count == 0) return;
 			if (m_breaks.Count == 1) {
 				m_targetAnimator.CrossFade(m_breaks[0],0.1f);
 			} else {
-				// The int overload excludes the upper bound, so the last entry is reached only
-				// when it follows a repeat of the one before it.
-				int index=Random.Range(0,m_breaks.Count-1);
+				// The int overload excludes the upper bound, so every entry can be drawn.
+				int index=Random.Range(0,m_breaks.Count);
 				// Moving one step past the previous choice avoids playing the same animation twice
 				// in a row.
 				if(m_lastIndex==index){
