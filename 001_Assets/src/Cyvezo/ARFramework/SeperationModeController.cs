@@ -88,7 +88,7 @@ namespace Cyvezo.ARFramework{
 		private void handler_OnStateWillChange (TrackableEventHandlerAbstract sender, bool willFound)
 		{
 			if (willFound) {//退出脱离模式
-				if(m_current != null){
+				if(m_inSeperate && m_current != null){
 					CyvezoDebug.LogWarning("离开脱离模式：{0}", m_current != null? m_current.name:string.Empty);
 					EventDispatcher.TriggerEvent<TrackableEventHandlerAbstract, bool>("EVENT_SEPERATION_MODE", m_current, false);
 					m_seperationController.Stop();
