@@ -213,8 +213,9 @@ namespace Cyvezo.ARFramework{
 			
 			m_targetCamRotation = Quaternion.Euler(new Vector3(m_targetParam.Start_RotationY, 0, 0));
 			Vector3 rotationEnu = m_targetCamRotation.eulerAngles;
-			// eulerAngles returns 0 to 360, so a negative start pitch such as -10 comes back as
-			// 350 before the clamp.
+			// eulerAngles returns 0 to 360; the pitch is wrapped to -180 to 180 so a negative start
+			// pitch such as -10 is clamped as -10.
+			rotationEnu.x = Mathf.DeltaAngle(0f, rotationEnu.x);
 			rotationEnu.x = Mathf.Clamp(rotationEnu.x, m_targetParam.RotationY_Lowerlimit,m_targetParam.RotationY_Upperlimit);
 			rotationEnu.y = 0f;
 			rotationEnu.z = 0f;
@@ -443,8 +444,9 @@ namespace Cyvezo.ARFramework{
 				if (delta.y != 0f ){
 					var eular = m_rootForCam.rotation.eulerAngles;
 					eular.x -= delta.y * m_globalParams.RotationY_Sensitive;//在这里修改上下转动方向
-					// The clamp works on 0 to 360 angles, so limits below zero never match as
-					// intended.
+					// The pitch is wrapped to -180 to 180 before the clamp, so limits below zero
+					// match as intended.
+					eular.x = Mathf.DeltaAngle (0f, eular.x);
 					eular.x = Mathf.Clamp (eular.x, m_targetParam.RotationY_Lowerlimit, m_targetParam.RotationY_Upperlimit);
 					
 					eular.y = 0f;
