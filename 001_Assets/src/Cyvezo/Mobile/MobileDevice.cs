@@ -1,5 +1,6 @@
 using Cyvezo.Common;
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 namespace Cyvezo.Mobile
 {
@@ -90,6 +91,7 @@ namespace Cyvezo.Mobile
         }
 
         private ResultCallback mSaveToGalleryCallback;
+        private readonly Queue<ResultCallback> mPendingGalleryCallbacks = new Queue<ResultCallback>();
         /// <summary>
         /// 将纹理存储到相册中
         /// </summary>
@@ -101,19 +103,19 @@ namespace Cyvezo.Mobile
                 if (callback != null) callback(false);
                 return;
             }
-            // Only one callback is stored; a second save before the first finishes replaces it, so
-            // the first caller is never told its result.
+            // Callbacks are queued so each save's result reaches its own caller, in order.
             mSaveToGalleryCallback = callback;
+            mPendingGalleryCallbacks.Enqueue(callback);
             AndroidCamera ac = AndroidCamera.instance;
-            // The handler unsubscribes itself when the result arrives, so each save holds one
-            // subscription.
-            ac.OnImageSaved += onImageSaved_Android;
+            // One subscription serves all pending saves; the handler removes it when none remain.
+            if (mPendingGalleryCallbacks.Count == 1) ac.OnImageSaved += onImageSaved_Android;
             ac.SaveImageToGallery(texture, name);
         }
 
         private void onImageSaved_Android(GallerySaveResult result)
         {
-            AndroidCamera.instance.OnImageSaved -= onImageSaved_Android;
+            ResultCallback pending = mPendingGalleryCallbacks.Count > 0 ? mPendingGalleryCallbacks.Dequeue() : null;
+            if (mPendingGalleryCallbacks.Count == 0) AndroidCamera.instance.OnImageSaved -= onImageSaved_Android;
             if (result.IsFailed)
             {
                 CyvezoDebug.LogError("图片保存到相册失败");
@@ -122,7 +124,7 @@ namespace Cyvezo.Mobile
             {
                 CyvezoDebug.Log("图片保存到相册成功,path=" + result.imagePath);
             }
-            if (mSaveToGalleryCallback != null) mSaveToGalleryCallback(result.IsSucceeded);
+            if (pending != null) pending(result.IsSucceeded);
         }
 
         private void onImageSaved_IOS(ISN_Result result)
