@@ -9,11 +9,10 @@ namespace Cyvezo.NGUI
     {
         Dictionary<string, object> _hash = new Dictionary<string, object>();
         /// <summary>
-        /// 65535 bits cover char codes 0 to 65534; a char of 65535 in a word or input throws when
-        /// indexed.
+        /// 65536 bits cover every char code from 0 to 65535.
         /// </summary>
-        BitArray _firstCharCheck = new BitArray(65535);
-        BitArray _allCharCheck = new BitArray(65535);
+        BitArray _firstCharCheck = new BitArray(65536);
+        BitArray _allCharCheck = new BitArray(65536);
         int _maxLength = 0;
         System.Text.StringBuilder _sb = new System.Text.StringBuilder();
         System.Text.StringBuilder _sb2 = new System.Text.StringBuilder();
