@@ -60,7 +60,7 @@ namespace Cyvezo.NGUI
 
         void Start()
         {
-            _init();
+            _update();
         }
 
         Transform cachedTransform
@@ -266,6 +266,10 @@ namespace Cyvezo.NGUI
         {
             Width = 0;
             _init();
+            if (_spriteList == null)
+            {
+                return;
+            }
             // Digits are stored least significant first: 305 gives [5, 0, 3].
             _tmpNumList.Clear();
             int value = _numValue;
@@ -356,7 +360,13 @@ namespace Cyvezo.NGUI
                         break;
                 }
 
-                t.spriteName = getSpriteByNum(num).name;
+                UISpriteData data = getSpriteByNum(num);
+                t.enabled = data != null;
+                if (data == null)
+                {
+                    continue;
+                }
+                t.spriteName = data.name;
                 t.name = num.ToString();
 
                 Vector3 pos = Vector3.zero;
