@@ -28,6 +28,7 @@ namespace HutongGames.PlayMaker.Actions
 			{
 				CameraShake.Shake(shakeData);
 			}
+			Finish();
 		}
 	}
 }
