@@ -28,6 +28,7 @@ namespace HutongGames.PlayMaker.Actions
         public override void OnEnter()
         {
 			doMod();
+			Finish();
         }
 
         private void doMod()
