@@ -81,7 +81,7 @@ using UnityEngine;
 				return;
 			}
 
-			Vector3 targetPos = to.IsNone ? toPos.Value : to.Value.transform.position + toPos.Value;
+			Vector3 targetPos = (to.IsNone || to.Value == null) ? toPos.Value : to.Value.transform.position + toPos.Value;
 			Vector3 currPos = go.transform.position;
 
 			Vector3 posDelta = targetPos - currPos;
