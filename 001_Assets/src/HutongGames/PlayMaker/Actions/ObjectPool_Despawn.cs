@@ -86,13 +86,13 @@ namespace HutongGames.PlayMaker.Actions
 				}
 			}
 
-			// Replaces the target field with null only when it names a specific GameObject rather
+			// Clears the target's GameObject value only when it names a specific GameObject rather
 			// than the owner.
 			if(emptyTarget.Value)
 			{
 				if(target.OwnerOption != OwnerDefaultOption.UseOwner)
 				{
-					target = null;
+					target.GameObject.Value = null;
 				}
 			}
 		}
