@@ -94,8 +94,11 @@ namespace HutongGames.PlayMaker.Actions
 				else
 				{
 					t = pool.Spawn(prefabName.Value, parentTransform);
-					t.localPosition = position.Value;
-					t.localRotation = rotation.Value;
+					if(t != null)
+					{
+						t.localPosition = position.Value;
+						t.localRotation = rotation.Value;
+					}
 				}
 			}
 			if(t != null)
