@@ -18,6 +18,11 @@ public class RecorderTest : AppEntryForTest
         {
             Singleton<StickerRecorder>.Instance.StartRecord((AudioClip clip, short error) =>
             {
+                if (error != 0)
+                {
+                    Debug.LogError("record failed: " + error);
+                    return;
+                }
                 Singleton<StickerRecorder>.Instance.SaveRecord(clip, "test");
                 Debug.LogError("finished");
 
