@@ -79,9 +79,11 @@ namespace SolroRel.ABSystem
                             context.Callback(null);
                         continue;
                     }
+                    AssetBundle bundle = null;
+                    bool notified = false;
                     try
                     {
-                        var bundle = AssetBundle.CreateFromFile(path);
+                        bundle = AssetBundle.CreateFromFile(path);
                         if (bundle == null)
                         {
                             LogError("bundle加载失败,CreateFromFile返回的bundle=null,path={0}", path);
@@ -106,6 +108,7 @@ namespace SolroRel.ABSystem
                                 ret = Object.Instantiate(loaded) as GameObject;
                             }
                             Log("bundle加载任务完成,asset={0},path={1}", ret != null ? ret.name : "null", path);
+                            notified = true;
                             context.Callback(ret);
                             // Unload(false) frees the bundle's file data but keeps objects already
                             // loaded from it, including the clone passed to the callback.
@@ -115,6 +118,10 @@ namespace SolroRel.ABSystem
                     catch (Exception ex)
                     {
                         LogError("LoadBundle Coroutine exception: targetbundle path={0}, ex={1}", path, ex.ToString());
+                        if (bundle != null && context.Callback != null)
+                            bundle.Unload(false);
+                        if (!notified && context.Callback != null)
+                            context.Callback(null);
                     }
                 }
                 _pendingList.Clear();
@@ -145,6 +152,8 @@ namespace SolroRel.ABSystem
                     LogError("加载bundle的依赖项错误，该依赖项无法找到对应的bundle data,bundle={0},依赖项={1}", data.name, bundleName);
                     continue;
                 }
+                if (_pendingList.Exists(c => c.Callback == null && c.Data.fullName == dependency.fullName))
+                    continue;
                 Log("加载bundle的依赖项,bundle={0}，依赖项={1}", data.name, dependency.name);
                 LoadBundle(dependency, null);
             }
