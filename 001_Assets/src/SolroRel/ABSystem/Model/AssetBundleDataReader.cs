@@ -99,7 +99,8 @@ namespace SolroRel.ABSystem.Model
                     // as dependencies.
                     AssetBundleData dependAbd = GetAssetBundleInfo(abd.dependencies[i]);
                     abd.dependList[i] = dependAbd;
-                    Analyze(dependAbd);
+                    if (dependAbd != null)
+                        Analyze(dependAbd);
                 }
             }
         }
