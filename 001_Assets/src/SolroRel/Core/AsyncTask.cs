@@ -314,6 +314,7 @@ namespace SolroRel.Core
                 _result = null;
                 _progress = 1;
                 _status = TaskStatus.TS_ABORT;
+                _aborted = true;
             }
             // OnAbort runs after the lock is released, so an override never runs while holding
             // _locker, and other threads can already read TS_ABORT.
