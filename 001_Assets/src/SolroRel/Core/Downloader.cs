@@ -223,6 +223,8 @@ namespace SolroRel.Core
 				multiTask.Add (t);
 				m_queue.Add (t);
 			}
+			if (param.tasks.Count == 0)
+				multiTask.Success (null);
 			return multiTask;
 		}
 
@@ -272,6 +274,11 @@ namespace SolroRel.Core
 			}
 
 			this.m_history.Add (task);
+
+			if (this.m_history.Count > this.m_historyCount)
+			{
+				this.m_history.RemoveAt (0);
+			}
 		}
 
 		private void OnTaskFinish (SingleTask task)
@@ -473,6 +480,7 @@ namespace SolroRel.Core
 				if (string.IsNullOrEmpty (pathToSave))
 				{
 					pathToSave = s_defaultSaveDirectory;
+					Directory.CreateDirectory (s_defaultSaveDirectory);
 				}
 				else
 				{
@@ -509,6 +517,7 @@ namespace SolroRel.Core
 				if (string.IsNullOrEmpty (this._savedFilePath))
 				{
 					this._savedFilePath = s_defaultSaveDirectory;
+					Directory.CreateDirectory (s_defaultSaveDirectory);
 				}
 				else
 				{
