@@ -162,7 +162,7 @@ namespace SolroRel.Core {
         #endregion
 
         /// <summary>
-        /// Tags containing this marker skip the pending record and never get a context entry;
+        /// Tags containing this marker skip the pending record;
         /// ExecuteSync appends it to the generated tag of anonymous batches.
         /// </summary>
         private const string _internalFlag = "DONOT_RECORD_TO_FILE";
@@ -195,17 +195,14 @@ namespace SolroRel.Core {
         }
 
         /// <summary>
-        /// Creates the context on first use under _historyLocker. For internal tags nothing is
-        /// added, so the final indexer lookup throws KeyNotFoundException.
+        /// Creates the context on first use under _historyLocker, internal tags included.
         /// </summary>
         private OperationContext GetOperationContext(string tag) {
             lock (_historyLocker) {
                 if (!_contexts.ContainsKey(tag)) {
                     var fileName = string.Format("{0}{1}{2}{3}", RecordFolder, tag, _completedSuffix, _extension);
                     try {
-                        if (!tag.Contains(_internalFlag)) {
-                            _contexts.Add(tag, new OperationContext(tag));
-                        }
+                        _contexts.Add(tag, new OperationContext(tag));
                     } catch {
                         CyvezoDebug.LogError("can't create file: {0}", fileName);
                     }
@@ -341,6 +338,8 @@ namespace SolroRel.Core {
                     // 0.
                     fs.Read(bytes, 0, 4);
                     completeIndex = BitConverter.ToInt32(bytes, 0) + 1;
+                    fs.Dispose();
+                    fs = null;
                 }
 
                 reader = new StreamReader(pendingFile);
@@ -394,8 +393,10 @@ namespace SolroRel.Core {
                     callback(ret);
                 }
 
-                if (_pendingTasks.ContainsKey(tag)) {
-                    _pendingTasks[tag].Status = ret.Status == OperationState.OS_ABORT ? TaskStatus.TS_FAILED : TaskStatus.TS_FINISHED;
+                lock (_historyLocker) {
+                    if (_pendingTasks.ContainsKey(tag)) {
+                        _pendingTasks[tag].Status = ret.Status == OperationState.OS_ABORT ? TaskStatus.TS_FAILED : TaskStatus.TS_FINISHED;
+                    }
                 }
             }
         }
@@ -432,7 +433,7 @@ namespace SolroRel.Core {
                     return;
                 }
 
-                for (var i = breakIndex; i < operations.Length; ++i) {
+                for (var i = breakIndex; i >= 0; --i) {
                     var cmds = operations[i].Split(new[] {'\t'});
                     var op = Activator.CreateInstance(_types[cmds[1]]) as IOperation;
                     if (op == null) {
@@ -452,6 +453,10 @@ namespace SolroRel.Core {
                         return;
                     }
                 }
+
+                fs.Dispose();
+                fs = null;
+                File.Delete(undoFile);
             } catch (Exception e) {
                 ret = new OperationResult(OperationState.OS_ABORT, string.Format("tag: {0} throw an exception: {1}", tag, e));
             } finally {
@@ -467,8 +472,10 @@ namespace SolroRel.Core {
                     callback(ret);
                 }
 
-                if (_pendingTasks.ContainsKey(tag)) {
-                    _pendingTasks[tag].Status = ret.Status == OperationState.OS_ABORT ? TaskStatus.TS_FAILED : TaskStatus.TS_FINISHED;
+                lock (_historyLocker) {
+                    if (_pendingTasks.ContainsKey(tag)) {
+                        _pendingTasks[tag].Status = ret.Status == OperationState.OS_ABORT ? TaskStatus.TS_FAILED : TaskStatus.TS_FINISHED;
+                    }
                 }
             }
         }
@@ -524,6 +531,13 @@ namespace SolroRel.Core {
                         return;
                     }
                 }
+
+                fs.Dispose();
+                fs = null;
+                reader.Dispose();
+                reader = null;
+                File.Delete(cleanedFile);
+                File.Delete(pendingFile);
             } catch (Exception e) {
                 ret = new OperationResult(OperationState.OS_ABORT, string.Format("tag: {0} throw an exception: {1}", tag, e));
             } finally {
@@ -539,15 +553,17 @@ namespace SolroRel.Core {
                     callback(ret);
                 }
 
-                if (_pendingTasks.ContainsKey(tag)) {
-                    _pendingTasks[tag].Status = ret.Status == OperationState.OS_ABORT ? TaskStatus.TS_FAILED : TaskStatus.TS_FINISHED;
+                lock (_historyLocker) {
+                    if (_pendingTasks.ContainsKey(tag)) {
+                        _pendingTasks[tag].Status = ret.Status == OperationState.OS_ABORT ? TaskStatus.TS_FAILED : TaskStatus.TS_FINISHED;
+                    }
                 }
             }
         }
 
         /// <summary>
         /// Runs the steps in order. On the first failure, the steps that already succeeded are
-        /// undone in the order they ran; otherwise OnCompleted is called on every step. The pending
+        /// undone in reverse order; otherwise OnCompleted is called on every step. The pending
         /// file is deleted only when the whole batch succeeds, and the context is always dropped
         /// afterwards.
         /// </summary>
@@ -559,8 +575,8 @@ namespace SolroRel.Core {
 
             var ret = OperationResult.Succeeded;
             RecordPendingOperations(operations, tag);
-            // For internal tags this lookup throws, because GetOperationContext never registers
-            // them.
+            // Internal tags get a context here as well, which holds the history used for
+            // rollback.
             var context = GetOperationContext(tag);
             try {
                 var i = 0;
@@ -585,7 +601,7 @@ namespace SolroRel.Core {
                 //undo all operations in the time ahead of error
                 if (!ret) {
                     var history = context.History;
-                    for (var j = 0; j < history.Count; ++j) {
+                    for (var j = history.Count - 1; j >= 0; --j) {
                         var op = history[j];
                         var undoRet = op.Undo();
                         if (!undoRet) {
@@ -616,9 +632,11 @@ namespace SolroRel.Core {
                     context.CleanFile(OperationContext.RecordFileType.RFT_PENDING);
                 }
             } finally {
-                // This removal does not take _historyLocker while other threads may be adding
+                // This removal takes _historyLocker since other threads may be adding
                 // contexts.
-                _contexts.Remove(context.Tag);
+                lock (_historyLocker) {
+                    _contexts.Remove(context.Tag);
+                }
                 context.Dispose();
             }
 
@@ -644,11 +662,15 @@ namespace SolroRel.Core {
 
         /// <summary>
         /// Registers the context before the background run, so ExecuteSync reuses the one holding
-        /// this Task. A null tag makes GetOperationContext throw here.
+        /// this Task. A null tag is replaced by a generated internal tag first.
         /// </summary>
         public ITask Execute(List<IOperation> operations, string tag = null) {
             if (operations == null) {
                 return new AsyncTask(TaskStatus.TS_FINISHED, 0, "no action execute");
+            }
+
+            if (tag == null) {
+                tag = Guid.NewGuid() + _internalFlag;
             }
 
             var context = GetOperationContext(tag);
@@ -672,8 +694,10 @@ namespace SolroRel.Core {
                     if (callback != null) {
                         callback(OperationResult.Succeeded);
                     }
-                    if (_pendingTasks.ContainsKey(tag)) {
-                        _pendingTasks[tag].Status = TaskStatus.TS_FINISHED;
+                    lock (_historyLocker) {
+                        if (_pendingTasks.ContainsKey(tag)) {
+                            _pendingTasks[tag].Status = TaskStatus.TS_FINISHED;
+                        }
                     }
 
                     return;
@@ -696,12 +720,14 @@ namespace SolroRel.Core {
         /// are never removed from _pendingTasks, so the same tag cannot be resumed this way twice.
         /// </summary>
         public ITask ExecuteBreakpoint(string tag) {
-            if (_pendingTasks.ContainsKey(tag)) {
-                return new AsyncTask(TaskStatus.TS_FAILED, 0, string.Format("task {0} already executing", tag));
-            }
-
             var ret = new AsyncTask(TaskStatus.TS_PENDING, 0, null);
-            _pendingTasks[tag] = ret;
+            lock (_historyLocker) {
+                if (_pendingTasks.ContainsKey(tag)) {
+                    return new AsyncTask(TaskStatus.TS_FAILED, 0, string.Format("task {0} already executing", tag));
+                }
+
+                _pendingTasks[tag] = ret;
+            }
             ExecuteBreakpoint(tag, null);
 
             return ret;
