@@ -234,6 +234,10 @@ namespace SolroRel.Files
                                 if (line[i + 1] == ',') {
                                     i++;
                                     startIndex = i + 1;
+                                    if (startIndex >= len) {
+                                        result.Add(string.Empty);
+                                        return result;
+                                    }
                                 }
                             } else {
                                 i++;
