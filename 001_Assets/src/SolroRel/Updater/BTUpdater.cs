@@ -502,6 +502,9 @@ namespace SolroRel.Updater
                 yield break;
             }
             
+            _updateProgress.FinishBlock((int)STATE.UNZIP);
+            UpdateUpdateProgress();
+            
             //解压任务全部ok
             _logger.PrintInfo("[BTUpdater]:解压完毕！读取resinfo文件");
             
