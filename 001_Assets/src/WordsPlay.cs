@@ -93,11 +93,12 @@ public class WordPatch : MonoBehaviour
         string doc = Resources.Load("").ToString();
         string[] line = doc.Split('\n');
         string[] str = new string[2];
-        // Every line, including any last empty one, must contain a tab, because str[1] is read
-        // without a check.
+        // Lines without a tab, including any last empty one, are skipped.
         for (int i = 0; i < line.Length; i++)
         {
             str = line[i].Split('\t');
+            if (str.Length < 2)
+                continue;
 
             sound = new SoundInfo();
             sound.time = GetIntTime(str[0]);
