@@ -2,8 +2,8 @@
  * Provides stateless path and file helpers around System.IO. IsUrl decides whether FileReader
  * downloads a path or reads it from disk. The other helpers save bytes, switch the read-only
  * attribute and confirm the change, derive asset names and localized paths, and build nested
- * folders one level at a time. The name and localization helpers split only on '/', while
- * CreatePath converts backslashes first. The boolean helpers turn missing files and exceptions
+ * folders one level at a time. The name helper splits only on '/'; the localization helper and
+ * CreatePath turn backslashes into '/' first. The boolean helpers turn missing files and exceptions
  * into false instead of throwing.
  */
 using Cyvezo.Common.Files;
@@ -109,7 +109,7 @@ namespace Cyvezo.Common.Utils
         /// <returns></returns>
         public static string MakeLocalizedPathFromSourcePath(Locale locale, string path)
         {
-            string directory = System.IO.Path.GetDirectoryName(path);
+            string directory = System.IO.Path.GetDirectoryName(path).Replace("\\", "/");
             // 在目录名中剔除 zh-CN
             string file = System.IO.Path.GetFileName(path);
             // The last folder is dropped only when its name equals Locale.zhCN.ToString(); e.g.
