@@ -91,6 +91,7 @@ namespace Cyvezo.Common
 		
 		protected override void onDestroy()
 		{
+			if (mInstance != this) return;
 			// 退出,客户端框架 清理
 			mInstance = null;
 			CyvezoDebug.SetInstance(null);
@@ -262,7 +263,12 @@ namespace Cyvezo.Common
 		public void RegLogCallback( Application.LogCallback callback )
 		{
 			// This replaces any earlier callback rather than adding one. The subscription to
-			// Application.logMessageReceived happens in OnEnable.
+			// Application.logMessageReceived happens in OnEnable, or here when already enabled.
+			if (isActiveAndEnabled)
+			{
+				Application.logMessageReceived -= mLogCallback;
+				Application.logMessageReceived += callback;
+			}
 			mLogCallback = callback;
 		}
         /// <summary>
