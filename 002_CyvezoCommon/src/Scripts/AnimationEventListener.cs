@@ -119,7 +119,7 @@ namespace Cyvezo.Common.Scripts
 				handler(evt);
 			}
 			//全局
-			foreach (var item in m_globalList)
+			foreach (var item in m_globalList.ToArray())
 			{
 				item(evt);
 			}
