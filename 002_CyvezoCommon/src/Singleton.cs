@@ -11,6 +11,7 @@ namespace Cyvezo.Common
     {
         protected static T s_Instance;
         private static readonly object s_syncObject = new object();
+        private static volatile bool s_ready = false;
 
         private bool m_inited = false;
         private MonoBehaviour m_mono = null;
@@ -21,9 +22,9 @@ namespace Cyvezo.Common
         {
             get
             {
-                // The first check skips the lock once an instance exists; the second, inside the
-                // lock, stops two threads that both saw null from each creating one.
-                if (null == s_Instance) 
+                // The first check skips the lock once an instance is fully built; the second,
+                // inside the lock, stops two threads that both saw null from each creating one.
+                if (!s_ready) 
                 {
                     lock (s_syncObject) 
                     {
@@ -34,6 +35,7 @@ namespace Cyvezo.Common
                             // assignment here only repeats it.
                             s_Instance = (T)(System.Activator.CreateInstance(typeof(T), true));
                             (s_Instance as Singleton<T>).OnInit();
+                            s_ready = true;
                         }
                     }
                 }
@@ -53,6 +55,7 @@ namespace Cyvezo.Common
         {
             if (s_Instance != null)
             {
+                s_ready = false;
                 var smono = (s_Instance as Singleton<T>);
                 // OnUnInit runs only if Init was called, so hooks never see an uninit without a
                 // matching init.
