@@ -14,6 +14,8 @@ namespace Assets.Scripts.Logicals.Games.Worldmap
 {
     internal class WorldmapGame : ProductGame
     {
+        private bool m_entered;
+
         public override string Name
         {
             get { return "worldmap"; }
@@ -32,10 +34,14 @@ namespace Assets.Scripts.Logicals.Games.Worldmap
         {
             base.UnInit();
 
-            NGUIManager.Instance.Pop();//关闭主界面
+            if (m_entered)
+            {
+                m_entered = false;
+                NGUIManager.Instance.Pop();//关闭主界面
+                TimeRestrictionModule.Instance.OnLeaveEntertainment();
+            }
             PlayUISoundModule.Instance.Unload(PlayUISoundModule.SoundType.TakePhoto); //卸载UI音效
             PlayUISoundModule.Instance.Unload(PlayUISoundModule.SoundType.Click);//卸载按钮音效
-            TimeRestrictionModule.Instance.OnLeaveEntertainment();
         }
 
         protected override ARComponent CreateARComponent(string filename)
@@ -50,6 +56,7 @@ namespace Assets.Scripts.Logicals.Games.Worldmap
         protected override void OnARInitSuccess()
         {
             TimeRestrictionModule.Instance.OnEnterEntertainment();
+            m_entered = true;
 
             UIRes res = new UIRes();
             res.scanning = "Prefabs/UI/WorldMap/WorldMapScanUI";
