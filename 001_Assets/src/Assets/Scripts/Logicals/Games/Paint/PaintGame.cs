@@ -30,6 +30,7 @@ namespace Assets.Scripts.Logicals.Games.Paint
         }
 
         private bool m_inARMode = false;
+        private bool m_entered;
         private Product _product = null;
         private PaintAR m_ar = null;
 
@@ -91,6 +92,7 @@ namespace Assets.Scripts.Logicals.Games.Paint
         public override void UnInit()
         {
             PlayUISoundModule.Instance.Unload(PlayUISoundModule.SoundType.Click);
+            PlayUISoundModule.Instance.Unload(PlayUISoundModule.SoundType.TakePhoto);
 
             // The dependency file is unloaded before the AR component stops.
             AssetLoader2.Instance.UnloadDepFile(_depFilePath);
@@ -154,7 +156,11 @@ namespace Assets.Scripts.Logicals.Games.Paint
             }
             m_ar.Stop();
             m_inARMode = false;
-            TimeRestrictionModule.Instance.OnLeaveEntertainment();
+            if (m_entered)
+            {
+                m_entered = false;
+                TimeRestrictionModule.Instance.OnLeaveEntertainment();
+            }
 
             // Loading-bar steps run after stopping so the loading screen is hidden only once its
             // progress animation finishes.
@@ -184,6 +190,7 @@ namespace Assets.Scripts.Logicals.Games.Paint
             NGUIManager.Instance.Push<PaintScanningUIPanel>("Prefabs/UI/Paint/PaintScanningUI");
 
             TimeRestrictionModule.Instance.OnEnterEntertainment();
+            m_entered = true;
         }
 
         private System.Collections.IEnumerator WaitARUnloadFinish()
