@@ -134,6 +134,7 @@ namespace Assets.Scripts.Logicals.Games.CardToPaint.UI
             {
                 // On failure the panel hides itself without restarting the AR camera.
                 this.Show(false);
+                GameUtils.GetCurrentGame<IARGame>().AR.PauseSeperationControl(false);
                 LogError(string.Format("拍照失败:{0}", result.Error));
                 return;
             }
@@ -255,6 +256,11 @@ namespace Assets.Scripts.Logicals.Games.CardToPaint.UI
             Singleton<AlertModule>.Instance.Show(msg, 2f);
             // A save, whether it succeeds or fails, closes the panel, restarts the camera and, as
             // exit does, resumes separation control.
+            if (m_createdPhoto != null)
+            {
+                GameObject.Destroy(m_createdPhoto);
+                m_createdPhoto = null;
+            }
             NGUIManager.Instance.Pop();
             Singleton<ARManager>.Instance.Sdk.StartCamera();
             GameUtils.GetCurrentGame<IARGame>().AR.PauseSeperationControl(false);
