@@ -119,6 +119,7 @@ namespace Assets.Scripts.Logicals.Games.UI
       if (!result.Success)
       {
         Show(false);
+        GameUtils.GetCurrentGame<IARGame>().AR.PauseSeperationControl(false);
         LogError(string.Format("拍照失败:{0}", result.Error));
         return;
       }
@@ -152,8 +153,7 @@ namespace Assets.Scripts.Logicals.Games.UI
     {
         Log("OnClickExitButton");
 
-        // The photo texture is destroyed only here; the save path pops the panel without
-        // destroying it.
+        // The photo texture is destroyed here and in SavePhotoCallback, before the panel is popped.
         if (m_createdPhoto != null)
         {
           GameObject.Destroy(m_createdPhoto);
@@ -230,6 +230,11 @@ namespace Assets.Scripts.Logicals.Games.UI
         Singleton<AlertModule>.Instance.Show(msg, 2f);
         // Pops this panel, restarts the camera and, as exit does, resumes separation control
         // whether the save worked or not.
+        if (m_createdPhoto != null)
+        {
+          GameObject.Destroy(m_createdPhoto);
+          m_createdPhoto = null;
+        }
         Singleton<NGUIManager>.Instance.Pop();
 
         Singleton<ARManager>.Instance.Sdk.StartCamera();
