@@ -202,6 +202,11 @@ namespace Assets.Scripts.Logicals.Games.Game_Card.UI
             //退出加载动画，显示弱提示
             Singleton<LoadingPicModule>.Instance.Show(false);
             Singleton<AlertModule>.Instance.Show(s, 2);
+            if (m_createdPhoto != null)
+            {
+                Destroy(m_createdPhoto);
+                m_createdPhoto = null;
+            }
             Singleton<NGUIManager>.Instance.Pop();
 
             Singleton<ARManager>.Instance.Sdk.StartCamera();
@@ -273,10 +278,12 @@ namespace Assets.Scripts.Logicals.Games.Game_Card.UI
         {
             ShowUILayer();
 
-            // On failure the panel just hides. The camera keeps running and no photo is kept.
+            // On failure the panel just hides. The camera keeps running, no photo is kept and
+            // separation control goes on.
             if (!result.Success)
             {
                 this.Show(false);
+                GameUtils.GetCurrentGame<IARGame>().AR.PauseSeperationControl(false);
                 LogError(string.Format("拍照失败:{0}", result.Error));
             }
             else
