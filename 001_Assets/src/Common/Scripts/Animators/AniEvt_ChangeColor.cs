@@ -72,6 +72,11 @@ namespace Common.Scripts.Animators
 
         private void play()
         {
+            if (m_colors.Length == 0)
+            {
+                return;
+            }
+
             // With more than one colour, it always picks a colour different from the previous one.
             // With a single colour, it reuses that one.
             int random = lastColor;
