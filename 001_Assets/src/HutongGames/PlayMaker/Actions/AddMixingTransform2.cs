@@ -64,7 +64,7 @@ namespace HutongGames.PlayMaker.Actions
 			if (anim == null) {
 				return;
 			}
-			if (transform.IsNone) {
+			if (transform.IsNone || transform.Value == null) {
 				return;
 			}
 
