@@ -73,7 +73,7 @@ namespace HutongGames.PlayMaker.Actions
 				return;
 			}
 
-			if(anchorTarget.IsNone)return;
+			if(anchorTarget.IsNone || anchorTarget.Value == null)return;
 			_anchor.target = anchorTarget.Value.transform;
 			_anchor.relative = relative;
 			_anchor.absolute = absolute;
