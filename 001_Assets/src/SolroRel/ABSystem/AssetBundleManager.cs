@@ -172,6 +172,8 @@ namespace SolroRel.ABSystem
             catch (Exception ex)
             {
                 LogError("LoadDependencyFile出错:path={0},ex={1}", path, ex.ToString());
+                if (callback != null && !_depFileDic.ContainsKey(relative))
+                    callback.Invoke(false, ex.Message);
             }
         }
 
