@@ -290,8 +290,7 @@ namespace Assets.Scripts.Logicals.Login.UI
         }
 
         /// <summary>
-        /// A valid code is exactly 4 characters that int.TryParse accepts. "0042" passes. "12a4"
-        /// fails.
+        /// A valid code is exactly 4 digits. "0042" passes. "-123" and "12a4" fail.
         /// </summary>
         private bool CheckSmsCode()
         {
@@ -306,7 +305,7 @@ namespace Assets.Scripts.Logicals.Login.UI
             }
 
             int smsCodeInt = 0;
-            if(!int.TryParse(smsCode, out smsCodeInt))
+            if(!int.TryParse(smsCode, System.Globalization.NumberStyles.None, null, out smsCodeInt))
             {
                 this.LogWarning("验证码不是4位整数");
                 return false;
