@@ -233,8 +233,8 @@ namespace Assets.Scripts.Logicals.Login.UI
         }
 
         /// <summary>
-        /// Accepts only exactly four characters that parse as an integer. With the length check
-        /// first, "12345" is rejected for its length before any parsing.
+        /// Accepts only exactly four digits. With the length check first, "12345" is rejected for
+        /// its length before any parsing.
         /// </summary>
         private bool CheckSmsCode()
         {
@@ -250,7 +250,7 @@ namespace Assets.Scripts.Logicals.Login.UI
             }
 
             int val = 0;
-            if (!int.TryParse(code, out val))
+            if (!int.TryParse(code, System.Globalization.NumberStyles.None, null, out val))
             {
                 LogWarning("验证码不是4位整数");
                 return false;
