@@ -51,6 +51,7 @@ namespace Assets.Scripts.Logicals
             // Activates the object first so that CrossFade and the position reset apply to an
             // active animator.
             gameObject.SetActive(true);
+            m_animator.speed = 1;
             m_animator.CrossFade(m_idleAniStateName,0);
             m_animatorTrans.localPosition = Vector3.zero;
         }
