@@ -54,7 +54,7 @@ namespace Assets.Scripts.Sys.Storyboard.Actions
         {
             // isPlaying turns false when the clip finishes or when anything stops the source, and
             // either one ends the wait.
-            Status = WaitForEnd ? (!_audio.isPlaying ? ActionStatus.AS_END : ActionStatus.AS_RUNNING) : ActionStatus.AS_END;
+            Status = WaitForEnd ? ((_audio == null || !_audio.isPlaying) ? ActionStatus.AS_END : ActionStatus.AS_RUNNING) : ActionStatus.AS_END;
 
             return Status;
         }
