@@ -160,6 +160,21 @@ namespace Tests.App
         }
 
         [Fact]
+        public void LeavingTheCardGameWhileItsDatabaseLoadsStopsTheLoadAndLeavesTapToFocusOffInTheHub()
+        {
+            using (var app = new AppHarness())
+            {
+                Steps.Trial(app.Start(), "10000");
+                Assert.True(app.Until(() => app.Logged("开始加载组")), "database loading");
+                GameUtils.ExitGame();   // the loading screen has no back button
+                Assert.True(app.Until(StartupTests.InHub), "back in the hub");
+                app.Do("wait 6");
+                Assert.False(ARUtils.EnableTapToFocus);
+                Assert.False(app.Logged("Exception"));
+            }
+        }
+
+        [Fact]
         public void AProductWhoseDatasetIsMissingFailsToStartItsARWithAToastAndReturnsToTheHub()
         {
             // The issue expects the AR error UI (ARInitErrorUI) with a back button; the code's card game ends in a toast and ExitGame.

@@ -89,6 +89,10 @@ namespace Tests.App
                 Tap(app, "RegisterUI(Clone)/LogonBtn");
                 Assert.True(app.Until(() => app.Logged("ALERT 登录失败:错误的短信验证码")));
                 Assert.False(Auth.HasLogon);
+                int mark = Mark(app);
+                app.Do("type RegisterUI(Clone)/SmsCode -123");                 // four characters, but signed
+                Tap(app, "RegisterUI(Clone)/LogonBtn");
+                Assert.True(Since(app, mark, "ALERT 短信验证码格式错误"));
 
                 app.Do("type RegisterUI(Clone)/SmsCode " + code);
                 Tap(app, "RegisterUI(Clone)/LogonBtn");
@@ -144,6 +148,24 @@ namespace Tests.App
                 Assert.True(app.Until(() => app.Node("RequestActiveUI(Clone)/Fail/OkBtn") != null), "refusal");
                 Assert.Equal("激活码无效", Label(app, "RequestActiveUI(Clone)/Fail/Text"));
                 Assert.True(app.Logged("activation code 'OWNED-10000' is not valid for '10000'"));
+            }
+        }
+
+        [Fact]
+        public void PlayingAgainWhileTheClosedActivationPopupStillHidesShowsItForGood()
+        {
+            using (var app = new AppHarness())
+            {
+                InHub(app, "10000");
+                Play(app, "10000");
+                Steps.LogIn(app);
+                Assert.True(app.Until(() => app.Node("ActiveProduct_0_PopupUI(Clone)/TryBtn") != null));
+                app.Do("wait 1.5");
+                Tap(app, "ActiveProduct_0_PopupUI(Clone)/CloseBtn");
+                Tap(app, "ProductItem_10000");                                   // within the one-second hide clip
+                Tap(app, "ProductDetail(Clone)/_play");
+                app.Do("wait 1.5");
+                Assert.NotNull(app.Node("ActiveProduct_0_PopupUI(Clone)/TryBtn"));
             }
         }
 
@@ -256,6 +278,24 @@ namespace Tests.App
                 app.Start();
                 Play(app, "10003");
                 Assert.True(app.Until(() => app.Node("ActiveProduct_0_PopupUI(Clone)/TryBtn") != null), "the play gate opens again");
+            }
+        }
+
+        [Fact]
+        public void RestReachedInAGameIsKeptWhenTheProgramQuitsThere()
+        {
+            using (var app = new AppHarness())
+            {
+                app.Start();
+                Assert.True(app.Until(() => Singleton<Options>.HasInstance));
+                Options.Instance.Set(Option.EYE_REST_INTERVAL, 1);
+                Steps.Trial(app, "10003");
+                Assert.True(app.Until(() => Singleton<TimeRestrictionModule>.Instance.GetIsInRestState(), 90), "rest while still in the game");
+
+                app.Restart();
+                Play(app, "10003");
+                app.Do("wait 1");
+                Assert.True(app.Logged("还在休息状态，不能进入游戏"));
             }
         }
 

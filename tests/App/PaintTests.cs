@@ -75,6 +75,19 @@ namespace Tests.App
         }
 
         [Fact]
+        public void BackTappedRightAfterScanLeavesForTheHubWithoutStartingAR()
+        {
+            using (var app = InMenu(new AppHarness().Start()))
+            {
+                app.Do("tap PaintUI(Clone)/scan_btn");
+                app.Do("tap PaintUI(Clone)/back_btn");                                  // within the second before AR starts
+                Assert.True(app.Until(StartupTests.InHub), "hub");
+                app.Do("wait 3");
+                Assert.False(app.Logged("AR配置文件加载成功"));
+            }
+        }
+
+        [Fact]
         public void CaptureWaitsForTheConditionsThenShowsTheColouredModelPlaysItsVoiceSharesAndSavesAPhotoAndBackGoesToMenuAndHub()
         {
             using (var app = InMenu(new AppHarness().Start()))
@@ -161,6 +174,11 @@ namespace Tests.App
                 Assert.True(panelFade, "the chapter swap fades");
                 app.Do("tap pre_btn");
                 Assert.True(watch(() => app.Node("Story_10001") != null && app.Node("Story_10002") == null, 10), "previous: chapter 10001");
+                app.Do("wait 3");
+                app.Do("tap next_btn");
+                app.Do("tap next_btn");                                                  // during the fade: ignored
+                app.Do("wait 8");
+                Assert.Equal(new[] { "Story_10002" }, Object.FindObjectsOfType<Transform>().Select(t => t.name).Where(n => n.StartsWith("Story_")));
 
                 for (int n = 10002; n <= 10006; n++)                                 // through to the last chapter
                     Assert.True(Enumerable.Range(0, 6).Any(k => { app.Do("wait 2"); app.Do("tap next_btn"); return watch(() => app.Node("Story_" + n) != null, 5); }), "chapter " + n);

@@ -104,6 +104,21 @@ namespace Tests.App
         }
 
         [Fact]
+        public void RecordRightAfterSpeakStopsTheWordAndItsWaitForTheChildsVoice()
+        {
+            using (var app = InGame())
+            {
+                Show(app, "air-conditioner");
+                int mark = Mark(app);
+                app.Do("tap StickerScanResultUI(Clone)/speak_btn");
+                app.Do("tap StickerScanResultUI(Clone)/record_btn");
+                Assert.False(app.Until(() => app.Node("WaitUserSoundUI(Clone)") != null, 8), "no wait for the voice during the recording");
+                Assert.False(Since(app, mark, "PLAY air-conditioner_word"));
+                NoException(app);
+            }
+        }
+
+        [Fact]
         public void RecordTakesTheMicrophoneUntilStopOr30SecondsSavesItAndTheStickerPlaysItNextTime()
         {
             using (var app = InGame())

@@ -63,6 +63,21 @@ namespace Tests.Paint
         }
 
         [Fact]
+        public void AReadPaintingIsKeptForTheNextReadAndASecondSaveReplacesIt()
+        {
+            using (var scope = new EngineScope())
+            {
+                var rec = Recorder(Path.Combine(scope.Dir, "record"));
+                Assert.True(rec.Save("paint_fish", Solid(new Color(1, 0, 0)), Vector2.one, Matrix4x4.identity));
+                var red = Texture(rec, "paint_fish");
+                Assert.Same(red, Texture(rec, "paint_fish"));
+                Assert.True(rec.Save("paint_fish", Solid(new Color(0, 0, 1)), Vector2.one, Matrix4x4.identity));
+                Color32 c = Texture(rec, "paint_fish").GetPixel(32, 24);
+                Assert.True(c.b > 200 && c.r < 50 && c.g < 50, c.ToString());
+            }
+        }
+
+        [Fact]
         public void BrokenRecordsLoadAsNoneOrTheFirstOfANameAMissingJpgGivesNoTextureAndAFailedWriteAddsNoRecord()
         {
             using (var scope = new EngineScope())

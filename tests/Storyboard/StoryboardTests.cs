@@ -40,6 +40,12 @@ namespace Tests.Storyboard
     </Parallel>
     <Parallel><GotoFlag Tag='string@P'/><SendEvent Event='string@T' Param='string@3'/></Parallel>
   </Sequence></Action></Story>
+  <Story id='11'><Action><Sequence>
+    <Move Name='string@Nobody' Position='Vector3@(5:0:0)' Speed='float@5'/>
+    <PlayAnimation Name='string@Nobody' Animation='string@walk' WaitForEnd='bool@true'/>
+    <Talk Name='string@Nobody' Animation='string@talk' WaitForEnd='bool@true'/>
+    <SendEvent Event='string@T' Param='string@after'/>
+  </Sequence></Action></Story>
 </Stories>";
 
         static readonly FieldInfo s_doc = typeof(Board).GetField("_xmlDoc", BindingFlags.NonPublic | BindingFlags.Static);
@@ -162,6 +168,18 @@ namespace Tests.Storyboard
                 Assert.True(s.Logged("Goto command not supported"));
                 Assert.True(EngineScope.RunUntil(() => !board.Playing, 1));
                 Assert.Equal(new[] { "3" }, s.Sent);
+            }
+        }
+
+        [Fact]
+        public void StepsOnAMissingActorAreSkippedAndTheStoryGoesOn()
+        {
+            using (var s = new Scope())
+            {
+                var board = Board.Create(11);
+                board.Play();
+                Assert.True(EngineScope.RunUntil(() => !board.Playing, 1));
+                Assert.Equal(new[] { "after" }, s.Sent);
             }
         }
     }

@@ -1,6 +1,7 @@
 // Issue 3: the updater's error paths (SolroRel's BTUpdater against the server stand-in, inside the
 // started program) and the states of the built-in copy (BuiltinAssetsCopy on plain folders).
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Text;
@@ -8,6 +9,7 @@ using Assets.Scripts.Defines;
 using Cyvezo.Common;
 using SolroRel.Core;
 using SolroRel.Net.HttpRpc;
+using SolroRel.Operations;
 using SolroRel.Updater;
 using SolroRel.Updater.Model;
 using Tests.App;
@@ -93,6 +95,38 @@ namespace Tests.Updater
                 Assert.Equal(UpdateError.OperationError, CheckAndUpdate("zz_inway", new object[] { "resinfo.bytes", InfoA, "a.txt", "A" }, null,
                     local => Directory.CreateDirectory(Path.Combine(local, "a.txt"))));
                 Assert.True(File.Exists(SolroRel.Core.OperationMgr.RecordFolder + "UpdaterTests_zz_inway_pending_operations.txt"));   // the aborted batch's journal, in the folder the app set
+            }
+        }
+
+        /// <summary>An update step that only writes "do name" / "undo name" to a shared list; it fails when told to.</summary>
+        sealed class Step : IOperation
+        {
+            readonly List<string> m_log; readonly string m_name; readonly bool m_fails;
+            public Step(List<string> log, string name, bool fails = false) { m_log = log; m_name = name; m_fails = fails; }
+            public string Command { get { return "Step"; } }
+            public string[] ArgsOfCommand { get { return new[] { m_name }; } }
+            public void OnCreate(string[] args) { }
+            public OperationResult Execute()
+            {
+                m_log.Add("do " + m_name);
+                return m_fails ? new OperationResult(OperationState.OS_ABORT, "fails") : OperationResult.Succeeded;
+            }
+            public OperationResult Undo() { m_log.Add("undo " + m_name); return OperationResult.Succeeded; }
+            public OperationResult OnCompleted() { return OperationResult.Succeeded; }
+        }
+
+        [Fact]
+        public void AFailedStepRollsBackTheDoneStepsLastFirst()
+        {
+            string folder = OperationMgr.RecordFolder;
+            using (var scope = new EngineScope())
+            {
+                OperationMgr.RecordFolder = Directory.CreateDirectory(Path.Combine(scope.Dir, "operations")).FullName + "/";
+                var log = new List<string>();
+                var ret = OperationMgr.Instance.ExecuteSync(new List<IOperation> { new Step(log, "a"), new Step(log, "b"), new Step(log, "c", true) }, "t");
+                OperationMgr.RecordFolder = folder;
+                Assert.Equal(OperationState.OS_ABORT, ret.Status);
+                Assert.Equal(new[] { "do a", "do b", "do c", "undo b", "undo a" }, log);
             }
         }
     }
