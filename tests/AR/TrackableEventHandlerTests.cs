@@ -1,4 +1,4 @@
-// Issue 6: the found/lost state rules of TrackableEventHandlerAbstract, on a handler whose result
+// The found/lost state rules of TrackableEventHandlerAbstract, on a handler whose result
 // load the test finishes by hand.
 using System.Collections.Generic;
 using Cyvezo.ARFramework;

@@ -1,4 +1,4 @@
-// Issue 12: the AR, paint, sticker and story debug entries of the first commit, each opened as its scene of the
+// The AR, paint, sticker and story debug entries of the first commit, each opened as its scene of the
 // host's table (host/Scenes.cs) and used as that scene's user would: IMGUI buttons tapped by caption, targets shown
 // and hidden, screen touches, the microphone.
 using System;

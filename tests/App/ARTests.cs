@@ -1,4 +1,4 @@
-// Issue 6: the AR layer from the program's start: the test AR game, the scan loop and detached mode
+// The AR layer from the program's start: the test AR game, the scan loop and detached mode
 // through the card product, and an AR start-up that fails on a missing dataset.
 using System;
 using System.Collections.Generic;
@@ -177,7 +177,7 @@ namespace Tests.App
         [Fact]
         public void AProductWhoseDatasetIsMissingFailsToStartItsARWithAToastAndReturnsToTheHub()
         {
-            // The issue expects the AR error UI (ARInitErrorUI) with a back button; the code's card game ends in a toast and ExitGame.
+            // A missing dataset brings no AR error UI (ARInitErrorUI): the card game ends in a toast and ExitGame.
             string dir = "products/10000/", ardb = File.ReadAllText(Path.Combine(AppHarness.ServerData, dir + "ardb.bytes")).Replace("QCAR/Cards", "QCAR/Missing");
             string resinfo = File.ReadAllText(Path.Combine(AppHarness.ServerData, dir + "resinfo.bytes"));
             resinfo = System.Text.RegularExpressions.Regex.Replace(resinfo, @"ardb\.bytes,\w+", "ardb.bytes," + GameServer.Packages.Md5(Encoding.UTF8.GetBytes(ardb)));

@@ -1,4 +1,4 @@
-// Issue 5: the error paths of the account APIs: each refusal of the activation, the server down for
+// The error paths of the account APIs: each refusal of the activation, the server down for
 // every request, the nickname the server refuses. The login's wrong SMS code is in LoginTests.
 using System;
 using System.Net;

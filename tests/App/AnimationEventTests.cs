@@ -1,4 +1,4 @@
-// Issue 11: the animation-event components through the engine stand-in's Animator and Animation, on the result of
+// The animation-event components through the engine stand-in's Animator and Animation, on the result of
 // card_bus (its bundle in the card product): the bus drives (events 0.1 Headlight, 0.3 Smoke, 0.5 color, 1.0 scale,
 // 1.5 Coin, a 2 s loop); IdleStateRandom breaks the drive 2.5-3 s after it begins with Honk (0.1 Horn, 0.8 Sign, 1.5 s),
 // the next time with Jump (0.5 Light); the sign waves (legacy, 1 s, 0.5 Flag) every 6-7 s; and the same result shown

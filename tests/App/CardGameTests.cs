@@ -1,4 +1,4 @@
-// Issue 7: the card games (card 10000, papadian 10004, card to paint 10005) from the program's start: scan,
+// The card games (card 10000, papadian 10004, card to paint 10005) from the program's start: scan,
 // result with its model and narrations, photo with share and save, back to the scan screen and the hub; the
 // capture rules of card to paint (whole card inside the screen margin, tilted at most 30 degrees).
 using System.IO;

@@ -1,5 +1,5 @@
-// Issue 12: the debug entries of the first commit, each opened as its scene of the host's table and
-// used as a user would (IMGUI buttons tapped by caption). Jobs tested elsewhere (the activation
+// The debug entries of the first commit, each opened as its scene of the host's table and
+// used as a user would (IMGUI buttons tapped by caption). Uses tested elsewhere (the activation
 // refusal, CSV reading, the AR entries) are not repeated here.
 using System;
 using System.IO;

@@ -1,4 +1,4 @@
-// Issue 4: the hub, from the program's start: the product carousel and its index rules, download,
+// The hub, from the program's start: the product carousel and its index rules, download,
 // delete, the first-run intro and the back key.
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// Issue 5: login, activation popups, trial, settings, rest time and the account popups, from the
+// Login, activation popups, trial, settings, rest time and the account popups, from the
 // program's start against the server stand-in.
 using System;
 using System.IO;

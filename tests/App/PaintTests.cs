@@ -1,4 +1,4 @@
-// Issue 8: the paint game (product 10002) from the program's start as a new user (download, trial): the menu
+// The paint game (product 10002) from the program's start as a new user (download, trial): the menu
 // scene and its music, the AR scanning panel, the capture of a painting once it is wholly in view and tilted
 // at most 30 degrees, its coloured model, story voice and photo, the story mode with its chapters, and a
 // painting saved earlier worn by the menu and story models in the next run (PaintAvatar).

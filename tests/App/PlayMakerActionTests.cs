@@ -1,4 +1,4 @@
-// Issue 11 job 1: the PlayMaker actions of HutongGames/PlayMaker/Actions, each doing its job in the FSM of card_earth's
+// The PlayMaker actions of HutongGames/PlayMaker/Actions, each doing its job in the FSM of card_earth's
 // result (product 10000): the handler and the model come from the product's bundle files and are joined as the card
 // handler joins them (the model set as the result's resource, tracking found); taps on the train reach the FSM as
 // CardResultObject sends them (ON CLICK); one test from the program's start.

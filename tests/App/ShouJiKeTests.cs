@@ -1,4 +1,4 @@
-// Issue 11 job 3: the hub's manhole mini-scene (ShouJiKeLogic on the Hub scene's prefab Prefabs/Hub/ShouJiKe): a tap
+// The hub's manhole mini-scene (ShouJiKeLogic on the Hub scene's prefab Prefabs/Hub/ShouJiKe): a tap
 // on the cover shows an avatar peeking, the idle timer taps by itself, a tap during the peek speeds it up, untapped
 // peeks may turn into jump-outs whose avatars walk to the goal.
 using System.Linq;

@@ -1,4 +1,4 @@
-// Issue 3: the start-up of the program up to the hub, and the app update.
+// The start-up of the program up to the hub, and the app update.
 using System.IO;
 using System.Linq;
 using System.Text;

@@ -1,4 +1,4 @@
-// Steps a user takes on the way to a game, shared by the job tests: the SMS codes the server
+// Steps a user takes on the way to a game, shared by the app tests: the SMS codes the server
 // stand-in prints, logging in, downloading a product, and the trial from the activation popup.
 using System;
 using System.Collections.Generic;

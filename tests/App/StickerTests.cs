@@ -1,4 +1,4 @@
-// Issue 9: the sticker game (product 10003) from the program's start: scan, read aloud, record, delete,
+// The sticker game (product 10003) from the program's start: scan, read aloud, record, delete,
 // photo; and StickerRecorder's store (db.bytes + one clip file a sticker) on its own.
 using System;
 using System.IO;

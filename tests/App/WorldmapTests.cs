@@ -1,4 +1,4 @@
-// Issue 10: the world map game (WorldmapGame on ProductGame, the generic UI/ScanUI, UI/ScanResultUI and
+// The world map game (WorldmapGame on ProductGame, the generic UI/ScanUI, UI/ScanResultUI and
 // UI/PhotoConfirmPanel) from the program's start as a new user: download the world map product (10006),
 // log in at the gate, take the trial, then scan, narrate and take photos.
 using System.IO;

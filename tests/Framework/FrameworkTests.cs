@@ -1,4 +1,4 @@
-// The Cyvezo.Common rules that every job rests on: singletons, the main-thread hub, application
+// The Cyvezo.Common rules that the whole app rests on: singletons, the main-thread hub, application
 // focus and reset, listener equality, file reading and config files.
 using System;
 using System.IO;

@@ -1,4 +1,4 @@
-// Issue 7: the colour record of card to paint (PaintRecorder): captures saved as jpg + color_record.bytes and read
+// The colour record of card to paint (PaintRecorder): captures saved as jpg + color_record.bytes and read
 // back by a new recorder (as the game does at its next start), and its error paths.
 using System.IO;
 using Cyvezo.ARFramework.Paint;

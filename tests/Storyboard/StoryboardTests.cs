@@ -1,4 +1,4 @@
-// Issue 8: the storyboard system at unit level, over a test story document put in place of db/story_db
+// The storyboard system at unit level, over a test story document put in place of db/story_db
 // (Storyboard keeps its document in a private static; the game's document is put back afterwards): the parser
 // (each "type@value" type, arrays, unknown action, bad nesting) and the Sequence / Parallel / goto rules.
 using System;

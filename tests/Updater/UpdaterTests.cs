@@ -1,4 +1,4 @@
-// Issue 3: the updater's error paths (SolroRel's BTUpdater against the server stand-in, inside the
+// The updater's error paths (SolroRel's BTUpdater against the server stand-in, inside the
 // started program) and the states of the built-in copy (BuiltinAssetsCopy on plain folders).
 using System;
 using System.Collections.Generic;
