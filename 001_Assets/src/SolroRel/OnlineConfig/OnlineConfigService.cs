@@ -40,7 +40,7 @@ namespace SolroRel.OnlineConfig
             // Any nonzero server result code is reported as a failure with the same generic
             // message.
             UpdateResponseError errorCode = (UpdateResponseError)msg.resultCode;
-            if (errorCode != 0)
+            if (errorCode != UpdateResponseError.OK)
             {
                 callback(false, "请求错误", null);
                 return;

@@ -537,7 +537,7 @@ namespace Assets.Scripts.Logicals.StartupScene
 
             var appUpdater = new BTUpdater("AppUpdater",
                 resInfo2,
-                6,
+                (short)Protocol.MethodId.Updater_App,
                 new BTUpdateAnalyzer(),
                 Singleton<SolroRel.Net.HttpRpc.HttpRpcManager>.Instance,
                 Singleton<SolroRel.Core.Downloader>.Instance,

@@ -235,7 +235,7 @@ namespace Assets.Scripts.Logicals.Products.Model
             // and never changes the state.
             if (ApplicationMgr.Config.DoUpdateCheck)
             {
-                BTUpdater cu = new BTUpdater("Product_" + Code, localResInfoFile, 7, new BTUpdateAnalyzer(),
+                BTUpdater cu = new BTUpdater("Product_" + Code, localResInfoFile, (short)Protocol.MethodId.Updater_Product, new BTUpdateAnalyzer(),
                     Singleton<HttpRpcManager>.Instance,
                     Singleton<Downloader>.Instance, null, Log.Application);
 
@@ -301,7 +301,7 @@ namespace Assets.Scripts.Logicals.Products.Model
             _downloadTotalTask.SetState(0, null);
 
             //资源目录下载
-            BTUpdater cu = new BTUpdater("Product_" + Code, localResInfoFile, 7, new BTUpdateAnalyzer(),
+            BTUpdater cu = new BTUpdater("Product_" + Code, localResInfoFile, (short)Protocol.MethodId.Updater_Product, new BTUpdateAnalyzer(),
                 Singleton<HttpRpcManager>.Instance,
                 Singleton<Downloader>.Instance, null, Log.Application);
 
