@@ -65,7 +65,7 @@ namespace SolroRel.ABSystem.Model
                     // Columns are read by position: 0 is the key, 1 the bundle name, 2 the asset
                     // name. A row that reaches a missing column throws ArgumentOutOfRangeException
                     // from the list indexer.
-                    string key = (string)rowValues[0];
+                    string key = rowValues[0];
                     if (string.IsNullOrEmpty(key))
                     {
                         CyvezoDebug.LogWarning("ResMappingFile exists null or empty key, skipped, path={0}", filePath);
@@ -79,7 +79,7 @@ namespace SolroRel.ABSystem.Model
                         CyvezoDebug.LogWarning("ResMappingFile exists same key, skipped, key={0}, path={1}", key, filePath);
                         continue;
                     }
-                    string bundleName = (string)rowValues[1];
+                    string bundleName = rowValues[1];
                     if (string.IsNullOrEmpty(bundleName))
                     {
                         CyvezoDebug.LogWarning("ResMappingFile exists null or empty bundleName, skipped, key={0}, path={1}", key, filePath);
@@ -91,7 +91,7 @@ namespace SolroRel.ABSystem.Model
                     {
                         bundleName = _relativeDir + bundleName;
                     }
-                    string assetNameInBundle = (string)rowValues[2];
+                    string assetNameInBundle = rowValues[2];
                     Line line = new Line
                     {
                         key = key,

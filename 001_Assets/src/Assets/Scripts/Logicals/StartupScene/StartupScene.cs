@@ -99,7 +99,7 @@ namespace Assets.Scripts.Logicals.StartupScene
             {
                 if (m_splashScreen != null)
                 {
-                    if (((MonoAbstract)m_splashScreen).debug)
+                    if (m_splashScreen.debug)
                     {
                         m_splashScreen.OnFinish += SplashScreen_OnFinish;
                     }
