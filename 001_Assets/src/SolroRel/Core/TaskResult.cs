@@ -39,8 +39,7 @@ namespace SolroRel.Core
         {
             if (errorCode == UNDEFINED_ERROR && msg == null)
                 return s_fail;
-            var ret = new TaskResult() { ErrorCode = errorCode, Msg = msg }; 
-            return ret;
+            return new TaskResult() { ErrorCode = errorCode, Msg = msg };
         }
 
         /// <summary>

@@ -248,8 +248,7 @@ namespace Cyvezo.ARFramework.Qualcomm
         public bool SetFlash(bool on)
         {
             //摄像机闪光灯
-            bool ret = CameraDevice.Instance.SetFlashTorchMode(on);
-            return ret;
+            return CameraDevice.Instance.SetFlashTorchMode(on);
         }
 
         /// <summary>
@@ -260,9 +259,7 @@ namespace Cyvezo.ARFramework.Qualcomm
         {
             // The byte is cast straight to Vuforia's FocusMode, so callers must pass that enum's
             // numeric values. Nothing checks the range.
-            bool ret = CameraDevice.Instance.SetFocusMode((Vuforia.CameraDevice.FocusMode)mode);
-
-            return ret;
+            return CameraDevice.Instance.SetFocusMode((Vuforia.CameraDevice.FocusMode)mode);
         }
 
         /// <summary>

@@ -325,9 +325,7 @@ namespace Assets.Scripts.Logicals.StartupScene
             var task = new BuiltinAssetsCopy(FileVars.AppResPath_StreamingAssets, "file_list.bytes", FileVars.AppResPath_Persistent, "1.2.0", Debugs.Log.Application);
             // 设置临时目录到temp目录内
             task.TempDirectory = Path.Combine(FileVars.TempDir, "asset_copy");
-            var task2 = task.Start();
-
-            StartCoroutine(WaitCopyResTask(task2));
+            StartCoroutine(WaitCopyResTask(task.Start()));
         }
 
         //---------------------------------------------------------------------------------------------------
