@@ -10,7 +10,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Uif = Cyvezo.Common.Utils.FileUtils;
+using FileUtils = Cyvezo.Common.Utils.FileUtils;
 
 namespace Common.Assets {
     /// <summary>
@@ -101,7 +101,7 @@ namespace Common.Assets {
         /// SetLocale plays no part here.
         /// </summary>
         public string GetPath(Cyvezo.Common.Locale locale) {
-            return Uif.MakeLocalizedPathFromSourcePath(locale, m_path);
+            return FileUtils.MakeLocalizedPathFromSourcePath(locale, m_path);
         }
 
         /// <summary>
