@@ -97,14 +97,13 @@ namespace Assets.Scripts.Logicals.Games.Sticker
                 _ar = null;
             }
             if (_entered)
-                NGUIManager.Instance.Pop();
-            PlayUISoundModule.Instance.Unload(PlayUISoundModule.SoundType.TakePhoto);
-            PlayUISoundModule.Instance.Unload(PlayUISoundModule.SoundType.Click);
-            if (_entered)
             {
                 _entered = false;
+                NGUIManager.Instance.Pop();
                 TimeRestrictionModule.Instance.OnLeaveEntertainment();
             }
+            PlayUISoundModule.Instance.Unload(PlayUISoundModule.SoundType.TakePhoto);
+            PlayUISoundModule.Instance.Unload(PlayUISoundModule.SoundType.Click);
         }
 
         protected override void OnUpdate()
