@@ -377,11 +377,7 @@ namespace Common.Assets {
                     if (bundle == null) {
                         Cyvezo.Common.CyvezoDebug.LogError("AssetBundleRoot {0} 对资源 {1} 进行创建依赖项 {2} 时，该依赖项创建失败。",
                             m_manifestFileName, assetName, dependencies[i]);
-                        for (int j = 0; j < i; j++) {
-                            if (dpBundles[j] != null) {
-                                dpBundles[j].Unload(false);
-                            }
-                        }
+                        UnloadDependencies(dpBundles);
                         return null;
                     }
                     // Only bundles opened by this call are recorded, so the cleanup loop unloads
@@ -406,11 +402,7 @@ namespace Common.Assets {
             if (tbundle == null) {
                 Cyvezo.Common.CyvezoDebug.LogError("AssetBundleRoot {0} 对资源 {1} 进行创建本体资源 {2} 时，该本体AssetBundle创建失败。", 
                     m_manifestFileName, assetName, map.bundlePath);
-                for (int j = 0; j < dpBundles.Length; j++) {
-                    if (dpBundles[j] != null) {
-                        dpBundles[j].Unload(false);
-                    }
-                }
+                UnloadDependencies(dpBundles);
                 return null;
             }
 
@@ -425,16 +417,20 @@ namespace Common.Assets {
             }
 
             //释放加载的依赖bundle
+            // Dependencies are unloaded only after the asset is loaded, and with false, so the
+            // returned object keeps what it references; cached dependencies are skipped because
+            // their slots are null.
+            UnloadDependencies(dpBundles);
+
+            return asset;
+        }
+
+        private static void UnloadDependencies(AssetBundle[] dpBundles) {
             for (int i = 0; i < dpBundles.Length; i++) {
                 if (dpBundles[i] != null) {
-                    // Dependencies are unloaded only after the asset is loaded, and with false, so
-                    // the returned object keeps what it references; cached dependencies are
-                    // skipped because their slots are null.
                     dpBundles[i].Unload(false);
                 }
             }
-
-            return asset;
         }
     }
 }
