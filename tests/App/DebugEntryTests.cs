@@ -179,7 +179,7 @@ namespace Tests.App
         }
 
         [Fact]
-        public void AccountUITestButtonOpensTheLoginPanelWhoseLogonAndForgotPasswordOpenTheRegisterPanelThatLogsInAndClosesItself()
+        public void AccountUITestButtonOpensTheLoginPanelWhoseLogonSendsTheLoginAndWhoseForgotPasswordOpensTheRegisterPanelThatLogsInAndClosesItself()
         {
             const string mobile = "13800000613";
             InScene("AccountUITest", app =>
@@ -191,7 +191,8 @@ namespace Tests.App
                 app.Do("type LoginUI(Clone)/SmsCode 0042");
                 Assert.Equal("", app.Do("tap LoginUI(Clone)/LogonBtn"));
                 Assert.True(app.Logged("ALERT 登录请求中..."));
-                Assert.Equal("", app.Do("tap RegisterUIPanel(Clone)/CancelBtn"));
+                Assert.True(app.Until(() => app.Logged("ALERT 登录失败:错误的短信验证码")), "the server's answer reaches the panel");
+                Assert.Null(app.Node("RegisterUIPanel(Clone)"));
 
                 app.Do("tap LoginUI(Clone)/ForgetPswBtn");
                 app.Do("type Forget_PasswordUI(Clone)/Mobile " + mobile);

@@ -12,7 +12,7 @@ namespace Assets.Scripts.Logicals.Login.UI
     /// Login popup with phone and SMS inputs, plus links to the forgotten-password and register
     /// panels.
     /// </summary>
-    class LoginUIPanel : UIPanelMonoAbstract
+    class LoginUIPanel : UIPanelMonoAbstract, ILoginResultView
     {
         /// <summary>
         /// 手机号输入组件
@@ -124,6 +124,15 @@ namespace Assets.Scripts.Logicals.Login.UI
             }
 
             UICamera.selectedObject = m_mobileInput.gameObject;
+        }
+
+        protected override void onDisable()
+        {
+            if (m_authAPI != null)
+            {
+                m_authAPI.ClearResultView(this);
+            }
+            base.onDisable();
         }
 
         protected override void onDestroy()
@@ -269,11 +278,13 @@ namespace Assets.Scripts.Logicals.Login.UI
                 ShowAlert("短信验证码格式错误", 2f);
                 return;
             }
-            // The alert holds for 99 seconds, so it stays up until another alert replaces it.
+            // The alert holds for 99 seconds, so it stays up until the login result replaces it.
             ShowAlert("登录请求中...", 99f);
 
-            // After validation this opens the register panel and sends no login request.
-            Singleton<NGUIManager>.Instance.Push<RegisterUIPanel>("Prefabs/UI/RegisterUIPanel");
+            // Set here rather than on enable, so the result still comes back here after the
+            // register popup, opened over this panel, closes and clears its own.
+            m_authAPI.SetResultView(this);
+            m_authAPI.Login(GetMobile(), GetSmsCode());
         }
 
         /// <summary>
