@@ -3,6 +3,7 @@
 // (each "type@value" type, arrays, unknown action, bad nesting) and the Sequence / Parallel / goto rules.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Xml;
@@ -58,6 +59,7 @@ namespace Tests.Storyboard
             public readonly List<string> Sent = new List<string>(), Log = new List<string>();
             readonly Action<string> m_onT;
             readonly Application.LogCallback m_onLog;
+            readonly CultureInfo m_culture = CultureInfo.CurrentCulture;
 
             public Scope()
             {
@@ -81,6 +83,7 @@ namespace Tests.Storyboard
                 EventDispatcher.RemoveEventListener("T", m_onT);
                 s_doc.SetValue(null, m_gameDoc);
                 m_engine.Dispose();
+                CultureInfo.CurrentCulture = m_culture;
             }
         }
 
@@ -91,6 +94,7 @@ namespace Tests.Storyboard
         {
             using (var s = new Scope())
             {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");   // a comma-decimal device
                 var x = Actor("X", 0);
                 var board = Board.Create(1);
                 var c = board.Context;
@@ -168,6 +172,25 @@ namespace Tests.Storyboard
                 Assert.True(s.Logged("Goto command not supported"));
                 Assert.True(EngineScope.RunUntil(() => !board.Playing, 1));
                 Assert.Equal(new[] { "3" }, s.Sent);
+            }
+        }
+
+        [Fact]
+        public void PlayAtAFlagRightAfterStopRunsTheStoryOnce()
+        {
+            using (var s = new Scope())
+            {
+                GameObject x = Actor("X", 0);
+                Actor("Y", 0); Actor("MX", 1); Actor("MY", 2);
+                var board = Board.Create(10);
+                board.Play();
+                EngineScope.RunUntil(() => false, 1);
+                board.Stop();
+                board.Play("A");
+                EngineScope.RunUntil(() => false, 0.5f);
+                EventDispatcher.TriggerEvent("GO");
+                EngineScope.RunUntil(() => false, 0.4f);
+                Assert.InRange(x.transform.position.x, 2, 3.5f);        // from 1 at 5 a second, not twice that
             }
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 using System.Xml;
 using UnityEngine;
@@ -21,6 +22,7 @@ namespace Assets.Scripts.Sys.Storyboard
         private static Dictionary<string, Type> _dataTypes;
 
         private ParentAction _root;
+        private Coroutine _run;
         private Dictionary<string, Component> _resource = new Dictionary<string, Component>();
         private Dictionary<string, GameObject> _actor = new Dictionary<string, GameObject>();
 
@@ -279,7 +281,7 @@ namespace Assets.Scripts.Sys.Storyboard
                 }
                 else if (type == "float")
                 {
-                    val = Convert.ToSingle(value);
+                    val = Convert.ToSingle(value, CultureInfo.InvariantCulture);
                 }
                 else if (type == "bool")
                 {
@@ -297,9 +299,9 @@ namespace Assets.Scripts.Sys.Storyboard
                     }
                     val = new Vector3
                     {
-                        x = Convert.ToSingle(tmp[0]),
-                        y = Convert.ToSingle(tmp[1]),
-                        z = Convert.ToSingle(tmp[2])
+                        x = Convert.ToSingle(tmp[0], CultureInfo.InvariantCulture),
+                        y = Convert.ToSingle(tmp[1], CultureInfo.InvariantCulture),
+                        z = Convert.ToSingle(tmp[2], CultureInfo.InvariantCulture)
                     };
                 }
                 else if (!_dataTypes.ContainsKey(type))
@@ -550,7 +552,7 @@ namespace Assets.Scripts.Sys.Storyboard
 
             if (!Playing)
             {
-                MainThread.Instance.StartCoroutine(this.Run());
+                _run = MainThread.Instance.StartCoroutine(this.Run());
             }
 
             return;
@@ -561,14 +563,20 @@ namespace Assets.Scripts.Sys.Storyboard
         /// </summary>
         public void Play()
         {
-            MainThread.Instance.StartCoroutine(this.Run());
+            _run = MainThread.Instance.StartCoroutine(this.Run());
         }
 
         /// <summary>
-        /// The running coroutine ends at its next loop check.
+        /// The latest run is stopped at once, so a Play straight after cannot leave it ticking the
+        /// root beside the new run; an earlier one ends at its next loop check.
         /// </summary>
         public void Stop()
         {
+            if (_run != null)
+            {
+                MainThread.Instance.StopCoroutine(_run);
+                _run = null;
+            }
             Playing = false;
             Status = ActionStatus.AS_END;
         }
