@@ -104,6 +104,8 @@ namespace Tests.App
             {
                 Assert.True(app.Until(() => app.Logged("加载完成")));
                 Assert.NotNull(app.Node("AnglerfishResRoot"));
+                Singleton<SolroRel.ABSystem.AssetBundleManager>.Instance.LoadDependencyFile(Path.Combine(Application.streamingAssetsPath, "AssetBundles", "dep.all"), null);
+                Assert.True(app.Logged("test:_requestRemain = 1") && !app.Logged("test:_requestRemain = 2"), "the one request slot is given back once");
             });
             string dep = Path.Combine(Application.streamingAssetsPath, "AssetBundles", "assets._materials.sample.mat.ab");
             File.Move(dep, dep + ".away");

@@ -200,8 +200,8 @@ namespace SolroRel.ABSystem
             }
         }
         /// <summary>
-        /// Free request slots: RequestLoadBundle queues a loader when this is zero, completion
-        /// handlers add one back, and RemoveAll resets it to MAX_REQUEST.
+        /// Free request slots: RequestLoadBundle queues a loader when this is zero, its completion
+        /// handler adds one back, and RemoveAll resets it to MAX_REQUEST.
         /// </summary>
         private int _requestRemain = MAX_REQUEST;
         private const int MAX_REQUEST = 1;
@@ -270,11 +270,11 @@ namespace SolroRel.ABSystem
 
         /// <summary>
         /// Handler attached by Load; recording the bundle lets later Load calls for that path be
-        /// served straight from _loadedAssetBundle.
+        /// served straight from _loadedAssetBundle. Load takes no request slot, so none is given
+        /// back here.
         /// </summary>
         void OnLoadCompleted(BLResult result)
         {
-            _requestRemain++;
             result.Loader.LoadCompleted -= OnLoadCompleted;
             _currentLoadQueue.Remove(result.Loader);
             _loadedAssetBundle[PathUtils.UnifiedPath(result.Loader.BundleName)] = result.Loader.BundleInfo;
