@@ -107,8 +107,7 @@ namespace Cyvezo.ARFramework.Model
                     }
                     else
                     {
-                        // Returns the shared _loadedList, which keeps growing across loads because
-                        // it is never cleared here.
+                        // Returns the list of this load only; the next load starts a new one.
                         task.Success(_loadedList);
                         _task = null;
                     }
@@ -130,6 +129,7 @@ namespace Cyvezo.ARFramework.Model
             _resToLoad = resToLoad; // store
             _progress = 0f;
             _failed = false;
+            _loadedList = new List<TrackableEventHandlerAbstract>();
 
             // Each failed precondition calls back synchronously with success false and a null
             // list.
