@@ -32,8 +32,8 @@ namespace Assets.Scripts.Logicals.Games.CardToPaint
 
             PaintUtils.Tipbox = _tipBox;
 
-            // When the AR config fails to load, the base Start never runs, so no init callback is
-            // raised.
+            // When the AR config fails to load, LoadARConfig has already raised the failure
+            // callback, so the base Start is skipped.
             if (!LoadARConfig())
             {
                 return;
